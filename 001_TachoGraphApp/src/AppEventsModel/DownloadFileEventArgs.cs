@@ -1,0 +1,14 @@
+using System;
+
+namespace TachoGraphApp.AppEventsModel
+{
+    public class DownloadFileEventArgs : EventArgs
+    {
+        public bool FileSaved;
+
+        public DownloadFileEventArgs(bool fileSaved)
+        {
+            FileSaved = fileSaved;
+        }
+    }
+}

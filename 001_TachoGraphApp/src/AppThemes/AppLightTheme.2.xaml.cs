@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TachoGraphApp.AppThemes
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ApplicationLightTheme : ResourceDictionary
+    { }
+}
