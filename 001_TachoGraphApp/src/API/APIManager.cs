@@ -12,6 +12,7 @@ namespace TachoGraphApp.API
     using System.Text;
     using System.Threading.Tasks;
     using TachoGraphApp.Globals;
+    using OperationLayerModel = TachoGraphApp.Models.OperationLayerModel;
     using TachoGraphApp.Localisation.LocalisedFiles;
     using TachoGraphApp.Models;
     using TachoGraphApp.Utilities;

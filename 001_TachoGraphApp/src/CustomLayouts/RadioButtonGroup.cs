@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using TachoGraphApp.UserControls;
 using Xamarin.Forms;
+using RadioButton = TachoGraphApp.UserControls.RadioButton;
 
 namespace TachoGraphApp.CustomLayouts
 {

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using SQLite;
 using TachoGraphApp.Utilities;
+using TachoGraphApp.Models;
 
 namespace TachoGraphApp.OfflineDatabase
 {

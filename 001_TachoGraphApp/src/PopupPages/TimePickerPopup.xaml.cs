@@ -8,11 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TachoGraphApp.PopupPages
 {
-    public interface ITimePickerhandler
-    {
-        void GetTime(int _attempt, double hrs, double mins, double secs);
-    }
-
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TimePickerPopup : Rg.Plugins.Popup.Pages.PopupPage
     {

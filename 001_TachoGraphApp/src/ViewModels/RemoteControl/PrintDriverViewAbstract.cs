@@ -6,7 +6,7 @@ using TachoGraphApp.Localisation;
 using TachoGraphApp.Models;
 using TachoGraphApp.Utilities;
 using Xamarin.Forms;
-using static TachoGraphApp.Utilities.ZensavioUtilities;
+using TachoGraphApp.Utilities.ZensavioUtilities;
 
 namespace TachoGraphApp.ViewModels.RemoteControl
 {     

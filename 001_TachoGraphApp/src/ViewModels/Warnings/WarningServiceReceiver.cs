@@ -9,7 +9,7 @@ using static TachoGraphApp.Utilities.ZensavioUtilities.CommandSet;
 using static TachoGraphApp.Utilities.ZensavioUtilities.HMIPerformance;
 using TachoGraphApp.DTCOZensaVioLib.Resends;
 using TachoGraphApp.Localisation;
-using TachoGraphApp.Utilities.CommandCreator;
+using static TachoGraphApp.Utilities.CommandCreator;
 using TachoGraphApp.DTCOZensaVioLib.SLImage;
 
 namespace TachoGraphApp.ViewModels.Warnings

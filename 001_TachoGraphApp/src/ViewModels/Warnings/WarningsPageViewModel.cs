@@ -8,7 +8,7 @@ using TachoGraphApp.Localisation;
 using TachoGraphApp.DTCOZensaVioLib.SLUtil;
 using TachoGraphApp.DTCOZensaVioLib.SLException;
 using TachoGraphApp.Utilities;
-using TachoGraphApp.Utilities.CommandCreator;
+using static TachoGraphApp.Utilities.CommandCreator;
 using TachoGraphApp.DTCOZensaVioLib.Resends;
 using TachoGraphApp.Utilities.ZensavioUtilities;
 using TachoGraphApp.Utilities.DTCOUtilities;

@@ -1,0 +1,112 @@
+// Stand-in for the Rg.Plugins.Popup package (not served here): a popup page and a real stack of
+// popups over the application's pages, with the INavigation extensions the app calls.
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Pages
+{
+    public class PopupPage : ContentPage
+    {
+        public static readonly BindableProperty CloseWhenBackgroundIsClickedProperty =
+            BindableProperty.Create(nameof(CloseWhenBackgroundIsClicked), typeof(bool), typeof(PopupPage), true);
+
+        public bool CloseWhenBackgroundIsClicked
+        {
+            get => (bool)GetValue(CloseWhenBackgroundIsClickedProperty);
+            set => SetValue(CloseWhenBackgroundIsClickedProperty, value);
+        }
+
+        /// <summary>A back press that the page does not take closes it, as a dialog is closed.</summary>
+        public bool SendBackButtonPressed() => OnBackButtonPressed();
+
+        protected override bool OnBackButtonPressed()
+        {
+            Services.PopupNavigation.Instance.RemovePageAsync(this);
+            return true;
+        }
+    }
+}
+
+namespace Rg.Plugins.Popup.Contracts
+{
+    public interface IPopupNavigation
+    {
+        IReadOnlyList<PopupPage> PopupStack { get; }
+        Task PushAsync(PopupPage page, bool animate = true);
+        Task PopAsync(bool animate = true);
+        Task PopAllAsync(bool animate = true);
+        Task RemovePageAsync(PopupPage page, bool animate = true);
+    }
+}
+
+namespace Rg.Plugins.Popup.Services
+{
+    using Rg.Plugins.Popup.Contracts;
+
+    public static class PopupNavigation
+    {
+        public static IPopupNavigation Instance { get; } = new PopupStackNavigation();
+
+        class PopupStackNavigation : IPopupNavigation
+        {
+            readonly List<PopupPage> stack = new List<PopupPage>();
+
+            public IReadOnlyList<PopupPage> PopupStack { get { lock (stack) return stack.ToList(); } }
+
+            public Task PushAsync(PopupPage page, bool animate = true)
+            {
+                return Device.InvokeOnMainThreadAsync(() =>
+                {
+                    lock (stack) stack.Add(page);
+                    page.Parent = Application.Current;
+                    page.SendAppearing();
+                });
+            }
+
+            public Task PopAsync(bool animate = true)
+            {
+                PopupPage top;
+                lock (stack) top = stack.LastOrDefault();
+                return top == null ? Task.CompletedTask : RemovePageAsync(top, animate);
+            }
+
+            public async Task PopAllAsync(bool animate = true)
+            {
+                foreach (var page in PopupStack.Reverse())
+                    await RemovePageAsync(page, animate);
+            }
+
+            public Task RemovePageAsync(PopupPage page, bool animate = true)
+            {
+                return Device.InvokeOnMainThreadAsync(() =>
+                {
+                    bool removed;
+                    lock (stack) removed = stack.Remove(page);
+                    if (!removed) return;
+                    page.SendDisappearing();
+                    page.Parent = null;
+                });
+            }
+        }
+    }
+}
+
+namespace Rg.Plugins.Popup.Extensions
+{
+    using Rg.Plugins.Popup.Services;
+
+    public static class NavigationExtension
+    {
+        public static Task PushPopupAsync(this INavigation navigation, PopupPage page, bool animate = true) =>
+            PopupNavigation.Instance.PushAsync(page, animate);
+
+        public static Task PopPopupAsync(this INavigation navigation, bool animate = true) =>
+            PopupNavigation.Instance.PopAsync(animate);
+
+        public static Task PopAllPopupAsync(this INavigation navigation, bool animate = true) =>
+            PopupNavigation.Instance.PopAllAsync(animate);
+    }
+}
