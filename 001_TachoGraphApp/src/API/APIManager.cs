@@ -11,7 +11,7 @@ namespace TachoGraphApp.API
     using RestSharp;
     using System.Text;
     using System.Threading.Tasks;
-    using TachoGraphApp.Globals;
+    using TachoGraphApp.OfflineDatabase;
     using OperationLayerModel = TachoGraphApp.Models.OperationLayerModel;
     using TachoGraphApp.Localisation.LocalisedFiles;
     using TachoGraphApp.Models;

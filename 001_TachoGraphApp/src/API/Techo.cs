@@ -4,6 +4,7 @@ namespace TachoGraphApp.API {
     using System.Diagnostics;
     using System.Web.Services.Protocols;
     using System.Xml.Serialization;
+    using TachoGraphApp.API.AT;
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.8.3928.0")]

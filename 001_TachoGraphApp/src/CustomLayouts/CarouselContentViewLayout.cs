@@ -15,7 +15,7 @@ namespace TachoGraphApp.CustomLayouts
         public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create(
             propertyName: "SelectedIndex",
             returnType: typeof(int),
-            declaringType: typeof(CustomLayout),
+            declaringType: typeof(CarouselContentViewLayout),
             defaultValue: 0,
             defaultBindingMode: BindingMode.TwoWay,
             propertyChanged: (bindable, oldValue, newValue) =>
@@ -25,7 +25,7 @@ namespace TachoGraphApp.CustomLayouts
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(
             propertyName: "ItemsSource",
             returnType: typeof(IList),
-            declaringType: typeof(CustomLayout),
+            declaringType: typeof(CarouselContentViewLayout),
             defaultValue: null,
             propertyChanged: (bindableObject, oldValue, newValue) =>
             {
@@ -37,7 +37,7 @@ namespace TachoGraphApp.CustomLayouts
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(
             propertyName: "SelectedItem",
             returnType: typeof(object),
-            declaringType: typeof(CustomLayout),
+            declaringType: typeof(CarouselContentViewLayout),
             defaultValue: null,
             defaultBindingMode: BindingMode.TwoWay,
             propertyChanged: (bindable, oldValue, newValue) =>

@@ -432,6 +432,63 @@ namespace TachoGraphApp.CustomLayouts
             tab.BackgroundColor = SelectedTabBackgroundColor;
         }
 
+        /// <summary>
+        /// Adds one dot tab in the next column: an image with its caption when TabHasImage, else a
+        /// button; a tap asks the tab layout for the page at position.
+        /// </summary>
+        private void CreateTraditionalDot(int position)
+        {
+            int column = ColumnDefinitions.Count;
+            ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            var item = TabImageTextList != null && column < TabImageTextList.Count ? TabImageTextList[column] : null;
+            if (TabHasImage)
+            {
+                var tab = new StackLayout { BackgroundColor = TabBackgroundColor, Margin = TabButtonMargin };
+                tab.Children.Add(new Image { Source = item?.Source, HorizontalOptions = TabIconHorizontalAlignment });
+                tab.Children.Add(new Label { Text = item?.Text, TextColor = TextColor, HorizontalTextAlignment = TextAlignment.Center });
+                tab.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => TabLayoutView.ChangePageOnTabTapped(position)) });
+                Children.Add(tab, column, 0);
+            }
+            else
+            {
+                Children.Add(CreateTabButton(position, item), column, 0);
+            }
+        }
+
+        /// <summary>
+        /// Adds one text tab in the next column with an underline below it, lit for the selected
+        /// tab.
+        /// </summary>
+        private void CreateUnderlineTab(int position)
+        {
+            int column = ColumnDefinitions.Count;
+            ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            if (RowDefinitions.Count == 0)
+            {
+                RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+                RowDefinitions.Add(new RowDefinition { Height = 3 });
+            }
+            var item = TabImageTextList != null && column < TabImageTextList.Count ? TabImageTextList[column] : null;
+            Children.Add(CreateTabButton(position, item), column, 0);
+            Children.Add(new BoxView { BackgroundColor = Color.Transparent }, column, 1);
+        }
+
+        private Button CreateTabButton(int position, TabTextImage item)
+        {
+            var button = new Button
+            {
+                Text = item?.Text,
+                CommandParameter = position,
+                CornerRadius = CornerRadius,
+                BorderColor = TabBorderColor,
+                TextColor = TextColor,
+                BackgroundColor = TabBackgroundColor,
+                Margin = TabButtonMargin
+            };
+            button.Clicked += TabClicked;
+            return button;
+        }
+
         private void UnselectInderlineTab(int tab = 0)
         {
             foreach (var _childItem in Children)

@@ -89,7 +89,9 @@ namespace TachoGraphApp.CustomLayouts
                 // Ids are numbered from 0 in source order, so the third button gets 2 and
                 // SelectedIndex doubles as its list position.
                 item.RadioButtonId = i++;
-                item.GestureRecognizers.Add(RadioButtonTapped);
+                var tapped = new TapGestureRecognizer();
+                tapped.Tapped += radioButtonGroup.RadioButtonTappedTapped;
+                item.GestureRecognizers.Add(tapped);
                 radioButtonGroup.Items.Add(item);
                 stackLayout.Children.Add(item);
             }

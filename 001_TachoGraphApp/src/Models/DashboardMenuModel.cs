@@ -13,15 +13,15 @@ namespace TachoGraphApp.Models
         /// The badge is off by default, and a badge colour left as null becomes transparent.
         /// </summary>
         public DashboardMenuModel(MenuType menuType, string menuTitle, string menuImage, ICommand bindingMenuCommand,
-           bool isVisible,
-           bool is_badge_show = false,
+           bool isEnabled,
+           bool isBadgeShow = false,
            Color? badgeColor = null)
         {
             MenuType = menuType;
             MenuTitle = menuTitle;
             MenuImage = menuImage;
-            IsVisible = isVisible;
-            IsBadgeShow = is_badge_show;
+            IsVisible = isEnabled;
+            IsBadgeShow = isBadgeShow;
             BindingMenuCommand = bindingMenuCommand;
             // Tiles fill half the width on phones and a third on larger screens, giving 2 or 3
             // columns.

@@ -9,8 +9,6 @@ using TachoGraphApp.DTCOZensaVioLib.Resends;
 using TachoGraphApp.DTCOZensaVioLib.SLException;
 using TachoGraphApp.DTCOZensaVioLib.SLUtil;
 using TachoGraphApp.Localisation;
-using TachoGraphApp.Resources;
-using TachoGraphApp.Services.Navigation;
 using TachoGraphApp.Utilities;
 using TachoGraphApp.ViewModels;
 using TachoGraphApp.Views.Settings;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using TachoGraphApp.Interface;
 
 namespace TachoGraphApp.Models
 {

@@ -6,6 +6,8 @@ namespace TachoGraphApp.Models
 	/// </summary>
 	public class TGError
 	{
+		public const int NO_ERROR = ErrorCode.SUCCESS;
+
 		public string message { get; set; } = "";
 
 

@@ -1,15 +1,13 @@
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
-using TachoGraphApp.CommandResponseEventArgs;
 using TachoGraphApp.CustomLayouts;
 using TachoGraphApp.Interfaces;
 using TachoGraphApp.Models;
-using TachoGraphApp.Resources;
+using TachoGraphApp.Utilities;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static TachoGraphApp.Utilities.AppEmun;
 using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Extensions;
 using TachoGraphApp.Localisation;

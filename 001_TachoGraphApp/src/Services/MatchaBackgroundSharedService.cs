@@ -3,15 +3,10 @@ using Rg.Plugins.Popup.Services;
 using TachoGraphApp.Models;
 using TachoGraphApp.API;
 using TachoGraphApp.Utilities;
-using TachoGraphApp.Managers;
 using TachoGraphApp.Interfaces;
 using TachoGraphApp.OfflineDatabase;
-using TachoGraphApp.ViewModels.Vehicles;
 using Xamarin.Forms;
 using System.Runtime;
-using TachoGraphApp.Services.DriverBehaviour.Carrier;
-using TachoGraphApp.Services.DriverBehaviour.Vehicle;
-using TachoGraphApp.Services.DriverBehaviour.GPS;
 
 namespace TachoGraphApp.Services
 {

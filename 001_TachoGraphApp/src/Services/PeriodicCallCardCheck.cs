@@ -8,7 +8,6 @@ using TachoGraphApp.Interfaces;
 using TachoGraphApp.Localisation;
 using TachoGraphApp.OfflineDatabase;
 using TachoGraphApp.Utilities;
-using TachoGraphApp.Utilities.BackgroundTask;
 using TachoGraphApp.Utilities.DTCOUtilities;
 using TachoGraphApp.Utilities.ZensavioUtilities;
 using TachoGraphApp.ViewModels;

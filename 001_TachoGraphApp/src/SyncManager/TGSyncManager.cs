@@ -10,6 +10,7 @@ using TachoGraphApp.Utilities;
 using TachoGraphApp.ViewModels.Messaging;
 
 using Xamarin.Forms;
+using ZensavioUtilities = TachoGraphApp.Utilities.ZensavioUtilities;
 
 namespace TachoGraphApp.SyncManager
 {
@@ -139,7 +140,7 @@ namespace TachoGraphApp.SyncManager
             if (App.UserInfo.privilege.Messaging == ZensavioUtilities.Constants.PRIVILEGE_GIVEN)
             {
                 // Not awaited, so StartServices returns before messaging initialisation finishes.
-                _ = MessagingViewModel.Instance.Init();
+                MessagingViewModel.Instance.Init();
             }
         }
 

@@ -22,7 +22,7 @@ namespace TachoGraphApp.Utilities
         public static async Task<bool> IsConnected()
         {
             return
-              Connectivity.NetworkAccess == NetworkAccess.Internet &&
+              Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet &&
               await CheckNetworkConnection();
         }
 

@@ -1,6 +1,5 @@
 using System;
 using TachoGraphApp.Enum;
-using TachoGraphApp.Utilities.BitSPUtilities;
 using TachoGraphApp.Utilities.DTCOUtilities;
 using TachoGraphApp.Utilities.ZensavioUtilities;
 using Xamarin.Essentials;

@@ -25,7 +25,7 @@ using TachoGraphApp.Services;
 using TachoGraphApp.Utilities;
 using TachoGraphApp.Utilities.DTCOUtilities;
 using TachoGraphApp.Utilities.ZensavioUtilities;
-using TachoGraphApp.Views.Alert;
+using Xamarin.Forms.Internals;
 using TachoGraphApp.Views.AppSupport;
 using TachoGraphApp.Views.Settings;
 using TachoGraphApp.Views.Warnings;

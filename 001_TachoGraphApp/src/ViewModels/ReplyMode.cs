@@ -17,6 +17,7 @@ namespace TachoGraphApp.ViewModels
         /// NULL is an ordinary member with value 11. The default of an unset field is SEQMODE (0),
         /// not NULL.
         /// </summary>
-        NULL
+        NULL,
+        CCOREAD
     };
 }

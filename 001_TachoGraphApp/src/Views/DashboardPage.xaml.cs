@@ -13,6 +13,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
+using TachoGraphApp.Utilities.ZensavioUtilities;
 
 namespace TachoGraphApp.Views
 {

@@ -34,17 +34,6 @@ namespace TachoGraphApp.Views
     {
         private readonly LoginViewModel viewModel;
 
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private Image account_image;
-
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private Image user_image;
-
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private Image password_image;
-
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private TouchEffectImage chkBoxImg;
         private readonly string uncheckedImageSource = ImageResourceExtension.GetImageSource("ic_checkbox");
         private readonly string checkedImageSource = ImageResourceExtension.GetImageSource("ic_checkbox_checked");
 

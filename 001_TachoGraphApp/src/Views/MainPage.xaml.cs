@@ -16,6 +16,7 @@ using TachoGraphApp.Views.AppSupport;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static DLToolkit.Forms.Controls.FlowListView;
+using SLUtil = TachoGraphApp.DTCOZensaVioLib.SLUtil;
 
 namespace TachoGraphApp.Views
 {

@@ -1,5 +1,6 @@
 // Stand-in for the Rg.Plugins.Popup package (not served here): a popup page and a real stack of
 // popups over the application's pages, with the INavigation extensions the app calls.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -18,14 +19,35 @@ namespace Rg.Plugins.Popup.Pages
             get => (bool)GetValue(CloseWhenBackgroundIsClickedProperty);
             set => SetValue(CloseWhenBackgroundIsClickedProperty, value);
         }
+    }
+}
 
-        /// <summary>A back press that the page does not take closes it, as a dialog is closed.</summary>
-        public bool SendBackButtonPressed() => OnBackButtonPressed();
-
-        protected override bool OnBackButtonPressed()
+namespace Rg.Plugins.Popup
+{
+    /// <summary>
+    /// The platform part: the activity hands its back press to the popups first.
+    /// </summary>
+    public static class Popup
+    {
+        /// <summary>The popups are shown by the host's screen; nothing to keep from the activity.</summary>
+        public static void Init(object context, object bundle)
         {
-            Services.PopupNavigation.Instance.RemovePageAsync(this);
-            return true;
+        }
+
+        /// <summary>
+        /// With a popup shown, the top popup gets the back press and true is returned (the caller
+        /// closes it); otherwise backPressedHandler runs and false is returned.
+        /// </summary>
+        public static bool SendBackPressed(Action backPressedHandler = null)
+        {
+            var top = Services.PopupNavigation.Instance.PopupStack.LastOrDefault();
+            if (top != null)
+            {
+                top.SendBackButtonPressed();
+                return true;
+            }
+            backPressedHandler?.Invoke();
+            return false;
         }
     }
 }

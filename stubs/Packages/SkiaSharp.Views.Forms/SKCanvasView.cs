@@ -44,3 +44,18 @@ namespace SkiaSharp.Views.Forms
         protected virtual void OnPaintSurface(SKPaintSurfaceEventArgs e) => PaintSurface?.Invoke(this, e);
     }
 }
+
+namespace SkiaSharp.Views.Forms
+{
+    /// <summary>
+    /// Conversions between Xamarin.Forms and SkiaSharp colours (channels of 0..1 and 0..255).
+    /// </summary>
+    public static class Extensions
+    {
+        public static SKColor ToSKColor(this Xamarin.Forms.Color color) =>
+            new SKColor((byte)(color.R * 255), (byte)(color.G * 255), (byte)(color.B * 255), (byte)(color.A * 255));
+
+        public static Xamarin.Forms.Color ToFormsColor(this SKColor color) =>
+            Xamarin.Forms.Color.FromRgba(color.Red, color.Green, color.Blue, color.Alpha);
+    }
+}

@@ -85,3 +85,21 @@ namespace Xamarin.Essentials
         public static void Vibrate(TimeSpan duration) => Console.WriteLine($"[vibrate] {duration.TotalSeconds:0} s");
     }
 }
+
+namespace Xamarin.Essentials
+{
+    /// <summary>
+    /// The platform part: the activity hands itself and the permission results over. The values
+    /// are Android's (Activity, Bundle, Permission[]); nothing here needs them.
+    /// </summary>
+    public static class Platform
+    {
+        public static void Init(object activity, object bundle)
+        {
+        }
+
+        public static void OnRequestPermissionsResult(int requestCode, string[] permissions, object grantResults)
+        {
+        }
+    }
+}

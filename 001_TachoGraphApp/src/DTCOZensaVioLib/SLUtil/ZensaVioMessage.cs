@@ -2,7 +2,7 @@ using System.Text;
 
 namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 {
-    using StringHelper = TachoGraphApp.DTCOZensaVioLib.Utility.StringHelper;
+    using StringHelper = TachoGraphApp.Utilities.StringHelper;
 
     /// <summary>
     /// A message to and from a DTCO ZensaVio device

@@ -1,6 +1,5 @@
 using System;
 using TachoGraphApp.Localisation;
-using TachoGraphApp.Resources;
 using TachoGraphApp.Utilities;
 using TachoGraphApp.ViewModels;
 using Xamarin.Forms.Internals;

@@ -211,6 +211,31 @@ public static readonly int QUARIREX_CHECK_VERSION_PART2 = 39;
         public static readonly string RESOPNSE_IMS_SPEED = "FDA0";
 
         /// <summary>
+        /// The reply identifiers above as constants, for the switch of the periodic counter read
+        /// (a case label needs a constant).
+        /// </summary>
+        public const string DRIVER_WORKINGSTATE_REQUEST = "F903";
+        public const string DRIVER_1_NAME = "F931";
+        public const string DRIVER_CARD_NUMBER = "F916";
+        public const string SIXTEEN_PARAMETERS = "FD8D";
+        public const string CUMULATED_DRIVING_TIME_PREVIOUS_AND_CURRENT_WEEK = "F938";
+        public const string ELAPSED_DURATION_OF_CURRENT_ACTIVITY = "F927";
+        public const string TACHOGRAPHVEHICLE_SPEED = "F902";
+        public const string TACHOGRAPH_VOLTAGE = "FD01";
+        public const string QUARIREX1_EXTENDED = "FD8E";
+        public const string QUARIREX2_EXTENDED = "FD8F";
+        public const string VEHICLE_CAN_CONFIG_RESPONSE = "FD48";
+        public const string VEHICLE_CAN_1 = "FD49";
+        public const string VEHICLE_CAN_2 = "FD4A";
+        public const string VEHICLE_CAN_3 = "FD4B";
+        public const string VEHICLE_CAN_4 = "FD4C";
+        public const string HIGH_RES_VEH_DIS = "F912";
+        public const string HIGH_RES_TRIP_DIS = "F913";
+        public const string ENGINE_SPEED = "F95A";
+        public const string IMS_SPEED = "FDA0";
+        public const string TIMEDATE_REQUEST = "F90B";
+
+        /// <summary>
         /// The strings from here on are keys for stored settings, not device codes. Renaming a key
         /// orphans values that were saved under the old one.
         /// </summary>

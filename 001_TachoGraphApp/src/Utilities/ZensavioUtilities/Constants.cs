@@ -933,5 +933,26 @@ namespace TachoGraphApp.Utilities.ZensavioUtilities
 
         public static readonly string VC_LAST_SENT_DATE = "VC_LAST_SENT_DATE";
         public static readonly string VC_NON_ZENSAVIO_ODOMETER = "VC_NON_ZENSAVIO_ODOMETER";
+
+        /// <summary>
+        /// Keys of the map a back-office call returns.
+        /// </summary>
+        public static readonly string ERROR = "ERROR";
+        public static readonly string MODEL = "MODEL";
+
+        /// <summary>
+        /// Keys of the add activity page's colours and button styles in the theme resources.
+        /// </summary>
+        public static readonly string AddActivityFrameColor = "AddActivityFrameColor";
+        public static readonly string AddActivityLabelColor = "AddActivityLabelColor";
+        public static readonly string AddActivitySelectedFrameColor = "AddActivitySelectedFrameColor";
+        public static readonly string AddActivitySelectedLabelColor = "AddActivitySelectedLabelColor";
+        public static readonly string AddActivitySaveEnableButton = "AddActivitySaveEnableButton";
+        public static readonly string AddActivitySaveDisableButton = "AddActivitySaveDisableButton";
+
+        /// <summary>
+        /// Manual entries reach at most this many days after the last card withdrawal.
+        /// </summary>
+        public const int LAST_MANUAL_ENTRY_AVAILABLE_UPTO_DAY = 7;
     }
 }

@@ -13,7 +13,7 @@ using System.Collections.ObjectModel;
 using TachoGraphApp.Models;
 using TachoGraphApp.PopupPages;
 using TachoGraphApp.Interfaces;
-using TachoGraphApp.ViewModels.Pairing;
+using DTCOUtilities = TachoGraphApp.Utilities.DTCOUtilities;
 using TachoGraphApp.Views.AppSupport;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using TachoGraphApp.Api;
 using TachoGraphApp.Enum;
 using TachoGraphApp.Utilities;
 using TachoGraphApp.Views;

@@ -12,16 +12,13 @@ namespace TachoGraphApp.ViewModels.DriverActivity
     using System.Windows.Input;
 
     using TachoGraphApp.Calendar;
-    using TachoGraphApp.CellTemplates;
     using TachoGraphApp.DTCOZensaVioLib.Kwp;
     using TachoGraphApp.DTCOZensaVioLib.Listener;
-    using TachoGraphApp.DTCOZensaVioLib.SLData;
     using TachoGraphApp.DTCOZensaVioLib.SLException;
     using TachoGraphApp.DTCOZensaVioLib.SLUtil;
     using TachoGraphApp.Enum;
     using TachoGraphApp.Localisation;
     using TachoGraphApp.Models;
-    using TachoGraphApp.Popups;
     using TachoGraphApp.Utilities;
     using TachoGraphApp.Utilities.DriverActivity;
     using TachoGraphApp.Utilities.DTCOUtilities;
@@ -712,7 +709,7 @@ namespace TachoGraphApp.ViewModels.DriverActivity
                     DriverActivityDetails driverActivityDetails = new DriverActivityDetails();
                     driverActivityDetails.Date = date;
                     driverActivityDetails.StartTimeInMins = Convert.ToInt32(str5.Substring(5).Trim(), 2);
-                    driverActivityDetails.StartTime = FormatTime(driverActivityDetails.StartTimeInMins);
+                    driverActivityDetails.StartTime = FormatTime((long)driverActivityDetails.StartTimeInMins);
 
                     if (str6 != "")
                     {

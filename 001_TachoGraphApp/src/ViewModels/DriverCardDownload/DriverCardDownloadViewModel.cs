@@ -6,17 +6,13 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using TachoGraphApp.API;
 using TachoGraphApp.Enum;
-using TachoGraphApp.Exceptions;
 using TachoGraphApp.Localisation;
 using TachoGraphApp.Models;
 using TachoGraphApp.Utilities;
 using Xamarin.Forms;
 using TachoGraphApp.OfflineDatabase;
-using TachoGraphApp.Constants;
-using DTCODecoder.Enums;
 using static SQLite.SQLite3;
 using TachoGraphApp.Utilities.DTCOUtilities;
-using TachoGraphApp.DTCOZensaVioLib.Breeze;
 using TachoGraphApp.DTCOZensaVioLib.Kwp;
 using TachoGraphApp.Views;
 using TachoGraphApp.Views.DriverCardDownload;
@@ -188,7 +184,7 @@ namespace TachoGraphApp.ViewModels.DriverCardDownload
                 App.GetUserInfo();
             if (App.UserInfo != null)
             {
-                if (App.UserInfo.GetCardDownloadStatus() == PreferencesUtil.DealerCardDownloadStatus.false_)
+                if (App.UserInfo.GetCardDownloadStatus() == DOWNLOD_STATUS.NO_DUE)
                 {
                     IsDownloadingAllowed = false;
                 }

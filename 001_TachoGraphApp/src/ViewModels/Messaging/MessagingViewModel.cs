@@ -16,6 +16,7 @@ using TachoGraphApp.OfflineDatabase;
 using TachoGraphApp.Utilities;
 using TachoGraphApp.Utilities.ZensavioUtilities;
 using Xamarin.Forms;
+using ZensavioUtilities = TachoGraphApp.Utilities.ZensavioUtilities;
 
 namespace TachoGraphApp.ViewModels.Messaging
 {

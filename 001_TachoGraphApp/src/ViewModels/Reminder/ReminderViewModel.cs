@@ -6,12 +6,10 @@ using System.Collections.ObjectModel;
 using TachoGraphApp.DTCOZensaVioLib.Listener;
 using TachoGraphApp.Interfaces;
 using TachoGraphApp.OfflineDatabase;
-using TachoGraphApp.ZensaVioLib;
 using Xamarin.Forms;
 using System.Windows.Input;
 using TachoGraphApp.DTCOZensaVioLib.SLUtil;
 using TachoGraphApp.DTCOZensaVioLib.SLException;
-using TachoGraphApp.Utility;
 using System.Threading.Tasks;
 
 namespace TachoGraphApp.ViewModels.Reminder

@@ -26,6 +26,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
         public static String DTCO_TACHOGRAPH_CARD_SLOT_ONE_CMD = "22F930";
         public static String DTCO_TACHOGRAPH_CARD_SLOT_TWO_CMD = "22F933";
         public static String DTCO_PRINTER_DRAWER_STATUS_CMD = "22FE00";
+        public static String DTCO_READ_LCD_INFORMATION_CMD = "22FD02";
 
 
         //DTCO Button Commands

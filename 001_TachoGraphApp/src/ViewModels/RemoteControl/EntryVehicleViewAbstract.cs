@@ -36,6 +36,10 @@ namespace TachoGraphApp.ViewModels.RemoteControl
         /// time and 3 is UTC.
         /// </summary>
         public static int position = -1;
+        protected const int POS_OUTOFSCOPE_BUTTON = 0;
+        protected const int POS_FERRYTRAIN_BUTTON = 1;
+        protected const int POS_LOCALTIME_BUTTON = 2;
+        protected const int POS_UTCTIME_BUTTON = 3;
         public int calledFrom;
         public int intMin = 0;
         public int intSecs = 0;

@@ -319,9 +319,9 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 // re-enables the command.
                 switch (sequenceID)
                 {
-                    case SequenceID.DRIVER_PRINT_LAST_DAY:
-                    case SequenceID.DRIVER_PRINT_CURRENT_MONTH:
-                    case SequenceID.DRIVER_PRINT_LAST_MONTH:
+                    case SequenceID.eSequenceID_Driver24HPrintout:
+                    case SequenceID.eSequenceID_DriverActivitiesPrintout:
+                    case SequenceID.eSequenceID_VehicleDiagramPrintout:
                         StartSequence(sequenceID, KLineCommandHandler.Instance);
                         break;
                 }
@@ -343,9 +343,9 @@ namespace TachoGraphApp.ViewModels.RemoteControl
         {
             switch (sequence)
             {
-                case SequenceID.DRIVER_PRINT_LAST_DAY:
-                case SequenceID.DRIVER_PRINT_CURRENT_MONTH:
-                case SequenceID.DRIVER_PRINT_LAST_MONTH:
+                case SequenceID.eSequenceID_Driver24HPrintout:
+                case SequenceID.eSequenceID_DriverActivitiesPrintout:
+                case SequenceID.eSequenceID_VehicleDiagramPrintout:
                     // m_sequence is only assigned here. An ID outside these cases would reuse the
                     // previous sequence, or null if none was set.
                     m_sequence = new DriverPrintoutSequence(this, kline, this);
@@ -463,7 +463,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
             Device.BeginInvokeOnMainThread(async () =>
             {
                 HideLoading();
-                await Application.Current.MainPage.Navigation.PushAsync(new ConnectZensavioView(isFromRemoteControl: true, isDTCOConnectionLost: true), true);
+                await Application.Current.MainPage.Navigation.PushAsync(new ConnectZensavioView(slList: true, isConnectionFailed: true), true);
 
             });
 
@@ -724,7 +724,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     HideLoading();
-                    await Application.Current.MainPage.Navigation.PushAsync(new ConnectZensavioView(isFromRemoteControl: true, isDTCOConnectionLost: true), true);
+                    await Application.Current.MainPage.Navigation.PushAsync(new ConnectZensavioView(slList: true, isConnectionFailed: true), true);
                 });
             }
         }

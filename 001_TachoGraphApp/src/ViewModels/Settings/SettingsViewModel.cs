@@ -9,7 +9,6 @@ using TachoGraphApp.Enum;
 using TachoGraphApp.Interfaces;
 using TachoGraphApp.Localisation;
 using TachoGraphApp.Models;
-using TachoGraphApp.PageModels;
 using TachoGraphApp.Utilities;
 using Newtonsoft.Json;
 using Plugin.LocalNotification;
@@ -414,8 +413,8 @@ namespace TachoGraphApp.ViewModels.Settings
 
                 var _interface = msg.GetInterface();
 
-                // Only REPEAT mode forwards the payload, and other modes only log it.
-                if (App.RMode == ResponseMode.REPEAT)
+                // Only sequence mode forwards the payload, and other modes only log it.
+                if (App.RMode == ReplyMode.SEQMODE)
                 {
                     OnBaseReceive(_interface, data, VIEW_MODEL.SETTINGS_VIEW_MODEL);
                 }

@@ -25,11 +25,9 @@ using TachoGraphApp.DTCOZensaVioLib.Listener;
 using TachoGraphApp.DTCOZensaVioLib.Resends;
 using TachoGraphApp.Models;
 using TachoGraphApp.Models.OperationLayerModel;
-using TachoGraphApp.Models.Webservice.Enums;
 using TachoGraphApp.Localisation;
 using TachoGraphApp.OfflineDatabase;
 using TachoGraphApp.Views.VehicleCheck;
-using TachoGraphApp.Enums;
 using TachoGraphApp.PlatformPermissions;
 using TachoGraphApp.PopupPages;
 using TachoGraphApp.API;
@@ -1145,7 +1143,7 @@ namespace TachoGraphApp.ViewModels.VehicleCheck
                             if (await Utility.UserAction(TranslateExtension.ProvideValue("change_activity_title"), string.Format(TranslateExtension.ProvideValue("vc_change_current_activity_to_working"), current_State), TranslateExtension.ProvideValue("ok"), TranslateExtension.ProvideValue("cancel")).ConfigureAwait(false))
                             {
                                 callingPurpose = RUNTIME_STATUS_CHANGE;
-                                SelectedActivityType = (byte)ActivityType.ActivityTypeWork;
+                                SelectedActivityType = (byte)ActivityType.Working;
 
                                 if (App.IsBglistner)
                                 {

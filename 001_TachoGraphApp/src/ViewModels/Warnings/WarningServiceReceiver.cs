@@ -10,7 +10,6 @@ using static TachoGraphApp.Utilities.ZensavioUtilities.HMIPerformance;
 using TachoGraphApp.DTCOZensaVioLib.Resends;
 using TachoGraphApp.Localisation;
 using static TachoGraphApp.Utilities.CommandCreator;
-using TachoGraphApp.DTCOZensaVioLib.SLImage;
 
 namespace TachoGraphApp.ViewModels.Warnings
 {

@@ -12,7 +12,6 @@ using static TachoGraphApp.Utilities.CommandCreator;
 using TachoGraphApp.DTCOZensaVioLib.Resends;
 using TachoGraphApp.Utilities.ZensavioUtilities;
 using TachoGraphApp.Utilities.DTCOUtilities;
-using TachoGraphApp.DTCOZensaVioLib.SLImage;
 using System.Linq;
 using static TachoGraphApp.Utilities.DateTimeHelper;
 

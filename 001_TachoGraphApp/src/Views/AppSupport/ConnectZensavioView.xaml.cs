@@ -3,7 +3,6 @@ using System.Linq;
 using Rg.Plugins.Popup.Extensions;
 using TachoGraphApp.CustomLayouts;
 using TachoGraphApp.Localisation;
-using TachoGraphApp.ModelInterfaces;
 using TachoGraphApp.Models;
 using TachoGraphApp.Utilities;
 using TachoGraphApp.ViewModels.AppSupport;
@@ -58,7 +57,7 @@ namespace TachoGraphApp.Views.AppSupport
         /// 
         protected override void OnAppearing()
         {
-            ((App)Application.Current).OnResumeHandler += Handle_OnResumeHandler;
+            ((App)Xamarin.Forms.Application.Current).OnResumeHandler += Handle_OnResumeHandler;
             base.OnAppearing();
             ConsoleManager.WriteLine("ConnectZensavioView - OnAppear");
             Title = TranslateExtension.ProvideValue("menu_connect_zensavio");
@@ -151,7 +150,7 @@ namespace TachoGraphApp.Views.AppSupport
         /// 
         protected override void OnDisappearing()
         {
-            ((App)Application.Current).OnResumeHandler -= Handle_OnResumeHandler;
+            ((App)Xamarin.Forms.Application.Current).OnResumeHandler -= Handle_OnResumeHandler;
             base.OnDisappearing();
             App.IsZensaVioList = false;
             ConsoleManager.WriteLine("ConnectZensavioView - OnDisAppear - viewModelNumber : " + App.veiwModelNumber.ToString());

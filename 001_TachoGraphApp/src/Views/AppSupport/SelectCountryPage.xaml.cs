@@ -7,13 +7,11 @@ using TachoGraphApp.Localisation;
 using TachoGraphApp.UserControls;
 using DLToolkit.Forms.Controls;
 using TachoGraphApp.Models;
-using TachoGraphApp.Resources.CustomControls;
 using Device = Xamarin.Forms.Device;
 using GalaSoft.MvvmLight.Messaging;
 using TachoGraphApp.Messages;
 using TachoGraphApp.Interfaces;
 using TachoGraphApp.CustomLayouts.TouchEffect;
-using TachoGraphApp.Resources.system;
 
 namespace TachoGraphApp.Views.AppSupport
 {

@@ -4,7 +4,6 @@ using TachoGraphApp.Messages;
 using TachoGraphApp.Utilities;
 using TachoGraphApp.ViewModels;
 using TachoGraphApp.ViewModels.DriverCardDownload;
-using TachoGraphApp.Views.Cell.DriverCardDownload;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using TachoGraphApp.UtilityClasses;
 using TachoGraphApp.CustomLayouts;
 using TachoGraphApp.OfflineDatabase;
 using TachoGraphApp.ViewModels.Messaging;

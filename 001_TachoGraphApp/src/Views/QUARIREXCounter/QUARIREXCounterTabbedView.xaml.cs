@@ -8,6 +8,7 @@ using TachoGraphApp.Utilities;
 using TachoGraphApp.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using DTCOUtilities = TachoGraphApp.Utilities.DTCOUtilities;
 
 namespace TachoGraphApp.Views.QUARIREXCounter
 {

@@ -13,10 +13,8 @@ using TachoGraphApp.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static TachoGraphApp.Enum.TachoGraphAppEnums;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using TachoGraphApp.Enum;
-using TachoGraphApp.Views.UserControl;
 
 namespace TachoGraphApp.Views.QUARIREXCounter
 {

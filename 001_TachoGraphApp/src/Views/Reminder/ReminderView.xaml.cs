@@ -6,8 +6,6 @@ using Rg.Plugins.Popup.Services;
 using TachoGraphApp.CustomLayouts.TouchEffect;
 using TachoGraphApp.DependencyInterfaces;
 using TachoGraphApp.Enum;
-using TachoGraphApp.Extensions;
-using TachoGraphApp.Helpers;
 using TachoGraphApp.Messages;
 using TachoGraphApp.OfflineDatabase;
 using TachoGraphApp.PopupPages;

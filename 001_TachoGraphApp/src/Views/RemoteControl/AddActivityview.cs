@@ -7,6 +7,20 @@ namespace TachoGraphApp.Views.RemoteControl
 {
 	public partial class AddActivityview : ContentPage
 	{
+		private Label bar_title;
+		private Image bar_icon;
+		private Grid grid;
+		private Image country_icon;
+		private Label lblCountry;
+		private Button btncncl;
+		private FlowListView activityCollectionView;
+		private Grid pickerGrid;
+		private DatePicker dtpStartDate;
+		private TimePicker tpStartTime;
+		private DatePicker dtpEndDate;
+		private TimePicker tpToTime;
+		private Grid gridbtn;
+
 		/// <summary>
 		/// Must run before anything reads these fields; each stays null if the loaded XAML has no
 		/// element with that x:Name.
@@ -28,8 +42,11 @@ namespace TachoGraphApp.Views.RemoteControl
 			gridbtn = this.FindByName<Grid> ("gridbtn");
 		}
 
-		private sealed class ActivityItemTemplate
+		private sealed class ActivityTemplateLoader
 		{
+			internal object[] parentValues;
+			internal object root;
+
 			/// <summary>
 			/// Builds one fresh tile per call, so tiles never share views; the result is returned
 			/// as object for use as a template factory.
@@ -39,11 +56,11 @@ namespace TachoGraphApp.Views.RemoteControl
 				var frame = new TouchEffectFrame ();
 				// Throws if the application resources lack "Padding_10", so that key must exist
 				// before the grid renders.
-				frame.Padding = (Thickness)Application.Current.Resources["Padding_10"];
+				frame.Padding = (double)Application.Current.Resources["Padding_10"];
 				frame.HorizontalOptions = (Xamarin.Forms.LayoutOptions)new Xamarin.Forms.LayoutOptionsConverter().ConvertFromInvariantString("Fill");
 				// All bindings here resolve against the tile's item, so property paths are
 				// case-sensitive and must match its members exactly.
-				frame.SetBinding (Layout.BackgroundColorProperty, new Binding () { Path = "frameColor" });
+				frame.SetBinding (Xamarin.Forms.Layout.BackgroundColorProperty, new Binding () { Path = "frameColor" });
 				var tapRecognizer = new TapGestureRecognizer ();
 				// The tap goes through the item's own command, so each activity decides what
 				// tapping does.

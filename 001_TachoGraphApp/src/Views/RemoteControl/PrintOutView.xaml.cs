@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 using TachoGraphApp.Models;
 using TachoGraphApp.Localisation;
-using TachoGraphApp.Classes;
 using TachoGraphApp.ViewModels.RemoteControl;
 using TachoGraphApp.Messages;
 

@@ -1,5 +1,4 @@
 using System;
-using TachoGraphApp.Models.MenuModels;
 using TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3;
 using Xamarin.Forms;
 

@@ -15,13 +15,13 @@ namespace TachoGraphApp.Views.RemoteControl
         readonly RemoteControl22AndAboveViewModel viewModel = null;
         bool forceToManualEntry = false;
 
-        public RemoteControl22AndAboveView(bool isOtherEntry, string replyData, bool isForceToManualEntry = false)
+        public RemoteControl22AndAboveView(bool skipHMISessionQuery, string setDriverCardNumber, bool isForceToManualEntry = false)
         {
             InitializeComponent();
             App.veiwModelNumber = 3;
             NavigationPage.SetBackButtonTitle(this, TranslateExtension.ProvideValue("back"));
-            IsOtherEntry = isOtherEntry;
-            viewModel = new RemoteControl22AndAboveViewModel(IsOtherEntry, replyData);
+            IsOtherEntry = skipHMISessionQuery;
+            viewModel = new RemoteControl22AndAboveViewModel(IsOtherEntry, setDriverCardNumber);
             BindingContext = viewModel;
             forceToManualEntry = isForceToManualEntry;
             if (isForceToManualEntry)

@@ -1,11 +1,9 @@
 using System;
 using Plugin.Media.Abstractions;
-using TachoGraphApp.Enums;
 using TachoGraphApp.Localisation;
 using TachoGraphApp.Models;
 using TachoGraphApp.Utilities;
 using TachoGraphApp.ViewModels.VehicleCheck;
-using TachoGraphApp.WebServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

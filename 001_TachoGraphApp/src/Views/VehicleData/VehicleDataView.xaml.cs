@@ -1,5 +1,4 @@
 using System;
-using TachoGraphApp.Helpers;
 using TachoGraphApp.Messages;
 using TachoGraphApp.Models;
 using TachoGraphApp.ViewModels;

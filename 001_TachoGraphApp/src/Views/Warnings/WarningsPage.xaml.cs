@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 using DLToolkit.Forms.Controls;
 
-using Com.DrasaNix.Base.Base.Misc;
 
 using TachoGraphApp.Messages;
 using TachoGraphApp.Models;

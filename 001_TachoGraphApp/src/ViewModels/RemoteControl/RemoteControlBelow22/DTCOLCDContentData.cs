@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using TachoGraphApp.Models.Enum;
 
 namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow22
 {

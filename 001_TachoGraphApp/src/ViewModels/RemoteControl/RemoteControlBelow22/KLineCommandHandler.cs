@@ -115,7 +115,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow22
         /// private Synchronized helpers re-enter the same lock.
         /// </summary>
         [MethodImpl(MethodImplOptions.Synchronized)]
-        public void ExecuteCommand(IDTCOCommandSatus listener, String command, String expectedCmd)
+        public void ExecuteCommand(IDTCOCommandSatus listener, String command, String expectedCmd = null)
         {
             // The request is dropped silently if the listener or command is missing, or no
             // transport listener is registered.

@@ -4,8 +4,6 @@ using System.Runtime.CompilerServices;
 using TachoGraphApp.DTCOZensaVioLib.Listener;
 using TachoGraphApp.DTCOZensaVioLib.SLUtil;
 using TachoGraphApp.Interfaces;
-using TachoGraphApp.ZensaVioLib;
-using TachoGraphApp.Utility;
 using Xamarin.Forms;
 
 namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow22

@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using TachoGraphApp.DTCOZensaVioLib.SLException;
 using System.Timers;
 using System.Linq;
-using TachoGraphApp.Enums;
 using TachoGraphApp.DTCOZensaVioLib.SLUtil;
 using TachoGraphApp.Utilities.DTCOUtilities;
 using static Xamarin.Forms.Application;

@@ -4,15 +4,13 @@ using System.Threading.Tasks;
 using Plugin.Messaging;
 using Rg.Plugins.Popup.Extensions;
 using TachoGraphApp.DTCOZensaVioLib.Listener;
-using TachoGraphApp.DTCOZensaVioLib.SLManagement;
+using ZensavioUtilities = TachoGraphApp.Utilities.ZensavioUtilities;
 using TachoGraphApp.DTCOZensaVioLib.SLUtil;
 using TachoGraphApp.Interfaces;
 using TachoGraphApp.Localisation;
 using TachoGraphApp.PopupPages;
 using TachoGraphApp.Utilities;
 using TachoGraphApp.Utilities.DTCOUtilities;
-using TachoGraphApp.Utilities.GlobalApiUtils;
-using TachoGraphApp.Utilities.JsonResponseModels;
 using Xamarin.Forms;
 
 namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3

@@ -1348,7 +1348,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
                 };
                 ActivityCollectionList.Add(activity);
                 SelectedActivity = ActivityCollectionList.FirstOrDefault(w => w.frameSelected == ActivityType.Rest);
-                SelectedActivityType = (byte)ActivityTypes.REST;
+                SelectedActivityType = (byte)ActivityType.Rest;
             }
             catch (Exception)
             {
@@ -1530,19 +1530,19 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
                 switch (activityTypeId)
                 {
                     case 0:
-                        SelectedActivityType = (byte)ActivityTypes.REST;
+                        SelectedActivityType = (byte)ActivityType.Rest;
                         SelectedActivity = ActivityCollectionList.FirstOrDefault(w => w.frameSelected == ActivityType.Rest);
                         break;
                     case 2:
-                        SelectedActivityType = (byte)ActivityTypes.WORKING;
+                        SelectedActivityType = (byte)ActivityType.Working;
                         SelectedActivity = ActivityCollectionList.FirstOrDefault(w => w.frameSelected == ActivityType.Working);
                         break;
                     case 1:
-                        SelectedActivityType = (byte)ActivityTypes.AVAILABLE;
+                        SelectedActivityType = (byte)ActivityType.Available;
                         SelectedActivity = ActivityCollectionList.FirstOrDefault(w => w.frameSelected == ActivityType.Available);
                         break;
                     case 4:
-                        SelectedActivityType = (byte)ActivityTypes.UNKNOWN;
+                        SelectedActivityType = (byte)ActivityType.Unknown;
                         SelectedActivity = ActivityCollectionList.FirstOrDefault(w => w.frameSelected == ActivityType.Unknown);
                         break;
                     default:
@@ -2883,7 +2883,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
         {
             try
             {
-                SelectedActivityType = (byte)ActivityTypes.REST;
+                SelectedActivityType = (byte)ActivityType.Rest;
                 SaveButtonEnableDisable = true;
                 SelectedActivity = ActivityCollectionList.FirstOrDefault(w => w.frameSelected == ActivityType.Rest);
             }
@@ -2896,7 +2896,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
         {
             try
             {
-                SelectedActivityType = (byte)ActivityTypes.WORKING;
+                SelectedActivityType = (byte)ActivityType.Working;
                 SaveButtonEnableDisable = true;
                 SelectedActivity = ActivityCollectionList.FirstOrDefault(w => w.frameSelected == ActivityType.Working);
             }
@@ -2909,7 +2909,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
         {
             try
             {
-                SelectedActivityType = (byte)ActivityTypes.AVAILABLE;
+                SelectedActivityType = (byte)ActivityType.Available;
                 SaveButtonEnableDisable = true;
                 SelectedActivity = ActivityCollectionList.FirstOrDefault(w => w.frameSelected == ActivityType.Available);
             }
@@ -2922,7 +2922,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
         {
             try
             {
-                SelectedActivityType = (byte)ActivityTypes.UNKNOWN;
+                SelectedActivityType = (byte)ActivityType.Unknown;
                 SaveButtonEnableDisable = true;
                 SelectedActivity = ActivityCollectionList.FirstOrDefault(w => w.frameSelected == ActivityType.Unknown);
             }

@@ -15,6 +15,7 @@ using TachoGraphApp.PopupPages;
 using TachoGraphApp.Utilities;
 using TachoGraphApp.Utilities.DTCOUtilities;
 using Xamarin.Forms;
+using ZensavioUtilities = TachoGraphApp.Utilities.ZensavioUtilities;
 
 namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
 {

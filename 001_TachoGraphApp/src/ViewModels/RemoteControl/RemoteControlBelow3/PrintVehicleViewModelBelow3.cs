@@ -16,6 +16,7 @@ using TachoGraphApp.Utilities.DTCOUtilities;
 using Xamarin.Forms;
 using TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3;
 using TachoGraphApp.ViewModels;
+using ZensavioUtilities = TachoGraphApp.Utilities.ZensavioUtilities;
 
 namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
 {
