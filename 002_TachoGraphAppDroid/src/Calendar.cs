@@ -47,7 +47,7 @@ namespace TachoGraphApp.Droid
             paint.TextSize = TypedValue.ApplyDimension(ComplexUnitType.Sp, Pattern.TextSize > 0
                     ? Pattern.TextSize : 12, Forms.Context.Resources.DisplayMetrics);
 
-            var bounds = new Rect();
+            var bounds = new Android.Graphics.Rect();
             paint.GetTextBounds(Pattern.Text, 0, Pattern.Text.Length, bounds);
             // TextAlign is read as bit flags. 2 means centre and 4 means right, otherwise left.
             // For vertical, 16 means centre and 32 means bottom, otherwise top.

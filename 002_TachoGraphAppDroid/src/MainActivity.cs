@@ -29,7 +29,6 @@ using TachoGraphApp.CustomLayouts;
 using TachoGraphApp.DependencyInterfaces;
 using TachoGraphApp.Droid.DependencyImplement.Location;
 using TachoGraphApp.Enum;
-using TachoGraphApp.Globalization;
 using TachoGraphApp.Messages;
 using TachoGraphApp.Models.OperationLayerModel;
 using TachoGraphApp.Services;
@@ -76,7 +75,7 @@ namespace TachoGraphApp.Droid
 
             Instance = this;
             BackgroundAggregator.Init(this);
-            Platform.Init(this, savedInstanceState);
+            Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             // Forms.SetFlags has to come before Forms.Init, or the experimental views stay
             // disabled.
             Forms.SetFlags(
@@ -161,7 +160,7 @@ namespace TachoGraphApp.Droid
         {
             // Xamarin.Essentials gets every result so its pending permission requests can
             // complete.
-            Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            Xamarin.Essentials.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
 
             if (requestCode == PermissionsRequestCode && permissions != null)
             {
@@ -171,7 +170,7 @@ namespace TachoGraphApp.Droid
                 {
                     // This is a case-insensitive substring match, so the full
                     // "android.permission." name also matches.
-                    if (permission.Contains("ACCESS_FINE_LOCATION", StringComparison.InvariantCultureIgnoreCase))
+                    if (permission.IndexOf("ACCESS_FINE_LOCATION", StringComparison.InvariantCultureIgnoreCase) >= 0)
                     {
                         if (grantResults[i] == Permission.Granted)
                         {
@@ -409,17 +408,17 @@ namespace TachoGraphApp.Droid
         {
             try
             {
-                // Only SyncWithDevice follows the system night flag. Other modes keep the stored
+                // Only AUTO (sync with the device) follows the system night flag. Other modes keep the stored
                 // AppThemeType.
-                if (PreferencesUtil.AppThemeMode == ThemeMode.SyncWithDevice)
+                if (PreferencesUtil.AppThemeMode == ThemeMode.AUTO)
                 {
                     if ((Resources.Configuration.UiMode & UiMode.NightMask) == UiMode.NightYes)
                     {
-                        PreferencesUtil.AppThemeType = ThemeType.DarkMode;
+                        PreferencesUtil.AppThemeType = ThemeType.DARK;
                     }
                     else
                     {
-                        PreferencesUtil.AppThemeType = ThemeType.LightMode;
+                        PreferencesUtil.AppThemeType = ThemeType.LIGHT;
                     }
                 }
 

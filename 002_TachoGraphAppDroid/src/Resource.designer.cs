@@ -6,7 +6,237 @@ namespace TachoGraphApp.Droid {
 	/// </summary>
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
 	public partial class Resource {
+		public partial class Drawable {
+			
+			// aapt resource value: 0x7f020000
+			public const int icon = 2130837504;
+			
+			private Drawable()
+			{
+			}
+		}
+		
+		public partial class Id {
+			
+			// aapt resource value: 0x7f040000
+			public const int root_view = 2130968576;
+			
+			// aapt resource value: 0x7f040001
+			public const int toast_text = 2130968577;
+			
+			// aapt resource value: 0x7f040002
+			public const int tabs = 2130968578;
+			
+			// aapt resource value: 0x7f040003
+			public const int toolbar = 2130968579;
+			
+			private Id()
+			{
+			}
+		}
+		
+		public partial class Layout {
+			
+			// aapt resource value: 0x7f030000
+			public const int activity_splash = 2130903040;
+			
+			// aapt resource value: 0x7f030001
+			public const int CustomToast = 2130903041;
+			
+			// aapt resource value: 0x7f030002
+			public const int Tabbar = 2130903042;
+			
+			// aapt resource value: 0x7f030003
+			public const int Toolbar = 2130903043;
+			
+			private Layout()
+			{
+			}
+		}
+		
 		public partial class Styleable {
+			
+			public static int[] ActionBar;
+			
+			public static int[] ActionBarLayout;
+			
+			public static int[] ActionMenuItemView;
+			
+			public static int[] ActionMenuView;
+			
+			public static int[] ActionMode;
+			
+			public static int[] ActivityChooserView;
+			
+			public static int[] AlertDialog;
+			
+			public static int[] AnimatedStateListDrawableCompat;
+			
+			public static int[] AnimatedStateListDrawableItem;
+			
+			public static int[] AnimatedStateListDrawableTransition;
+			
+			public static int[] AppBarLayout;
+			
+			public static int[] AppBarLayoutStates;
+			
+			public static int[] AppBarLayout_Layout;
+			
+			public static int[] AppCompatImageView;
+			
+			public static int[] AppCompatSeekBar;
+			
+			public static int[] AppCompatTextHelper;
+			
+			public static int[] AppCompatTextView;
+			
+			public static int[] AppCompatTheme;
+			
+			public static int[] Badge;
+			
+			public static int[] BottomAppBar;
+			
+			public static int[] BottomNavigationView;
+			
+			public static int[] BottomSheetBehavior_Layout;
+			
+			public static int[] ButtonBarLayout;
+			
+			public static int[] CardView;
+			
+			public static int[] Chip;
+			
+			public static int[] ChipGroup;
+			
+			public static int[] CollapsingToolbarLayout;
+			
+			public static int[] CollapsingToolbarLayout_Layout;
+			
+			public static int[] ColorStateListItem;
+			
+			public static int[] CompoundButton;
+			
+			public static int[] CoordinatorLayout;
+			
+			public static int[] CoordinatorLayout_Layout;
+			
+			public static int[] DrawerArrowToggle;
+			
+			public static int[] ExtendedFloatingActionButton;
+			
+			public static int[] ExtendedFloatingActionButton_Behavior_Layout;
+			
+			public static int[] FloatingActionButton;
+			
+			public static int[] FloatingActionButton_Behavior_Layout;
+			
+			public static int[] FlowLayout;
+			
+			public static int[] FontFamily;
+			
+			public static int[] FontFamilyFont;
+			
+			public static int[] ForegroundLinearLayout;
+			
+			public static int[] Fragment;
+			
+			public static int[] FragmentContainerView;
+			
+			public static int[] GradientColor;
+			
+			public static int[] GradientColorItem;
+			
+			public static int[] ItemsViewRendererTheme;
+			
+			public static int[] LinearLayoutCompat;
+			
+			public static int[] LinearLayoutCompat_Layout;
+			
+			public static int[] ListPopupWindow;
+			
+			public static int[] MaterialAlertDialog;
+			
+			public static int[] MaterialAlertDialogTheme;
+			
+			public static int[] MaterialButton;
+			
+			public static int[] MaterialButtonToggleGroup;
+			
+			public static int[] MaterialCalendar;
+			
+			public static int[] MaterialCalendarItem;
+			
+			public static int[] MaterialCardView;
+			
+			public static int[] MaterialCheckBox;
+			
+			public static int[] MaterialRadioButton;
+			
+			public static int[] MaterialShape;
+			
+			public static int[] MaterialTextAppearance;
+			
+			public static int[] MaterialTextView;
+			
+			public static int[] MediaRouteButton;
+			
+			public static int[] MenuGroup;
+			
+			public static int[] MenuItem;
+			
+			public static int[] MenuView;
+			
+			public static int[] NavigationView;
+			
+			public static int[] PopupWindow;
+			
+			public static int[] PopupWindowBackgroundState;
+			
+			public static int[] RecycleListView;
+			
+			public static int[] RecyclerView;
+			
+			public static int[] ScrimInsetsFrameLayout;
+			
+			public static int[] ScrollingViewBehavior_Layout;
+			
+			public static int[] SearchView;
+			
+			public static int[] ShapeAppearance;
+			
+			public static int[] Snackbar;
+			
+			public static int[] SnackbarLayout;
+			
+			public static int[] Spinner;
+			
+			public static int[] StateListDrawable;
+			
+			public static int[] StateListDrawableItem;
+			
+			public static int[] SwitchCompat;
+			
+			public static int[] SwitchMaterial;
+			
+			public static int[] TabItem;
+			
+			public static int[] TabLayout;
+			
+			public static int[] TextAppearance;
+			
+			public static int[] TextInputLayout;
+			
+			public static int[] ThemeEnforcement;
+			
+			public static int[] Toolbar;
+			
+			public static int[] View;
+			
+			public static int[] ViewBackgroundHelper;
+			
+			public static int[] ViewPager2;
+			
+			public static int[] ViewStubCompat;
 			
 			static Styleable()
 			{

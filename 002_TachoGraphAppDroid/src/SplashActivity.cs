@@ -8,8 +8,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using TachoGraphApp.Interfaces;
-using TachoGraphApp.Utils;
-using TachoGraphApp.Droid.Platform;
 using App = TachoGraphApp.App;
 using Java.Lang;
 using Android.Hardware.Fingerprints;
@@ -17,7 +15,6 @@ using Android.Security.Keystore;
 using Java.Security;
 using Java.Nio;
 using TachoGraphApp.Views;
-using TachoGraphApp.Droid.MessagingCenterService;
 
 namespace TachoGraphApp.Droid
 {

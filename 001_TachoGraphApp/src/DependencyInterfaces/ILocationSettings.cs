@@ -1,4 +1,4 @@
-namespace TachoGraphApp.DependencyInterfaces
+namespace TachoGraphApp
 {
     /// <summary>
     /// Opens the platform's location settings so the driver can switch GPS on.

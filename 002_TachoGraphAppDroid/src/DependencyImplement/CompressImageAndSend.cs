@@ -11,6 +11,7 @@ using RestSharp;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TachoGraphApp.Droid.DependencyImplement.CompressImageAndSend))]
 namespace TachoGraphApp.Droid.DependencyImplement
 {
     class CompressImageAndSend : ICompressImageAndSend

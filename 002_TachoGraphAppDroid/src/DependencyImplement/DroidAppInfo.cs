@@ -7,6 +7,7 @@ using Plugin.CurrentActivity;
 using Java.Nio.FileNio;
 using TachoGraphApp.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TachoGraphApp.Droid.DependencyImplement.DroidAppInfo))]
 namespace TachoGraphApp.Droid.DependencyImplement
 {
     public class DroidAppInfo : IAppInfo

@@ -16,6 +16,7 @@ using TachoGraphApp.Droid.DependencyImplement;
 using TachoGraphApp.Models;
 using TachoGraphApp.Utilities.ZensavioUtilities;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TachoGraphApp.Droid.DependencyImplement.DroidBluetooth))]
 namespace TachoGraphApp.Droid.DependencyImplement
 {
     /// <summary>

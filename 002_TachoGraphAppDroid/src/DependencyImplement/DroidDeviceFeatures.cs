@@ -7,6 +7,7 @@ using TachoGraphApp.Droid;
 using TachoGraphApp.Droid.DependencyImplement;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TachoGraphApp.Droid.DependencyImplement.DroidDeviceFeatures))]
 namespace TachoGraphApp.Droid.DependencyImplement
 {
     /// <summary>

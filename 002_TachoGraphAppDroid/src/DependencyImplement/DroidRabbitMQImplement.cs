@@ -6,6 +6,7 @@ using System.Text;
 using TachoGraphApp.Interfaces;
 using TachoGraphApp.Utilities;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TachoGraphApp.Droid.DependencyImplement.DroidRabbitMQImplement))]
 namespace TachoGraphApp.Droid.DependencyImplement
 {
     public class DroidRabbitMQImplement : IRabbitMQInterface

@@ -8,6 +8,7 @@ using TachoGraphApp.OfflineDatabase;
 using TachoGraphApp.Utilities;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TachoGraphApp.Droid.DependencyImplement.ReminderManager))]
 namespace TachoGraphApp.Droid.DependencyImplement
 {
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using Android.Media;
 using TachoGraphApp.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TachoGraphApp.Droid.DependencyImplement.RingToneManager))]
 namespace TachoGraphApp.Droid.DependencyImplement
 {
     [Android.Runtime.Preserve(AllMembers = true)]

@@ -6,6 +6,7 @@ using TachoGraphApp.DependencyInterfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TachoGraphApp.Droid.DependencyImplement.StatusBarStyleManager))]
 namespace TachoGraphApp.Droid.DependencyImplement
 {
     public class StatusBarStyleManager : IStatusBarStyleManager

@@ -12,6 +12,7 @@ using static Android.Widget.TextView;
 using Android.Views.InputMethods;
 using Android.Runtime;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TachoGraphApp.Droid.DependencyImplement.ToastMessageAndroid))]
 namespace TachoGraphApp.Droid.DependencyImplement
 {
     [Android.Runtime.Preserve(AllMembers = true)]

@@ -5,8 +5,10 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Net;
 using TachoGraphApp.DependencyInterfaces;
+using TachoGraphApp.Models;
 using TachoGraphApp.Utilities;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TachoGraphApp.Droid.DependencyImplement.VersionCheck))]
 namespace TachoGraphApp.Droid.DependencyImplement
 {
     [Android.Runtime.Preserve(AllMembers = true)]
@@ -60,7 +62,7 @@ namespace TachoGraphApp.Droid.DependencyImplement
                 var networkStatus = await ConnectionHelper.IsConnected().ConfigureAwait(false);
                 if (!networkStatus)
                 {
-                    throw new VersionCheckException(APIError.GetError(ErrorCode.NetworkError).message + ". Url=" + url + ".");
+                    throw new VersionCheckException(APIError.GetError(ErrorCode.NO_INTERNET).message + ". Url=" + url + ".");
                 }
                 using (var wc = new WebClient())
                 {

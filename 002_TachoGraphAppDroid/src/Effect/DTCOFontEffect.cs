@@ -3,6 +3,7 @@ using Android.Graphics;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(TachoGraphApp.Droid.Effect.DTCOFontEffect), "DTCOFontEffect")]
 namespace TachoGraphApp.Droid.Effect
 {
     /// <summary>

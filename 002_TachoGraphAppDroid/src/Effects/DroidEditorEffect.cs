@@ -11,7 +11,7 @@ using Android.Content.Res;
 using TachoGraphApp.Droid;
 using TachoGraphApp.Droid.Effects;
 
-[assembly: ExportEffect(typeof(DroidEditorEffect), nameof(DroidEditorEffect))]
+[assembly: ExportEffect(typeof(DroidEditorEffect), "EditorEffect")]
 namespace TachoGraphApp.Droid.Effects
 {
     /// <summary>

@@ -4,6 +4,7 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(TachoGraphApp.CustomLayouts.BorderlessDatePicker), typeof(TachoGraphApp.Droid.Renderers.BorderlessDatePickerRenderer))]
 namespace TachoGraphApp.Droid.Renderers
 {
     /// <summary>

@@ -10,6 +10,7 @@ using Xamarin.Forms.Platform.Android.AppCompat;
 
 using XFTabbedPage = Xamarin.Forms.TabbedPage;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(TachoGraphApp.CustomLayouts.BottomTabbedPage), typeof(TachoGraphApp.Droid.Renderers.BottomTabbedPageRenderer))]
 namespace TachoGraphApp.Droid.Renderers
 {
     /// <summary>

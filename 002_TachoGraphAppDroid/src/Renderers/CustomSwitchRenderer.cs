@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using CustomSwitch = TachoGraphApp.CustomLayouts.CustomSwitch;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(TachoGraphApp.CustomLayouts.CustomSwitch), typeof(TachoGraphApp.Droid.Renderers.CustomSwitchRenderer))]
 namespace TachoGraphApp.Droid.Renderers
 {
     /// <summary>

@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Android.Graphics.Color;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(TachoGraphApp.CustomLayouts.CustomViewCell), typeof(TachoGraphApp.Droid.Renderers.CustomViewCellRenderer))]
 namespace TachoGraphApp.Droid.Renderers
 {
     /// <summary>

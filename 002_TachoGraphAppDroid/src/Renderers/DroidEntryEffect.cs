@@ -9,8 +9,8 @@ using Android.OS;
 using Android.Graphics;
 using Android.Views;
 
-[assembly: ResolutionGroupName("XamarinDocs")]
-[assembly: ExportEffect(typeof(DroidEntryEffect), nameof(DroidEntryEffect))]
+[assembly: ResolutionGroupName("TachoGraphApp")]
+[assembly: ExportEffect(typeof(DroidEntryEffect), "EntryEffect")]
 namespace TachoGraphApp.Droid.Renderers
 {
     /// <summary>

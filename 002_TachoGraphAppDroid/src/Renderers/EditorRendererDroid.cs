@@ -7,6 +7,7 @@ using Xamarin.Forms.Platform.Android;
 using Color = Android.Graphics.Color;
 using Paint = Android.Graphics.Paint;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(TachoGraphApp.CustomLayouts.CustomEditor), typeof(TachoGraphApp.Droid.Renderers.EditorRendererDroid))]
 namespace TachoGraphApp.Droid.Renderers
 {
     /// <summary>

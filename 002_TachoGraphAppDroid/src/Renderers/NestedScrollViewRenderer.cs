@@ -5,6 +5,7 @@ using AndroidX.Core.View;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(TachoGraphApp.CustomLayouts.NestedSrcollView), typeof(TachoGraphApp.Droid.Renderers.NestedScrollViewRenderer))]
 namespace TachoGraphApp.Droid.Renderers
 {
     /// <summary>

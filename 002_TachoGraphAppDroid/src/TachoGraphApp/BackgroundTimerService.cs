@@ -1,5 +1,6 @@
 using TachoGraphApp.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TachoGraphApp.BackgroundTimerService))]
 namespace TachoGraphApp
 {
     public class BackgroundTimerService : IBackgroundTimerService

@@ -14,6 +14,7 @@ using TachoGraphApp.Utilities;
 using Xamarin.Forms;
 using static TachoGraphApp.Localisation.TranslateExtension;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TachoGraphApp.LocationSettings))]
 namespace TachoGraphApp
 {
     public class LocationSettings : ILocationSettings

@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Frame = Xamarin.Forms.Frame;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(TachoGraphApp.CustomLayouts.TouchEffect.FrameLongPress), typeof(TachoGraphApp.Droid.TouchEffect.DroidFrameLongPressRenderer))]
 namespace TachoGraphApp.Droid.TouchEffect
 {
     /// <summary>

@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Grid = Xamarin.Forms.Grid;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(TachoGraphApp.CustomLayouts.TouchEffect.GridLongPress), typeof(TachoGraphApp.Droid.TouchEffect.DroidGridLongPress))]
 namespace TachoGraphApp.Droid.TouchEffect
 {
     /// <summary>

@@ -5,12 +5,8 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using TachoGraphApp.DTCOZensaVioLib.DriverFileModel;
-using TachoGraphApp.DTCOZensaVioLib.ENUM;
 using TachoGraphApp.DTCOZensaVioLib.SLInterface;
 using TachoGraphApp.DTCOZensaVioLib.SLUtil;
-using TachoGraphApp.DTCOZensaVioLib.VuFileModel;
-using TachoGraphApp.Utils;
 
 namespace TachoGraphApp.Droid.ZensaVio
 {

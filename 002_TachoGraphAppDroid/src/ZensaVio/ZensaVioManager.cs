@@ -9,8 +9,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
-using TachoGraphApp.Droid.Receivers;
-using TachoGraphApp.Droid.Services;
 using TachoGraphApp.DTCOZensaVioLib.Kwp;
 using TachoGraphApp.DTCOZensaVioLib.Resends;
 using TachoGraphApp.DTCOZensaVioLib.SLException;
@@ -1170,48 +1168,48 @@ namespace TachoGraphApp.Droid.ZensaVio
                                         // Receive timeouts from the DTCO clear the whole queue and
                                         // force the session closed. IsReconnect makes
                                         // SessionClosed open a new session with the PIN.
-                                        case ZensaVioMessage.RXD_SW_TIME_OUT:  // -8
+                                        case ZensaVioMessage.ERROR_OTHER_SESSION:  // -8
                                             mMessages.Clear();
                                             App.IsReconnect = true;
                                             ForceCloseSession();
 
                                             break;
-                                        case ZensaVioMessage.RXD_INTER_BYTE_TIME_OUT:  //-7
+                                        case ZensaVioMessage.ERROR_TOKEN_ERROR:  //-7
                                             mMessages.Clear();
                                             App.IsReconnect = true;
                                             ForceCloseSession();
                                             break;
-                                        case ZensaVioMessage.RXD_BUSY:  // -1
+                                        case ZensaVioMessage.ERROR_TIMEOUT:  // -1
                                             Error(new TimeoutError((int)msg.GetData(0)));
                                             break;
-                                        case ZensaVioMessage.RXD_OVERFLOW_ERROR:  // -4
+                                        case ZensaVioMessage.ERROR_BUFFER_OVERFLOW:  // -4
                                             Error(new BufferOverflowError((int)msg.GetData(0)));
                                             break;
-                                        case ZensaVioMessage.RXD_BUSY_ERROR:  // -2
+                                        case ZensaVioMessage.ERROR_BUSY:  // -2
                                             Error(new BusyError((int)msg.GetData(0)));
                                             break;
-                                        case ZensaVioMessage.RXD_INVALID_TOKEN:  // -6
+                                        case ZensaVioMessage.ERROR_INVALID_TOKEN:  // -6
                                             Error(new InvalidTokenError((int)msg.GetData(0)));
                                             break;
-                                        case ZensaVioMessage.RXD_NAK:  //-11
+                                        case ZensaVioMessage.ERROR_NAK:  //-11
                                             Error(new NakError((int)msg.GetData(0)));
                                             break;
-                                        case ZensaVioMessage.RXD_NO_DATA_AVAILABLE:  //-3
+                                        case ZensaVioMessage.ERROR_NO_DATA:  //-3
                                             Error(new NoDataError((int)msg.GetData(0)));
                                             break;
-                                        case ZensaVioMessage.RXD_RETRANSMIT:  //-9
+                                        case ZensaVioMessage.ERROR_RESEND_BLOCK:  //-9
                                             Error(new ResendBlockError((int)msg.GetData(0)));
                                             break;
-                                        case ZensaVioMessage.RXD_TRANSMISSION_ERROR:  // TransmissionError -5
+                                        case ZensaVioMessage.ERROR_TRANSMISSION_ERROR:  // TransmissionError -5
                                             Error(new TransmissionError((int)msg.GetData(0)));
                                             break;
-                                        case ZensaVioMessage.RXD_UPDATE:  // UpdateError - 12
+                                        case ZensaVioMessage.ERROR_UPDATE_MODE:  // UpdateError - 12
                                             Error(new UpdateModeError((int)msg.GetData(0)));
                                             break;
-                                        case ZensaVioMessage.RXD_WRONG_DEVICE_ID:  //-10
+                                        case ZensaVioMessage.ERROR_WRONG_ID:  //-10
                                             Error(new WrongIdError((int)msg.GetData(0)));
                                             break;
-                                        case ZensaVioMessage.RXD_WRONG_PIN:  //-13 
+                                        case ZensaVioMessage.ERROR_WRONG_PIN:  //-13 
                                             Error(new WrongPinError((int)msg.GetData(0)));
                                             break;
                                         // Any Dtco status code not listed here is passed to the
@@ -1254,7 +1252,7 @@ namespace TachoGraphApp.Droid.ZensaVio
 
         private void OnConnectionFailedNavigationHandler()
         {
-            if (App.LastMode == ReplyMode.Chart)
+            if (App.LastMode == ReplyMode.CALMODE)
             {
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                 {

@@ -10,9 +10,9 @@ namespace Xamarin.Essentials
 {
     public static class AppInfo
     {
-        /// <summary>The version of the program that runs (the launcher's entry assembly).</summary>
+        /// <summary>The version of the app: that of the assembly holding its Application class.</summary>
         public static string VersionString =>
-            (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString(3);
+            (Xamarin.Forms.Application.Current?.GetType().Assembly ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString(3);
     }
 
     public readonly struct DevicePlatform

@@ -1,4 +1,4 @@
-namespace TachoGraphApp.API
+namespace TachoGraphApp.Utilities
 {
     /// <summary>
     /// The markers of a message exchanged with the dispatcher over the broker:
