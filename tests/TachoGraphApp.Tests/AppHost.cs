@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -43,7 +45,18 @@ namespace TachoGraphApp.Tests
             process.BeginErrorReadLine();
         }
 
-        static string Quote(string path) => "\"" + path + "\"";
+        /// <summary>Starts the program and accepts the licence, as a first start does, up to the
+        /// dashboard.</summary>
+        public static AppHost AtDashboard(params (string name, string value)[] settings)
+        {
+            var app = new AppHost(null, settings);
+            app.WaitFor("=== LicenseAgreementView");
+            app.Tap("button: Agree and continue");
+            app.WaitFor("tap: Reminder");
+            return app;
+        }
+
+        internal static string Quote(string path) => "\"" + path + "\"";
 
         static string FindRoot()
         {
@@ -70,15 +83,22 @@ namespace TachoGraphApp.Tests
             throw new Xunit.Sdk.XunitException($"\"{text}\" did not appear; the screen since the last command:\n{Output.Substring(mark)}");
         }
 
-        /// <summary>The number of the first numbered line of the last screen that holds text.</summary>
-        public int Line(string text)
+        /// <summary>The number of the first numbered line of the last screen that holds text,
+        /// waiting for such a screen.</summary>
+        public int Line(string text, int seconds = 30)
         {
-            var screen = Output;
-            var start = screen.LastIndexOf("=== ", StringComparison.Ordinal);
-            foreach (var line in screen.Substring(start).Split('\n'))
-                if (line.StartsWith("[") && line.Contains(text))
-                    return int.Parse(line.Substring(1, line.IndexOf(']') - 1));
-            throw new Xunit.Sdk.XunitException($"no line with \"{text}\" on the screen:\n{screen.Substring(start)}");
+            var until = DateTime.Now.AddSeconds(seconds);
+            while (true)
+            {
+                var screen = Output;
+                screen = screen.Substring(Math.Max(0, screen.LastIndexOf("=== ", StringComparison.Ordinal)));
+                foreach (var line in screen.Split('\n'))
+                    if (line.StartsWith("[") && line.Contains(text))
+                        return int.Parse(line.Substring(1, line.IndexOf(']') - 1));
+                if (DateTime.Now > until)
+                    throw new Xunit.Sdk.XunitException($"no line with \"{text}\" on the screen:\n{screen}");
+                Thread.Sleep(200);
+            }
         }
 
         public void Send(string command)
@@ -101,6 +121,80 @@ namespace TachoGraphApp.Tests
                     if (!process.WaitForExit(10000))
                         process.Kill();
                 }
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
+    }
+
+    /// <summary>
+    /// A stand-in program of stubs/ (the ZensaVio device, FleetServer) run for a test on a free
+    /// loopback port; its standard output is kept to wait for what it logs.
+    /// </summary>
+    public sealed class StandIn : IDisposable
+    {
+        readonly Process process;
+        readonly StringBuilder output = new StringBuilder();
+
+        public int Port { get; }
+
+        public StandIn(string exe, int port, params string[] args)
+        {
+            Port = port;
+            var start = new ProcessStartInfo("mono", AppHost.Quote(Path.Combine(AppHost.Root, exe)) + " --port " + port + " " + string.Join(" ", args))
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = AppHost.Root,
+            };
+            process = Process.Start(start);
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+            process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            WaitFor("listening on");
+        }
+
+        /// <summary>The ZensaVio device stand-in with a data file (path from the repository's root).</summary>
+        public static StandIn Device(string data = "tests/TachoGraphApp.Tests/device-quiet.txt", int port = 0) =>
+            new StandIn("stubs/ZensaVioDevice/bin/Debug/net48/ZensaVioDevice.exe", port == 0 ? FreePort() : port, "--data " + data);
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public string Output { get { lock (output) return output.ToString(); } }
+
+        /// <summary>Waits for a logged line that holds text and returns the line.</summary>
+        public string WaitFor(string text, int seconds = 60, int after = 0)
+        {
+            var until = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < until)
+            {
+                var log = Output;
+                int at = log.IndexOf(text, Math.Min(after, log.Length), StringComparison.Ordinal);
+                if (at >= 0)
+                    return log.Substring(at, (log.IndexOf('\n', at) is int end && end > at ? end : log.Length) - at).Trim();
+                Thread.Sleep(200);
+            }
+            throw new Xunit.Sdk.XunitException($"\"{text}\" was not logged:\n{Output}");
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                if (!process.HasExited)
+                    process.Kill();
+                process.WaitForExit(5000);
             }
             catch (InvalidOperationException)
             {

@@ -25,6 +25,9 @@ namespace AndroidHost
                 return 2;
             }
             var dir = Path.GetDirectoryName(path);
+            // The app's debug output is the device log (logcat): standard error.
+            System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(Console.Error));
+            System.Diagnostics.Trace.AutoFlush = true;
             AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
             {
                 var name = new AssemblyName(e.Name).Name;

@@ -301,7 +301,7 @@ namespace TachoGraphApp.Utilities.DTCOUtilities
                 {
                     // Pair indices 0 and 72 are the code page bytes and are skipped; the others
                     // map to name byte i/2-1 for the first block and i/2-37 for the second.
-                    for (int i = 0; i < replyData.Length - 8; i += 2)
+                    for (int i = 0; i < replyData.Length - 6; i += 2)
                     {
                         switch (i)
                         {
