@@ -679,7 +679,7 @@ namespace ZensaVioDevice
                 return Neg(0x36, 0x22);
             }
             cardFile = CardFile.Build(Now, Data.Int("card_days", 7), Data.Str("vrn"), Convert.ToInt32(Data.Str("country_code", "0D"), 16), Data.Num("odometer_km"));
-            Program.Log($"card download: {cardFile.Length} bytes in {cardFile.Length / 251 + 1} frames");
+            Program.Log($"card download: {cardFile.Length} bytes in {cardFile.Length / 251 + 1} frames, sha1 {Program.Hex(System.Security.Cryptography.SHA1.Create().ComputeHash(cardFile), "")}");
             return DownloadFrame(1);
         }
 

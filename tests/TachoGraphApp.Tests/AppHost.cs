@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -19,6 +20,7 @@ namespace TachoGraphApp.Tests
 
         readonly Process process;
         readonly StringBuilder output = new StringBuilder();
+        readonly StreamWriter log;
         int mark;
 
         public string DataHome { get; }
@@ -40,7 +42,9 @@ namespace TachoGraphApp.Tests
                 start.EnvironmentVariables[name] = value;
             process = Process.Start(start);
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
-            process.ErrorDataReceived += (s, e) => { };
+            // The app's device log, kept beside its data for a failing test.
+            log = new StreamWriter(Path.Combine(DataHome, "app.log"), true) { AutoFlush = true };
+            process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (log) log.WriteLine(e.Data); };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
         }
@@ -121,10 +125,13 @@ namespace TachoGraphApp.Tests
                     if (!process.WaitForExit(10000))
                         process.Kill();
                 }
+                process.WaitForExit();
             }
             catch (InvalidOperationException)
             {
             }
+            lock (log)
+                log.Dispose();
         }
     }
 
@@ -139,7 +146,7 @@ namespace TachoGraphApp.Tests
 
         public int Port { get; }
 
-        public StandIn(string exe, int port, params string[] args)
+        public StandIn(string exe, string ready, int port, params string[] args)
         {
             Port = port;
             var start = new ProcessStartInfo("mono", AppHost.Quote(Path.Combine(AppHost.Root, exe)) + " --port " + port + " " + string.Join(" ", args))
@@ -155,12 +162,21 @@ namespace TachoGraphApp.Tests
             process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
-            WaitFor("listening on");
+            WaitFor(ready);
         }
 
         /// <summary>The ZensaVio device stand-in with a data file (path from the repository's root).</summary>
         public static StandIn Device(string data = "tests/TachoGraphApp.Tests/device-quiet.txt", int port = 0) =>
-            new StandIn("stubs/ZensaVioDevice/bin/Debug/net48/ZensaVioDevice.exe", port == 0 ? FreePort() : port, "--data " + data);
+            new StandIn("stubs/ZensaVioDevice/bin/Debug/net48/ZensaVioDevice.exe", "listening on", port == 0 ? FreePort() : port, "--data " + data);
+
+        /// <summary>FleetServer with its data in a folder of its own (and settings, if given).</summary>
+        public static StandIn FleetServer(string data, string settings = null, int port = 0) =>
+            new StandIn("stubs/FleetServer/bin/Debug/net48/linux-x64/FleetServer.exe", "FleetServer on", port == 0 ? FreePort() : port,
+                "--data " + AppHost.Quote(data) + (settings == null ? "" : " --settings " + AppHost.Quote(settings)));
+
+        /// <summary>TACHO_HOSTS: the host names the app calls, on this FleetServer.</summary>
+        public string Hosts => string.Join(";", new[] { "www.fleetportal.example", "www.fleet-portal.example", "tachoservice.example", "www.google.com" }
+            .Select(host => host + "=http://127.0.0.1:" + Port));
 
         public static int FreePort()
         {

@@ -108,7 +108,7 @@ namespace TachoGraphApp.Tests
     public class DtcoReadOutTests
     {
         [Fact]
-        public void AfterConnectingTheMenuShowsTheDriverVehicleAndCardOfTheDtco()
+        public void AfterConnectingTheMenuAndDiagnosisShowWhatTheDeviceHolds()
         {
             using (var device = StandIn.Device())
             using (var app = ZensaVio.Start(device))
@@ -122,6 +122,17 @@ namespace TachoGraphApp.Tests
                 Assert.Contains("label: Mustermann Max\n", menu.Replace("\r", ""));
                 Assert.Contains("label: B-TG 4711", menu);
                 Assert.Contains("label: D  DF00001234567800", menu);
+
+                // App settings -> Diagnosis lists what the identification sequence read.
+                app.Tap("tap: App settings");
+                app.Tap("tap: Diagnosis");
+                app.Tap("tap: DTCO");
+                var dtco = app.WaitFor("label: WDB9634031L123456");
+                Assert.Contains("label: 4.1u", dtco);
+                Assert.Contains("label: B-TG 4711", dtco);
+                app.Tap("tap: ZensaVio");
+                var zensaVio = app.WaitFor("label: ZV100042");
+                Assert.Contains("label: 2.14", zensaVio);
             }
         }
 

@@ -7,7 +7,8 @@ namespace TachoGraphApp
     public enum ModeTapped
     {
         NULL,
-        NONE,
+        // RadialGauge reads "no feature tapped" under this name.
+        NONE = NULL,
         QUARIREX_COUNTER,
         CHANGE_ACTIVITY,
         DRIVER_ACTIVITY,

@@ -27,6 +27,11 @@ namespace TachoGraphApp.GraphUserControls
         SKPath path;
 
         public SessionMetaData metaData;
+
+        public RadialGauge()
+        {
+            InitializeComponent();
+        }
         #region BINDABLE PROPERTIES
 
         readonly BindableProperty DataSourceProperty = BindableProperty.Create(nameof(DataSource), typeof(LinkedList<ChartData>), typeof(RadialGauge), default(LinkedList<ChartData>));

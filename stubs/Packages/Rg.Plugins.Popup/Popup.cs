@@ -78,11 +78,13 @@ namespace Rg.Plugins.Popup.Services
 
             public IReadOnlyList<PopupPage> PopupStack { get { lock (stack) return stack.ToList(); } }
 
+            // The stack changes at the call, as the package's does; the page comes and goes on the
+            // main thread.
             public Task PushAsync(PopupPage page, bool animate = true)
             {
+                lock (stack) stack.Add(page);
                 return Device.InvokeOnMainThreadAsync(() =>
                 {
-                    lock (stack) stack.Add(page);
                     page.Parent = Application.Current;
                     page.SendAppearing();
                 });
@@ -103,11 +105,11 @@ namespace Rg.Plugins.Popup.Services
 
             public Task RemovePageAsync(PopupPage page, bool animate = true)
             {
+                bool removed;
+                lock (stack) removed = stack.Remove(page);
+                if (!removed) return Task.CompletedTask;
                 return Device.InvokeOnMainThreadAsync(() =>
                 {
-                    bool removed;
-                    lock (stack) removed = stack.Remove(page);
-                    if (!removed) return;
                     page.SendDisappearing();
                     page.Parent = null;
                 });

@@ -180,9 +180,10 @@ namespace TachoGraphApp.ViewModels.Messaging
             else
             {
                 ConsoleManager.WriteLine($"Heartbeat Connection disposed");
-                // A not-received update signals the connection closed, so the manager is disposed;
-                // the field stays set and SendMessage will not rebuild it.
-                rabbitmq.Dispose();
+                // A not-received update signals the connection closed, so the manager is disposed
+                // (none exists if the driver never logged in); the field stays set and SendMessage
+                // will not rebuild it.
+                rabbitmq?.Dispose();
             }
         }
 

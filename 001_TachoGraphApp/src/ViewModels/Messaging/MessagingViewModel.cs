@@ -236,9 +236,10 @@ namespace TachoGraphApp.ViewModels.Messaging
             else
             {
                 ConsoleManager.WriteLine("Messaging Connection disposed");
-                // A not-received update signals the connection closed; the field is not cleared,
-                // so the null checks will not create a new manager.
-                rabbitMQ.Dispose();
+                // A not-received update signals the connection closed (no manager exists if the
+                // driver never logged in); the field is not cleared, so the null checks will not
+                // create a new manager.
+                rabbitMQ?.Dispose();
             }
 
         }

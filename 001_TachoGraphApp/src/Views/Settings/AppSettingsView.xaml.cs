@@ -112,17 +112,11 @@ namespace TachoGraphApp.Views.Settings
         #region ICountrySelectionPage Implementation
 
         /// <summary>
-        /// Callback from SelectCountryPage. The guard is set on entry, so a second selection before
-        /// OnAppearing clears it is ignored.
+        /// Callback from SelectCountryPage: once with the country, and for Spain again with the
+        /// chosen region.
         /// </summary>
         public void GetSelectedCountry(CountriesListModel country)
         {
-            if (IsTapped)
-            {
-                return;
-            }
-            IsTapped = true;
-
             try
             {
                 if (country == null)
