@@ -12,7 +12,7 @@ namespace TachoGraphApp.Tests
     sealed class OnlineRun : IDisposable
     {
         public readonly string ServerData = Path.Combine(Path.GetTempPath(), "fleettest-" + Guid.NewGuid().ToString("N"));
-        public readonly StandIn Server;
+        public StandIn Server;
         public readonly StandIn Device;
         public readonly AppHost App;
 
@@ -121,6 +121,124 @@ namespace TachoGraphApp.Tests
                 app.WaitFor("label: Success");
                 app.Send("back");
                 Assert.Contains("label: " + DateTime.Today.AddDays(7).ToString("dd-MMM", CultureInfo.InvariantCulture), app.WaitFor("tap: Reminder"));
+            }
+        }
+    }
+
+    public class VehicleCheckTests
+    {
+        static void SearchVrn(AppHost app)
+        {
+            app.Send($"type {app.Line("entry [VRN]")} B-TG 1234");
+            app.Tap("button: Search VRN");
+            app.WaitFor("tap: Tyres");
+        }
+
+        [Fact]
+        public void ACheckWithCommentAndPhotoIsSentOneMadeOfflineIsQueuedAndTheHistoryListsBoth()
+        {
+            using (var run = new OnlineRun())
+            {
+                var app = run.App;
+                run.OpenLogin();
+                run.SignIn("drive123");
+                app.Tap("tap: Vehicle check");
+                SearchVrn(app);
+                app.Tap("tap: Tyres");
+                app.Tap("button: OK");
+                app.WaitFor("tap: Tread depth | Warning");
+                app.Tap("button: Add comment");
+                app.Send($"type {app.Line("editor:")} Front left tyre worn");
+                app.Tap("button: Upload photo");
+                app.WaitFor("button: Delete");
+                app.Tap("button: Save");
+                app.Send($"type {app.Line("entry: 0")} 123456");
+                app.Tap("button: Save");
+                app.Tap("button: Send check list");
+                app.WaitFor("[toast] Check list uploaded.");
+                run.Server.WaitFor("UploadVehicleCheckImageNew -> 200");
+
+                // The server is down: the second check is kept, and the sync manager sends it (and
+                // logs in again) on its first round, a minute after the login.
+                SearchVrn(app);
+                System.Threading.Thread.Sleep(2000); // the send button's own pause after a send
+                int port = run.Server.Port;
+                run.Server.Dispose();
+                app.Tap("button: Send check list");
+                app.WaitFor("[toast] Check list saved.");
+                run.Server = StandIn.FleetServer(run.ServerData, port: port);
+                run.Server.WaitFor("UpdateCheckPointDataNew -> 200", 120);
+                run.Server.WaitFor("LoginFleetApp -> 200 {\"flag\":1");
+
+                app.Tap("button: Vehicle check history");
+                app.WaitFor("=== VehicleCheckHistoryListPage");
+                var today = DateTime.Today.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
+                app.Line(today);
+                app.Send("tap " + (app.Line(today) + 1));
+                app.Tap("tap: Tyres");
+                var details = app.WaitFor("label: Warning");
+                Assert.Contains("label: B-TG 1234", details);
+                Assert.Contains("label: 123456", details);
+                app.Tap("tap: Comment and photo");
+                app.WaitFor("label: Front left tyre worn");
+                run.Server.WaitFor("GetVehicleImages -> 200 {\"VehicleImages\":[{\"Image\"");
+            }
+        }
+    }
+
+    public class VehicleLoadTests
+    {
+        [Fact]
+        public void TheLoadSetOnTheSliderIsKept()
+        {
+            using (var run = new OnlineRun())
+            {
+                var app = run.App;
+                run.OpenLogin();
+                run.SignIn("drive123");
+                app.Tap("tap: Vehicle load");
+                app.Send($"type {app.Line("slider:")} 75");
+                app.WaitFor("label: 75 %");
+                app.Tap("button: Confirm");
+                app.Tap("tap: Vehicle load");
+                Assert.Contains("slider: 75", app.WaitFor("label: 75 %"));
+            }
+        }
+    }
+
+    public class AppVersionTests
+    {
+        [Fact]
+        public void ANewerVersionOnTheServerBringsTheUpdatePrompt()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "fleettest-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            var settings = Path.Combine(data, "settings.json");
+            File.WriteAllText(settings, File.ReadAllText(Path.Combine(AppHost.Root, "stubs/FleetServer/settings.json")).Replace("\"AppVersion\": \"1.0.0\"", "\"AppVersion\": \"9.9.9\""));
+            using (var server = StandIn.FleetServer(Path.Combine(data, "data"), settings))
+            using (var app = new AppHost(null, ("TACHO_HOSTS", server.Hosts)))
+            {
+                app.WaitFor("message: A new version of the app is available. Update now?");
+            }
+            Directory.Delete(data, true);
+        }
+    }
+
+    public class MessagingTests
+    {
+        [Fact]
+        public void ADispatcherMessageOverTheBrokerReachesTheDriver()
+        {
+            using (var run = new OnlineRun())
+            {
+                run.OpenLogin();
+                run.SignIn("drive123");
+                run.App.WaitFor("tap: Vehicle check");
+                using (var web = new System.Net.WebClient())
+                    web.UploadString("http://127.0.0.1:" + run.Server.Port + "/admin/message", "Please call the office");
+                // The driver's queue holds it until the app takes it; the sender is read between the
+                // message's markers.
+                run.App.WaitFor("[notification] Messaging: New message from Dispatcher");
             }
         }
     }

@@ -53,6 +53,9 @@ namespace TachoGraphApp.Models.OperationLayerModel
     /// </summary>
     public class VCImageUpload
     {
+        // Shown on a page, the source belongs to its Image: it is not kept with the queued photo,
+        // which ImagePath and Image hold.
+        [Newtonsoft.Json.JsonIgnore]
         public ImageSource Source { get; set; }
         public byte[] Image { get; set; }
         public string key { get; set; }
