@@ -173,7 +173,7 @@ namespace TachoGraphApp.Tests
                 app.Tap("button: Vehicle check history");
                 app.WaitFor("=== VehicleCheckHistoryListPage");
                 var today = DateTime.Today.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
-                app.Line(today);
+                // Newest first: the second row is the check with the warning and the comment.
                 app.Send("tap " + (app.Line(today) + 1));
                 app.Tap("tap: Tyres");
                 var details = app.WaitFor("label: Warning");
