@@ -1,7 +1,7 @@
 // Stand-in for the back office's side of RabbitMQ (the broker itself is the real rabbitmq-server,
 // see broker.sh): declares the exchanges and queues the app publishes to and consumes from
 // (API/RabbitMQManager.cs, DroidRabbitMQImplement.cs, ViewModels/Messaging/*, PeriodicCallQUARIREXCounter),
-// keeps every message the app sends in broker-messages.log, and publishes dispatcher messages to
+// keeps every message its drivers' apps send in broker-messages.log, and publishes dispatcher messages to
 // a driver's queue (named by the driver's login token).
 using System;
 using System.IO;
@@ -24,6 +24,7 @@ namespace FleetServer
         IConnection connection;
         IModel channel;
         bool reported;
+        readonly System.Collections.Generic.Dictionary<string, int> returned = new System.Collections.Generic.Dictionary<string, int>();
 
         public Broker(Store store)
         {
@@ -59,7 +60,7 @@ namespace FleetServer
                         if (exchange != "") channel.QueueBind(queue, exchange, queue);
                         var consumer = new EventingBasicConsumer(channel);
                         consumer.Received += (s, e) => Keep(queue, e);
-                        channel.BasicConsume(queue, true, consumer);
+                        channel.BasicConsume(queue, false, consumer);
                     }
                     foreach (var token in store.State.Tokens.Values) channel.QueueDeclare(token, durable: true, exclusive: false, autoDelete: false);
                     Console.WriteLine($"broker: connected to amqps://{factory.HostName}:{factory.Port}, queues declared");
@@ -76,9 +77,23 @@ namespace FleetServer
             }
         }
 
+        /// <summary>
+        /// Keeps a message of this server's drivers. The broker is shared by every FleetServer on the
+        /// machine, so another one's message (its token after #ACCOUNTID#) goes back to the queue for
+        /// that server; one that keeps coming back has no server left and is dropped.
+        /// </summary>
         void Keep(string queue, BasicDeliverEventArgs e)
         {
             var text = Encoding.UTF8.GetString(e.Body.ToArray());
+            var token = System.Text.RegularExpressions.Regex.Match(text, ACCOUNT_ID + "(.*?)" + TYPE).Groups[1].Value;
+            if (token != "" && !store.KeyValid(token))
+            {
+                returned.TryGetValue(text, out int n);
+                if ((returned[text] = ++n) >= 100) returned.Remove(text);
+                lock (this) channel.BasicReject(e.DeliveryTag, n < 100);
+                return;
+            }
+            lock (this) channel.BasicAck(e.DeliveryTag, false);
             Console.WriteLine($"broker: {queue} <- {(text.Length > 120 ? text.Substring(0, 120) + "..." : text)}");
             lock (Inbound) File.AppendAllText(Path.Combine(store.Folder, "broker-messages.log"), $"{DateTime.Now:s}\t{queue}\t{text.Replace("\n", "\\n")}\n");
         }

@@ -227,18 +227,37 @@ namespace TachoGraphApp.Tests
     public class MessagingTests
     {
         [Fact]
-        public void ADispatcherMessageOverTheBrokerReachesTheDriver()
+        public void ADispatcherMessageOverTheBrokerReachesTheDriverWhoAnswersAndDeletesIt()
         {
             using (var run = new OnlineRun())
             {
+                var app = run.App;
                 run.OpenLogin();
                 run.SignIn("drive123");
-                run.App.WaitFor("tap: Vehicle check");
+                // The message button sits in the dashboard's title view.
+                app.WaitFor("tap: (head_email)");
+                string sent;
                 using (var web = new System.Net.WebClient())
-                    web.UploadString("http://127.0.0.1:" + run.Server.Port + "/admin/message", "Please call the office");
+                    sent = web.UploadString("http://127.0.0.1:" + run.Server.Port + "/admin/message", "Please call the office");
                 // The driver's queue holds it until the app takes it; the sender is read between the
                 // message's markers.
-                run.App.WaitFor("[notification] Messaging: New message from Dispatcher");
+                app.WaitFor("[notification] Messaging: New message from Dispatcher");
+                app.WaitFor("button (disabled): 1");
+                app.Tap("tap: 1");
+                app.WaitFor("row: Dispatcher | Please call the office");
+
+                app.Send($"type {app.Line("entry [Chat]")} On my way");
+                app.Tap("(ic_send)");
+                app.WaitFor("row: Max Mustermann | On my way");
+                Assert.EndsWith("#BODY#On my way", run.Server.WaitFor("broker: TISWeb_Queue <-"));
+                // The app acknowledged the dispatcher message with its id.
+                var id = System.Text.RegularExpressions.Regex.Match(sent, "\"MessageId\":\"(\\w+)\"").Groups[1].Value;
+                Assert.Matches("TISWeb_Ack_Queue\t.*#BODY#" + id, File.ReadAllText(Path.Combine(run.ServerData, "broker-messages.log")));
+
+                // A long press selects the message, Delete removes it.
+                app.Send("hold " + app.Line("Please call the office"));
+                app.Tap("button: Delete");
+                app.WaitFor("header: Today\n[3] row: Max Mustermann | On my way");
             }
         }
     }

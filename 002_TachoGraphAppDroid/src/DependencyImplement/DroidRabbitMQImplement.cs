@@ -12,8 +12,8 @@ namespace TachoGraphApp.Droid.DependencyImplement
     public class DroidRabbitMQImplement : IRabbitMQInterface
     {
         /// <summary>
-        /// Consumes the queue named by the user's token with manual acknowledgement, then publishes
-        /// a reply to "TISWeb_Ack_Queue" through the exchange and properties held in the locals.
+        /// Consumes the queue named by the user's token with manual acknowledgement, and answers each
+        /// delivery on "TISWeb_Ack_Queue" with its MessageId, through the exchange and properties held in the locals.
         /// </summary>
         public void ConsumeMsg(IModel channel, Dictionary<string, object> args, IRabbitCallback handler)
         {
@@ -35,6 +35,9 @@ namespace TachoGraphApp.Droid.DependencyImplement
                 customerId = ea.BasicProperties.MessageId;
                 exchange = ea.Exchange;
                 props = ea.BasicProperties;
+                var body1 = TGConstants.TO + App.UserInfo.DriverName + TGConstants.FROM + App.UserInfo.DriverName + TGConstants.ACCOUNT_ID + App.UserInfo.token + TGConstants.TYPE + TGConstants.TYPE_VALUE_U + TGConstants.PRIORITY+TGConstants.PRIORITY_VALUE+ TGConstants.BODY + customerId;
+                channel.BasicPublish(exchange: exchange, routingKey: "TISWeb_Ack_Queue",
+                                     basicProperties: props, body: Encoding.UTF8.GetBytes(body1));
                 handler?.OnUpdate(message, true);
             };
             // Sets limit on how many unacknowledged messages can be in flight.
@@ -44,11 +47,6 @@ namespace TachoGraphApp.Droid.DependencyImplement
             channel.BasicConsume(queue: App.UserInfo.token,
                                        autoAck: false,
                                        consumer: consumer);
-            var body1 = TGConstants.TO + App.UserInfo.DriverName + TGConstants.FROM + App.UserInfo.DriverName + TGConstants.ACCOUNT_ID + App.UserInfo.token + TGConstants.TYPE + TGConstants.TYPE_VALUE_U + TGConstants.PRIORITY+TGConstants.PRIORITY_VALUE+ TGConstants.BODY + customerId;
-            var body = Encoding.UTF8.GetBytes(body1);
-
-            channel.BasicPublish(exchange: exchange, routingKey: "TISWeb_Ack_Queue",
-                                 basicProperties: props, body: body);
         }
 
         /// <summary>

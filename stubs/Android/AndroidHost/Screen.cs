@@ -143,6 +143,10 @@ namespace AndroidHost
                     list.Add(new Item { Text = "toolbar: up", Tap = Home });
                 else if (chain.OfType<FlyoutPage>().Any(f => !f.IsPresented))
                     list.Add(new Item { Text = "toolbar: menu", Tap = Home });
+                // The title view of the navigation bar's page sits in the toolbar, after up/menu.
+                var bar = chain.OfType<NavigationPage>().LastOrDefault()?.CurrentPage;
+                if (bar != null && NavigationPage.GetHasNavigationBar(bar) && NavigationPage.GetTitleView(bar) is View titleView)
+                    Walk(titleView, false, list);
                 foreach (var tool in chain.SelectMany(p => p.ToolbarItems))
                 {
                     var t = tool;
