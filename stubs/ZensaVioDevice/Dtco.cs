@@ -3,7 +3,7 @@
 // 71 (remote HMI session and pairing from DTCO 3.0, manual entry, eject, countries, specific
 // conditions, activity, printouts, warnings), DTCO keys BB -> FB with the LCD (FD02) of the
 // DTCO menu (its transitions read from the app's menu graph file, its LCD rows from the data
-// file), 19 -> 59, and the driver card download 36 06 in 255-byte 76
+// file), 19 -> 59, 10 -> 50 (session), and the driver card download 36 06 in 255-byte 76
 // frames, each asked for by 83 76 + counter. Anything else gets 7F SID code. Values are encoded
 // the way the app's decoders read them (DTCOHelper, BaseViewModel, ...); the state (cards,
 // activities, pairings, clock, faults) changes with what the app sends.
@@ -37,7 +37,8 @@ namespace ZensaVioDevice
         int localHourRaw, localMinuteRaw;
         bool outOfScope, ferry;
         bool manualEntryPending;
-        readonly DateTime inserted, withdrawn;
+        DateTime inserted, withdrawn, insertAt;
+        Card later;
 
         readonly Dictionary<string, string> pairings = new Dictionary<string, string>();
         string pendingCard, hmiSession;
@@ -81,9 +82,12 @@ namespace ZensaVioDevice
             localHourRaw = 125 + offset / 60;
             localMinuteRaw = 125 + offset % 60;
             faults = data.Hex("faults").ToList();
-            inserted = Now;
-            withdrawn = inserted.AddHours(-data.Num("withdrawn_hours", 12));
-            manualEntryPending = data.Int("manual_entry") == 1 && cards[0] != null;
+            if (data.Has("driver1_insert_s"))
+            {
+                later = cards[0];
+                cards[0] = null;
+            }
+            Inserted();
             if (data.Has("menu"))
             {
                 LoadMenu(data.PathOf("menu"));
@@ -98,10 +102,29 @@ namespace ZensaVioDevice
         {
             hmiAuthenticated = hmiOpen = false;
             cardFile = null;
+            if (later != null && insertAt == default(DateTime))
+            {
+                insertAt = DateTime.UtcNow.AddSeconds(Data.Num("driver1_insert_s"));
+            }
+        }
+
+        /// <summary>The driver card came into slot 1 (manual_entry, withdrawn_hours apply to it).</summary>
+        void Inserted()
+        {
+            inserted = Now;
+            withdrawn = inserted.AddHours(-Data.Num("withdrawn_hours", 12));
+            manualEntryPending = Data.Int("manual_entry") == 1 && cards[0] != null;
         }
 
         public byte[] Request(byte[] req)
         {
+            if (later != null && insertAt != default(DateTime) && DateTime.UtcNow >= insertAt)
+            {
+                cards[0] = later;
+                later = null;
+                Inserted();
+                Program.Log($"card {cards[0].Number} inserted into slot 1");
+            }
             switch (req[0])
             {
                 case 0x22: return req.Length == 3 ? Read(req[1] << 8 | req[2]) : Neg(0x22, 0x13);
@@ -109,6 +132,7 @@ namespace ZensaVioDevice
                 case 0x31: return Routine(req);
                 case 0xBB: return Key(req);
                 case 0x19: return Cat(0x59, 0x02, 0xFD);
+                case 0x10: return req.Length == 2 ? Cat(0x50, req[1]) : Neg(0x10, 0x13);
                 case 0x36: return StartDownload(req);
                 case 0x83: return NextDownload(req);
                 default: return Neg(req[0], 0x11);
@@ -142,7 +166,7 @@ namespace ZensaVioDevice
                 case 0xF195: return Pos(did, 0, 0, 0, build / 10 << 4 | build % 10);
                 case 0xF90B: return Pos(did, Time());
                 case 0xFE13: return Pos(did, Data.Int("remote_control", 1));
-                case 0xF936: return Pos(did, outOfScope ? 1 : ferry ? 2 : 0);
+                case 0xF936: return Pos(did, outOfScope ? 1 : 0);
                 case 0xF902: return Pos(did, Data.Int("speed"), 0);
                 case 0xF905: return Pos(did, Data.Int("speed") > 0 ? 1 : 0);
                 case 0xFE00: return Pos(did, 1);
