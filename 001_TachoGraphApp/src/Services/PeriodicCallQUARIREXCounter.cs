@@ -547,11 +547,7 @@ namespace TachoGraphApp.Services
 
                                 case DTCOConstants.CUMULATED_DRIVING_TIME_PREVIOUS_AND_CURRENT_WEEK:
                                     quariRexCounterBean.cumulatedDrivingTimePreviousAndCurrentWeek = DTCOHelper.GetCumulatedDrivingTimePreviousAndCurrentWeek(replyData);
-                                    // This reads
-                                    // objCounterParameters.CumulatedDrivingTimePreviousAndCurrentWeek,
-                                    // which this method never sets. It is not the value parsed on
-                                    // the line above.
-                                    quariRexCounterBean.cumulatedDrivingTimePreviousAndCurrentWeekHHMM = DTCOHelper.CalcTime(objCounterParameters.CumulatedDrivingTimePreviousAndCurrentWeek);
+                                    quariRexCounterBean.cumulatedDrivingTimePreviousAndCurrentWeekHHMM = DTCOHelper.CalcTime(quariRexCounterBean.cumulatedDrivingTimePreviousAndCurrentWeek);
 
                                     App.SlClient?.Send(App.SlClient.KlineRequest(Utility.HexStringToSByteArray(DTCOConstants.COMMAND_DRIVER_1_CURRENT_DURATION_OF_ONGOING_ACTIVITY)), 2);
 

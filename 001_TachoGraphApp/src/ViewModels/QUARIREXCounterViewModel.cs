@@ -1684,8 +1684,8 @@ namespace TachoGraphApp.ViewModels
                                                     objCounterParameters.DurationOfCurrentRest = DTCOHelper.CalcTime(DTCOHelper.GetMinutes(replyData, 26, 30));
                                                     PreferencesUtil.DurationOfCurrentRest = DTCOHelper.GetMinutes(replyData, 26, 30).ToString() ?? "";
                                                     objCounterParameters.DurationOfCurrentRestPeriod = DTCOHelper.CalcTime(DTCOHelper.GetMinutes(replyData, 30, 34));
-                                                    objCounterParameters.DetectedWeeklyRestsForCurrentWeek = DTCOHelper.CalcTime(DTCOHelper.GetMinutes(replyData, 34, 36));
-                                                    objCounterParameters.DetectedWeeklyRestsForLastWeek = DTCOHelper.CalcTime(DTCOHelper.GetMinutes(replyData, 36, 38));
+                                                    objCounterParameters.DetectedWeeklyRestsForCurrentWeek = DTCOHelper.WeeklyRestsCalculator(replyData.Substring(34, 2));
+                                                    objCounterParameters.DetectedWeeklyRestsForLastWeek = DTCOHelper.WeeklyRestsCalculator(replyData.Substring(36, 2));
                                                     objCounterParameters.CurrentDailyWorkingTime = DTCOHelper.CalcTime(DTCOHelper.GetMinutes(replyData, 38, 42));
                                                     objCounterParameters.CurrentWeekWorkingTime = DTCOHelper.CalcTime(DTCOHelper.GetMinutes(replyData, 42, 46));
                                                     objCounterParameters.VehicleRegistrationNumber = PreferencesUtil.VRN;
@@ -1858,8 +1858,8 @@ namespace TachoGraphApp.ViewModels
                     case ReplyMode.MANMODE:
                         App.MTapped = ModeTapped.NULL;
                         // Manual mode steps through the sub-commands 0300 and then 0200 based on
-                        // the reply. A reply containing "7103F00002" carries data that is passed
-                        // to the remote control page.
+                        // the reply. A reply containing "7103F00002" (from DTCO 3.0 with status
+                        // 10, entries due) carries data that is passed to the remote control page.
                         if (StringHelper.EqualsIgnoreCase(replyData, "7F2222"))
                         {
                             App.SlClient?.Send(App.SlClient.KlineRequest(Utility.HexStringToSByteArray("3103F0000300")), 2);
@@ -1868,7 +1868,7 @@ namespace TachoGraphApp.ViewModels
                         {
                             App.SlClient?.Send(App.SlClient.KlineRequest(Utility.HexStringToSByteArray("3103F0000200")), 2);
                         }
-                        else if (replyData.Contains("7103F00002"))
+                        else if (replyData.Contains("7103F00002") && (PreferencesUtil.DTCOVersion < DTCOConstants.DTCO_3_0 || replyData.Substring(10, 2) == "10"))
                         {
                             App.veiwModelNumber = 3;
                             Device.BeginInvokeOnMainThread(async () =>

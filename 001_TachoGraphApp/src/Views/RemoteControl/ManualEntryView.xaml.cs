@@ -246,8 +246,8 @@ namespace TachoGraphApp.Views.RemoteControl
                 viewModelBelow30.millisecs_begin = Convert.ToInt64(begin, 16) * 1000;
                 viewModelBelow30.millisecs_end = Convert.ToInt64(end, 16) * 1000;
                 ConsoleManager.WriteLine("Manual Entry View millisecs_begin: " + viewModelBelow30.millisecs_begin);
-                viewModelBelow30.MinBoundDateTime = DateTimeHelper.GetUTCTicksToLocalDateTime(viewModelBelow30.millisecs_begin);
-                viewModelBelow30.MaxBoundDateTime = DateTimeHelper.GetUTCTicksToLocalDateTime(viewModelBelow30.millisecs_end);
+                viewModelBelow30.MinBoundDateTime = DateTimeHelper.GetUTCTicksToLocalDateTime(viewModelBelow30.millisecs_begin / 60000 * 60000);
+                viewModelBelow30.MaxBoundDateTime = DateTimeHelper.GetUTCTicksToLocalDateTime(viewModelBelow30.millisecs_end / 60000 * 60000);
 
                 // Saved offline entries are merged into the recorder's window, and the driver is
                 // told the data was adjusted. With no saved entries, the reply's own activity is
