@@ -115,7 +115,9 @@ namespace TachoGraphApp.Tests
                 app.Tap("tap: Working");
                 app.Tap("button: Save activities");
                 app.WaitFor("=== ManualEntryView");
-                app.Line("button: Confirm activities");
+                app.Tap("button: Confirm activities");
+                app.WaitFor("Entries saved.");
+                device.WaitFor("manual entry 2:");
             }
         }
 

@@ -233,7 +233,7 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>
         /// Readies a page on screen as its renderers would: every element platform-enabled, focus requests
-        /// answered (pickers open their dialogs), and the page laid out on the screen.
+        /// answered (pickers open their dialogs), animated pops timed, and the page laid out on the screen.
         /// </summary>
         public static void Prepare(Page page)
         {
@@ -246,6 +246,9 @@ namespace Xamarin.Forms.Platform.Android
                     {
                         hooked.Add(visual, null);
                         ((IVisualElementController)visual).FocusChangeRequested += OnFocusChangeRequested;
+                        // An animated pop ends when the phone's page transition has run.
+                        if (visual is NavigationPage navigation)
+                            ((INavigationPageController)navigation).PopRequested += (s, e) => { if (e.Animated) e.Task = Task.Delay(300).ContinueWith(t => true); };
                     }
                 }
                 foreach (var child in ((IElementController)element).LogicalChildren.ToList())
