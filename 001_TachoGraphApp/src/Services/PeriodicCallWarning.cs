@@ -770,8 +770,7 @@ namespace TachoGraphApp.Services
         /// <summary>
         /// Ends this job's use of the link. When nextService is 2 in online mode, the QUARIREX
         /// counter job is started next. Otherwise the listener at index 1 is removed, the saved
-        /// reply mode is restored and cleared, and the main listener at index 0 is re-attached. Any
-        /// other nextService value leaves the listeners unchanged.
+        /// reply mode is restored and cleared, and the main listener at index 0 is re-attached.
         /// </summary>
         private async void ChangeListner()
         {
@@ -817,7 +816,7 @@ namespace TachoGraphApp.Services
                         }
                     }
                 }
-                else if (App.nextService == 0)
+                else
                 {
                     HideLoading();
 

@@ -1694,8 +1694,11 @@ namespace TachoGraphApp.ViewModels
                     ConsoleManager.WriteLine("gModeCommand - " + gModeCommand);
                     commandToSend = gModeCommand + DTCOHelper.GetDTCOTimeStamp(replyData);
                 }
-                // Unlike VerifyRHMISessionIDReq, this checksum is not padded to 8 characters.
                 string checksum = Utility.GetChecksum(commandToSend + metaData.SessionId);
+                if (checksum.Length == 7)
+                {
+                    checksum = "0" + checksum;
+                }
 
                 String commandFinal = commandToSend + checksum;
 

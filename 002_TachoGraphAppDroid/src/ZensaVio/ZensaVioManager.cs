@@ -321,9 +321,9 @@ namespace TachoGraphApp.Droid.ZensaVio
                 {
                     // This keeps the queue sorted by ascending priority. The message goes after
                     // every entry whose priority is lower or equal, so equal priorities keep their
-                    // arrival order.
+                    // arrival order, and never ahead of a head message that has already been sent.
                     int i = this.mMessages.Count;
-                    while (i > 0)
+                    while (i > 0 && !(i == 1 && this.mMessages[0].MessageSent))
                     {
                         if (this.mMessages[i - 1].Priority <= msg.Priority) break;
                         i--;

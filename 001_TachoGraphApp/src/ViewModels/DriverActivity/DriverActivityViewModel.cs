@@ -334,8 +334,7 @@ namespace TachoGraphApp.ViewModels.DriverActivity
                     int iterIndex = 0;
                     // Splits the unrolled buffer into day records using each record's length at
                     // hex 4..8. A zero length ends the split, as does a length that does not fit
-                    // in what remains. The loop also stops when exactly one record length is left
-                    // after taking a record.
+                    // in what remains.
                     while (!string.IsNullOrWhiteSpace(initial))
                     {
                         ++iterIndex;
@@ -347,15 +346,13 @@ namespace TachoGraphApp.ViewModels.DriverActivity
                             break;
                         }
 
-                        if (i >= initial.Length)
+                        if (i > initial.Length)
                         {
                             break;
                         }
 
                         list.Add(initial.Substring(0, i));
                         initial = initial.Substring(i);
-                        if (initial.Length == i)
-                            break;
                     }
 
                     mDays = list;

@@ -341,8 +341,7 @@ namespace TachoGraphApp.ViewModels.VehicleData
                             listTtlData.Clear();
                             listTtlData.AddRange(objList);
 
-                            // Telltale rows always occupy the positions from index 8 on.
-                            int insert_index = 8;
+                            int insert_index = 0;
                             int each_item = 0;
                             foreach (var item in listTtlData)
                             {
@@ -376,9 +375,8 @@ namespace TachoGraphApp.ViewModels.VehicleData
                                 each_item++;
                             }
 
-                            // A count of exactly 8 at this point adds an extra information row
-                            // after the decoded rows.
-                            if (VehicleDataList[3].VehicleDataItemList.Count == 8)
+                            // With no decoded rows, an extra information row is added.
+                            if (VehicleDataList[3].VehicleDataItemList.Count == 0)
                             {
                                 VehicleDataItem objVehicleDataItem = new VehicleDataItem();
                                 objVehicleDataItem.v_group_Id = 1;
@@ -415,13 +413,13 @@ namespace TachoGraphApp.ViewModels.VehicleData
                             {
                                 VehicleDataList[3].VehicleDataItemList.Add(objVehicleDataItem);
                             }
-                            else if (VehicleDataList[3].VehicleDataItemList.Count >= 9)
+                            else if (VehicleDataList[3].VehicleDataItemList.Count >= 1)
                             {
-                                VehicleDataList[3].VehicleDataItemList[8] = objVehicleDataItem;
+                                VehicleDataList[3].VehicleDataItemList[0] = objVehicleDataItem;
                             }
-                            if (VehicleDataList[3].VehicleDataItemList.Count > 9)
+                            if (VehicleDataList[3].VehicleDataItemList.Count > 1)
                             {
-                                for (int i = 8; i < VehicleDataList[3].VehicleDataItemList.Count; i++)
+                                for (int i = 0; i < VehicleDataList[3].VehicleDataItemList.Count; i++)
                                 {
                                     VehicleDataList[3].VehicleDataItemList.RemoveAt(i);
                                 }
