@@ -107,7 +107,7 @@ namespace TachoGraphApp.Tests
         }
 
         [Fact]
-        public void OnlineTheLinkComesBackToTheDashboardAfterVehicleLoad()
+        public void OnlineTheLinkComesBackToTheDashboardAfterVehicleLoadAndACardDownloadBesideItsReads()
         {
             using (var run = new OnlineRun(device: true))
             {
@@ -136,6 +136,18 @@ namespace TachoGraphApp.Tests
                 After(device, "22 F9 03", After(device, "31 03 F0 02", at));
                 app.Send("show");
                 app.WaitFor("=== DashboardPage");
+
+                // The card check run as the dashboard goes lets the dashboard's reads go on behind
+                // the Card download page. The download's first request, sent while such a read
+                // waits for its answer, queues behind it: the two answers are taken one by one, and
+                // once the queue is empty again its keep-alive config request (08) goes out.
+                app.Tap("tap: Card download");
+                app.WaitFor("=== DriverCardDownloadView");
+                After(device, "22 F9 03", device.Output.Length, 45);
+                app.Tap("button: Download");
+                app.WaitFor("message: Download and upload the driver card data now?");
+                app.Send("answer 1");
+                After(device, "RX 02", After(device, "card download:", at, 45), 70);
             }
         }
     }
