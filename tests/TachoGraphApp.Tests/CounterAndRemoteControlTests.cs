@@ -14,12 +14,7 @@ namespace TachoGraphApp.Tests
             using (var run = new OnlineRun(device: true))
             {
                 var app = run.App;
-                run.OpenLogin();
-                run.SignIn("drive123");
-                app.WaitFor("tap: Vehicle check");
-                ZensaVio.Connect(app);
-                app.WaitFor("message: Add this VRN?", 90);
-                app.Send("answer 1");
+                run.SignInAndConnect();
                 app.WaitFor("=== PairDriverCardView");
                 app.Send("back");
 
@@ -66,12 +61,7 @@ namespace TachoGraphApp.Tests
         static string OpenRemoteControl(StandIn device, AppHost app)
         {
             ZensaVio.Connect(app);
-            app.WaitFor("=== PairDriverCardView", 90);
-            var token = device.WaitFor("DTCO display: pairing token").Split(' ').Last();
-            app.Send($"type {app.Line("entry:")} {token}");
-            app.Tap("button: Pair");
-            app.WaitFor("message: Remote session opened.");
-            app.Send("answer 1");
+            ZensaVio.PairCard(app, device);
             app.Tap("tap: Remote control");
             return app.WaitFor(": Printout vehicle");
         }

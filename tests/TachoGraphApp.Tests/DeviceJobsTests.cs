@@ -113,18 +113,8 @@ namespace TachoGraphApp.Tests
             {
                 var app = run.App;
                 var device = run.Device;
-                run.OpenLogin();
-                run.SignIn("drive123");
-                app.WaitFor("tap: Card download");
-                ZensaVio.Connect(app);
-                app.WaitFor("message: Add this VRN?", 90);
-                app.Send("answer 1");
-                app.WaitFor("=== PairDriverCardView");
-                var token = device.WaitFor("DTCO display: pairing token").Split(' ').Last();
-                app.Send($"type {app.Line("entry:")} {token}");
-                app.Tap("button: Pair");
-                app.WaitFor("message: Remote session opened.");
-                app.Send("answer 1");
+                run.SignInAndConnect();
+                ZensaVio.PairCard(app, device);
                 app.WaitFor("tap: Reminder");
 
                 // Back on the dashboard the warnings are read once, then the link is the

@@ -42,6 +42,17 @@ namespace TachoGraphApp.Tests
             App.Tap("button: Sign in");
         }
 
+        /// <summary>Logs in and connects the device; the back office adds the DTCO's vehicle it does not know yet.</summary>
+        public void SignInAndConnect()
+        {
+            OpenLogin();
+            SignIn("drive123");
+            App.WaitFor("tap: Card download");
+            ZensaVio.Connect(App);
+            App.WaitFor("message: Add this VRN?", 90);
+            App.Send("answer 1");
+        }
+
         public void Dispose()
         {
             App.Dispose();
@@ -90,20 +101,8 @@ namespace TachoGraphApp.Tests
             using (var run = new OnlineRun(device: true))
             {
                 var app = run.App;
-                run.OpenLogin();
-                run.SignIn("drive123");
-                app.WaitFor("tap: Card download");
-
-                ZensaVio.Connect(app);
-                // The back office does not know the DTCO's vehicle yet: it is added.
-                app.WaitFor("message: Add this VRN?", 90);
-                app.Send("answer 1");
-                app.WaitFor("=== PairDriverCardView");
-                var token = run.Device.WaitFor("DTCO display: pairing token").Split(' ').Last();
-                app.Send($"type {app.Line("entry:")} {token}");
-                app.Tap("button: Pair");
-                app.WaitFor("message: Remote session opened.");
-                app.Send("answer 1");
+                run.SignInAndConnect();
+                ZensaVio.PairCard(app, run.Device);
 
                 app.Tap("tap: Card download");
                 app.Tap("button: Download");

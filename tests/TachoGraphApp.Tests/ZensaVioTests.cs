@@ -51,6 +51,17 @@ namespace TachoGraphApp.Tests
             OpenPinPage(app);
             EnterPin(app, "123456");
         }
+
+        /// <summary>Pairs the driver card with the token the DTCO shows, and closes the notice.</summary>
+        public static void PairCard(AppHost app, StandIn device)
+        {
+            app.WaitFor("=== PairDriverCardView", 90);
+            var token = device.WaitFor("DTCO display: pairing token").Split(' ').Last();
+            app.Send($"type {app.Line("entry:")} {token}");
+            app.Tap("button: Pair");
+            app.WaitFor("message: Remote session opened.");
+            app.Send("answer 1");
+        }
     }
 
     public class ConnectTests
