@@ -1,11 +1,13 @@
 // Stand-in for the back office's side of RabbitMQ (the broker itself is the real rabbitmq-server,
 // see broker.sh): declares the exchanges and queues the app publishes to and consumes from
 // (API/RabbitMQManager.cs, DroidRabbitMQImplement.cs, ViewModels/Messaging/*, PeriodicCallQUARIREXCounter),
-// keeps every message its drivers' apps send in broker-messages.log, and publishes dispatcher messages to
-// a driver's queue (named by the driver's login token).
+// keeps every message its drivers' apps send in broker-messages.log, and publishes dispatcher
+// messages to a driver's queue (named by the driver's login token).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using RabbitMQ.Client;
 using RabbitMQ.Client.Events;
 
@@ -24,7 +26,7 @@ namespace FleetServer
         IConnection connection;
         IModel channel;
         bool reported;
-        readonly System.Collections.Generic.Dictionary<string, int> returned = new System.Collections.Generic.Dictionary<string, int>();
+        readonly Dictionary<string, int> returned = new Dictionary<string, int>();
 
         public Broker(Store store)
         {
@@ -85,7 +87,7 @@ namespace FleetServer
         void Keep(string queue, BasicDeliverEventArgs e)
         {
             var text = Encoding.UTF8.GetString(e.Body.ToArray());
-            var token = System.Text.RegularExpressions.Regex.Match(text, ACCOUNT_ID + "(.*?)" + TYPE).Groups[1].Value;
+            var token = Regex.Match(text, ACCOUNT_ID + "(.*?)" + TYPE).Groups[1].Value;
             if (token != "" && !store.KeyValid(token))
             {
                 returned.TryGetValue(text, out int n);

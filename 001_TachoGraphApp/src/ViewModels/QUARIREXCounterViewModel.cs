@@ -1858,8 +1858,9 @@ namespace TachoGraphApp.ViewModels
                     case ReplyMode.MANMODE:
                         App.MTapped = ModeTapped.NULL;
                         // Manual mode steps through the sub-commands 0300 and then 0200 based on
-                        // the reply. A reply containing "7103F00002" (from DTCO 3.0 with status
-                        // 10, entries due) carries data that is passed to the remote control page.
+                        // the reply. A reply containing "7103F00002" (below DTCO 3.0, or with
+                        // status 10: entries due) carries data that is passed to the remote
+                        // control page.
                         if (StringHelper.EqualsIgnoreCase(replyData, "7F2222"))
                         {
                             App.SlClient?.Send(App.SlClient.KlineRequest(Utility.HexStringToSByteArray("3103F0000300")), 2);

@@ -13,7 +13,8 @@ namespace TachoGraphApp.Droid.DependencyImplement
     {
         /// <summary>
         /// Consumes the queue named by the user's token with manual acknowledgement, and answers each
-        /// delivery on "TISWeb_Ack_Queue" with its MessageId, through the exchange and properties held in the locals.
+        /// delivery on "TISWeb_Ack_Queue" with its MessageId, through the exchange and properties
+        /// held in the locals.
         /// </summary>
         public void ConsumeMsg(IModel channel, Dictionary<string, object> args, IRabbitCallback handler)
         {

@@ -233,7 +233,8 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>
         /// Readies a page on screen as its renderers would: every element platform-enabled, focus requests
-        /// answered (pickers open their dialogs), animated pops timed, and the page laid out on the screen.
+        /// answered (pickers open their dialogs), animated pops timed, and the page laid out on the
+        /// screen.
         /// </summary>
         public static void Prepare(Page page)
         {
