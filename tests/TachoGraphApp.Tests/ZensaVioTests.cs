@@ -114,6 +114,28 @@ namespace TachoGraphApp.Tests
                 device.Dispose();
             }
         }
+
+        [Fact]
+        public void AfterARestartTheSavedDeviceReconnectsAndTheDashboardsReadsGoOn()
+        {
+            using (var device = StandIn.Device())
+            {
+                string data;
+                using (var app = ZensaVio.Start(device))
+                {
+                    data = app.DataHome;
+                    ZensaVio.Connect(app);
+                    ZensaVio.PairCard(app, device);
+                }
+                using (var app = new AppHost(data, ("ZENSAVIO_DEVICES", "ZensaVio 1=127.0.0.1:" + device.Port)))
+                {
+                    device.WaitFor("session 02 opened", 90);
+                    int opened = device.Output.IndexOf("session 02 opened");
+                    device.WaitFor("22 F9 03", 60, opened);
+                    device.WaitFor("22 F9 03", 30, device.Output.IndexOf("22 F9 03", opened) + 1);
+                }
+            }
+        }
     }
 
     public class DtcoReadOutTests

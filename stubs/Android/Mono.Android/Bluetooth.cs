@@ -30,6 +30,9 @@ namespace Android.Bluetooth
         /// <summary>How long an inquiry runs, as on phones.</summary>
         const int DiscoveryMillis = 12000;
 
+        /// <summary>How long after the inquiry starts the devices in range answer it, as on phones.</summary>
+        const int AnswerMillis = 5000;
+
         static readonly object gate = new object();
         bool enabled = true;
         bool discovering;
@@ -63,7 +66,8 @@ namespace Android.Bluetooth
 
         public ProfileState GetProfileConnectionState(ProfileType profile) => ProfileState.Disconnected;
 
-        /// <summary>Starts an inquiry: ActionFound for each device in range, ActionDiscoveryFinished after about 12 s.</summary>
+        /// <summary>Starts an inquiry: ActionFound for each device in range after about 5 s,
+        /// ActionDiscoveryFinished after about 12 s.</summary>
         public bool StartDiscovery()
         {
             int run;
@@ -77,7 +81,8 @@ namespace Android.Bluetooth
             Broadcasts.Send(new Intent(ActionDiscoveryStarted));
             new Thread(() =>
             {
-                long end = SystemClock.UptimeMillis() + DiscoveryMillis;
+                long start = SystemClock.UptimeMillis(), end = start + DiscoveryMillis;
+                while (Running(run) && SystemClock.UptimeMillis() < start + AnswerMillis) Thread.Sleep(100);
                 foreach (var device in BluetoothDevice.All().Where(d => d.Endpoint != null))
                 {
                     if (!Running(run)) return;
