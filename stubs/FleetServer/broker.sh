@@ -6,12 +6,15 @@
 # Usage: broker.sh start|stop|status   (FLEET_SETTINGS = settings file, FLEET_BROKER_DIR = state folder)
 set -euo pipefail
 here="$(cd "$(dirname "$0")" && pwd)"
-settings="${FLEET_SETTINGS:-$here/settings.json}"
+settings="$(realpath "${FLEET_SETTINGS:-$here/settings.json}")"
 dir="${FLEET_BROKER_DIR:-/tmp/fleetserver-broker}"
 b() { jq -r ".Broker.$1" "$settings"; }
 host="$(b Host)"; port="$(b Port)"; vhost="$(b VirtualHost)"
 
 mkdir -p "$dir"
+# The broker works in its state folder: an Erlang node whose working folder is deleted (a removed
+# checkout) can no longer run OS commands, and rabbitmqctl then reports it as not running.
+cd "$dir"; dir="$PWD"
 export HOME="$dir" RABBITMQ_NODENAME="fleet@localhost" ERL_EPMD_ADDRESS=127.0.0.1
 export RABBITMQ_CONFIG_FILE="$dir/rabbitmq.conf" RABBITMQ_ENABLED_PLUGINS_FILE="$dir/enabled_plugins"
 export RABBITMQ_MNESIA_BASE="$dir/mnesia" RABBITMQ_LOG_BASE="$dir/log" RABBITMQ_PID_FILE="$dir/rabbit.pid"

@@ -73,14 +73,18 @@ namespace TachoGraphApp.Tests
         public string Output { get { lock (output) return output.ToString(); } }
 
         /// <summary>Waits until text appears on the screen after the last command, and returns
-        /// the screen from there.</summary>
+        /// the screen from there, once the screen that holds the text is printed whole.</summary>
         public string WaitFor(string text, int seconds = 60)
         {
             var until = DateTime.Now.AddSeconds(seconds);
             while (DateTime.Now < until)
             {
                 var now = Output.Substring(mark);
-                if (now.Contains(text))
+                int at = now.IndexOf(text, StringComparison.Ordinal);
+                int Before(string s) => now.LastIndexOf(s, Math.Min(now.Length - 1, at + s.Length - 1), StringComparison.Ordinal);
+                // A screen runs from its "=== " title line to a line "==="; a toast or an error
+                // line stands between screens.
+                if (at >= 0 && (Before("=== ") < Before("\n===\n") || now.IndexOf("\n===\n", at, StringComparison.Ordinal) >= 0))
                     return now;
                 Thread.Sleep(200);
             }

@@ -111,10 +111,10 @@ namespace TachoGraphApp.Tests
             }
         }
 
-        /// <summary>The value of the first line on the screen that starts with the element's kind.</summary>
+        /// <summary>The value of the first line after the last command that starts with the element's kind.</summary>
         static string Value(AppHost app, string kind)
         {
-            var screen = app.Output.Substring(app.Output.LastIndexOf("=== ", StringComparison.Ordinal));
+            var screen = app.WaitFor("] " + kind);
             return screen.Split('\n').First(line => line.Contains("] " + kind)).Split(new[] { kind }, StringSplitOptions.None)[1].Trim();
         }
     }

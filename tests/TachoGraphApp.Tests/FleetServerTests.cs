@@ -37,7 +37,7 @@ namespace TachoGraphApp.Tests
             App.Send($"type {App.Line("entry [Account]")} DEMOFLEET");
             App.Send($"type {App.Line("entry [User name]")} driver1");
             App.Send($"type {App.Line("entry [Password]")} {password}");
-            if (App.Output.Substring(App.Output.LastIndexOf("=== LoginView")).Contains("(ic_checkbox)"))
+            if (App.WaitFor("=== LoginView").Contains("(ic_checkbox)"))
                 App.Tap("(ic_checkbox)");
             App.Tap("button: Sign in");
         }
