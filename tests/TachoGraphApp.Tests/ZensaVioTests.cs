@@ -52,11 +52,14 @@ namespace TachoGraphApp.Tests
             EnterPin(app, "123456");
         }
 
-        /// <summary>Pairs the driver card with the token the DTCO shows, and closes the notice.</summary>
-        public static void PairCard(AppHost app, StandIn device)
+        /// <summary>Pairs the driver card with the token the DTCO shows (asked for after the device
+        /// logged so much), and closes the notice.</summary>
+        public static void PairCard(AppHost app, StandIn device, int after = 0)
         {
             app.WaitFor("=== PairDriverCardView", 90);
-            var token = device.WaitFor("DTCO display: pairing token").Split(' ').Last();
+            device.WaitFor("DTCO display: pairing token", after: after);
+            // The DTCO shows the token of the last pairing request.
+            var token = device.Output.Split('\n').Last(line => line.Contains("DTCO display: pairing token")).Trim().Split(' ').Last();
             app.Send($"type {app.Line("entry:")} {token}");
             app.Tap("button: Pair");
             app.WaitFor("message: Remote session opened.");
@@ -203,13 +206,8 @@ namespace TachoGraphApp.Tests
                 // the session kept in HMISessionDB lets the next visit straight in.
                 int shown = device.Output.Length;
                 app.Tap("tap: Remote control");
-                app.WaitFor("=== PairDriverCardView");
-                var token = device.WaitFor("DTCO display: pairing token", after: shown).Split(' ').Last();
-                app.Send($"type {app.Line("entry:")} {token}");
-                app.Tap("button: Pair");
-                app.WaitFor("message: Remote session opened.");
+                ZensaVio.PairCard(app, device, shown);
                 device.WaitFor("HMI session authenticated");
-                app.Send("answer 1");
                 app.WaitFor("=== RemoteControl22AndAboveView");
                 app.Send("back");
                 app.WaitFor("=== DashboardPage");
