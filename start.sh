@@ -11,7 +11,7 @@ mkdir -p "$run"
 dotnet build TachoGraphApp.sln -v q -nologo >"$run/build.log" 2>&1 || { cat "$run/build.log"; exit 1; }
 
 mono stubs/ZensaVioDevice/bin/Debug/net48/ZensaVioDevice.exe --port 47001 \
-  --data "${1:-stubs/ZensaVioDevice/device.txt}" </dev/null >"$run/device.log" 2>&1 &
+  --data "${1:-stubs/ZensaVioDevice/device.txt}" --pairings "$run/dtco-pairings.txt" </dev/null >"$run/device.log" 2>&1 &
 device=$!
 mono stubs/FleetServer/bin/Debug/net48/linux-x64/FleetServer.exe --port 8480 --data "$run/fleetserver" \
   </dev/null >"$run/fleetserver.log" 2>&1 &

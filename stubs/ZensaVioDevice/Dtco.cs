@@ -41,6 +41,8 @@ namespace ZensaVioDevice
         Card later;
 
         readonly Dictionary<string, string> pairings = new Dictionary<string, string>();
+        /// <summary>Where the DTCO keeps its pairings ("card=session" lines) while it is off, or null.</summary>
+        readonly string pairingsFile;
         string pendingCard, hmiSession;
         uint ts74, ts30, pairToken;
         bool hmiAuthenticated, hmiOpen;
@@ -55,9 +57,17 @@ namespace ZensaVioDevice
         int menuState, dayOffset;
         bool printUtc = true;
 
-        public Dtco(DeviceData data)
+        public Dtco(DeviceData data, string pairingsFile = null)
         {
             Data = data;
+            this.pairingsFile = pairingsFile;
+            if (pairingsFile != null && System.IO.File.Exists(pairingsFile))
+            {
+                foreach (var line in System.IO.File.ReadAllLines(pairingsFile).Where(l => l.Contains("=")))
+                {
+                    pairings[line.Split('=')[0]] = line.Split('=')[1];
+                }
+            }
             var v = data.Str("dtco_version", "4.1.46").Split('.');
             version = int.Parse(v[0]) * 10 + int.Parse(v[1]);
             build = v.Length > 2 ? int.Parse(v[2]) : 0;
@@ -381,6 +391,10 @@ namespace ZensaVioDevice
                         return Neg(0x31, 0x35);
                     }
                     pairings[card] = hmiSession = sid;
+                    if (pairingsFile != null)
+                    {
+                        System.IO.File.WriteAllLines(pairingsFile, pairings.Select(pair => pair.Key + "=" + pair.Value));
+                    }
                     pendingCard = null;
                     hmiAuthenticated = true;
                     Program.Log("HMI session authenticated");

@@ -2,7 +2,8 @@
 // Bluetooth stand-in opens a TCP connection to this program where a real phone would open the
 // RFCOMM serial link, and passes the bytes both ways unchanged. One connection is served at a
 // time; the DTCO state (cards, pairings, activities, clock) lives on across connections.
-// Usage: mono ZensaVioDevice.exe --port 47001 --data device.txt
+// Usage: mono ZensaVioDevice.exe --port 47001 --data device.txt [--pairings FILE]
+// (--pairings: the file where the DTCO keeps its card pairings, so that they outlive the program.)
 // Each frame is logged in hex on stdout. The program ends on SIGTERM, on a "quit" line, or at the
 // end of its standard input unless that is /dev/null (so it can run in the background).
 using System;
@@ -22,11 +23,12 @@ namespace ZensaVioDevice
         public static int Main(string[] args)
         {
             int port = 0;
-            string data = null;
+            string data = null, pairings = null;
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--port") port = int.Parse(args[++i]);
                 else if (args[i] == "--data") data = args[++i];
+                else if (args[i] == "--pairings") pairings = args[++i];
             }
             if (port <= 0 || data == null)
             {
@@ -34,7 +36,7 @@ namespace ZensaVioDevice
                 return 2;
             }
 
-            var dtco = new Dtco(new DeviceData(data));
+            var dtco = new Dtco(new DeviceData(data), pairings);
             var listener = new TcpListener(IPAddress.Loopback, port);
             listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
