@@ -65,7 +65,7 @@ namespace TachoGraphApp.Tests
 
         static string FindRoot()
         {
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            var dir = Path.GetDirectoryName(typeof(AppHost).Assembly.Location);
             while (dir != null && !File.Exists(Path.Combine(dir, "TachoGraphApp.sln")))
                 dir = Path.GetDirectoryName(dir);
             return dir;
