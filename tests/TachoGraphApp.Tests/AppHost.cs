@@ -22,7 +22,6 @@ namespace TachoGraphApp.Tests
         readonly StringBuilder output = new StringBuilder();
         readonly StreamWriter log;
         int mark;
-        DateTime printed = DateTime.Now;
 
         public string DataHome { get; }
 
@@ -42,7 +41,7 @@ namespace TachoGraphApp.Tests
             foreach (var (name, value) in settings)
                 start.EnvironmentVariables[name] = value;
             process = Process.Start(start);
-            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) { output.AppendLine(e.Data); printed = DateTime.Now; } };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
             // The app's device log, kept beside its data for a failing test.
             log = new StreamWriter(Path.Combine(DataHome, "app.log"), true) { AutoFlush = true };
             process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (log) log.WriteLine(e.Data); };
@@ -93,20 +92,16 @@ namespace TachoGraphApp.Tests
         }
 
         /// <summary>The number of the first numbered line of the last screen that holds text,
-        /// waiting for such a screen that has stood for a second (or up to 5 s): a page that fills
-        /// in after it is shown is printed again, with its lines numbered anew.</summary>
+        /// waiting for such a screen.</summary>
         public int Line(string text, int seconds = 30)
         {
             var until = DateTime.Now.AddSeconds(seconds);
-            var settled = DateTime.Now.AddSeconds(5);
             while (true)
             {
                 var screen = Output;
                 screen = screen.Substring(Math.Max(0, screen.LastIndexOf("=== ", StringComparison.Ordinal)));
-                bool stood;
-                lock (output) stood = DateTime.Now - printed > TimeSpan.FromSeconds(1) || DateTime.Now > settled;
                 foreach (var line in screen.Split('\n'))
-                    if (stood && line.StartsWith("[") && line.Contains(text))
+                    if (line.StartsWith("[") && line.Contains(text))
                         return int.Parse(line.Substring(1, line.IndexOf(']') - 1));
                 if (DateTime.Now > until)
                     throw new Xunit.Sdk.XunitException($"no line with \"{text}\" on the screen:\n{screen}");
@@ -121,8 +116,26 @@ namespace TachoGraphApp.Tests
             process.StandardInput.Flush();
         }
 
-        /// <summary>Taps the line that holds text on the current screen.</summary>
-        public void Tap(string text) => Send("tap " + Line(text));
+        /// <summary>Taps the line that holds text on the current screen, again while the host finds
+        /// another line under that number (the screen was printed anew meanwhile).</summary>
+        public void Tap(string text)
+        {
+            for (int tries = 0; tries < 5; tries++)
+            {
+                var command = $"tap {Line(text)} {text}";
+                Send(command);
+                // The host answers a refused tap right after its echo, and prints a screen after each command.
+                var until = DateTime.Now.AddSeconds(30);
+                string reply = "";
+                while (DateTime.Now < until && !(reply.Contains("> " + command) && reply.IndexOf("\n===\n", reply.IndexOf("> " + command), StringComparison.Ordinal) >= 0))
+                {
+                    Thread.Sleep(100);
+                    reply = Output.Substring(mark);
+                }
+                if (!reply.Contains("> " + command + "\n! line "))
+                    return;
+            }
+        }
 
         public void Dispose()
         {

@@ -2,7 +2,8 @@
 // pages, else the page on screen), printed as a title line, one numbered line per element, and "===".
 // It is printed after each command and whenever its text changes (checked every 200 ms).
 // Commands act as a finger would: tap N, hold N (long press), type N text, answer N (dialog button),
-// back, show, quit.
+// back, show, quit. "tap N text" taps line N only while it holds text (a screen printed again since
+// it was read may number its lines anew).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -68,7 +69,11 @@ namespace AndroidHost
                     case "show": break;
                     case "quit": Android.OS.Looper.MainLooper.Quit(); return;
                     case "back": Back(); break;
-                    case "tap": (Target().Tap ?? throw new HostError("nothing to tap"))(); break;
+                    case "tap":
+                        var tapped = Target();
+                        if (parts.Length > 2 && !tapped.Text.Contains(parts[2])) throw new HostError("line " + parts[1] + " is not " + parts[2]);
+                        (tapped.Tap ?? throw new HostError("nothing to tap"))();
+                        break;
                     case "hold": (Target().Hold ?? throw new HostError("nothing to hold"))(); break;
                     case "answer":
                         var answer = Target();
