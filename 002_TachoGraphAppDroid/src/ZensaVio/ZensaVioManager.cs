@@ -1080,10 +1080,10 @@ namespace TachoGraphApp.Droid.ZensaVio
                             }
                         }
 
-                        // When the loop exits because mSocket is null, msg is still null and the
-                        // frame is rebuilt from the last raw bytes kept in _buffer.
+                        // When the loop exits because mSocket is null, no new frame was read, and the
+                        // last one is not handled again.
                         if (msg == null)
-                            msg = new ZensaVioMessage(_buffer);
+                            continue;
                         if (msg.Valid)
                         {
                             if (cancellationToken.IsCancellationRequested)
