@@ -9,6 +9,7 @@
 // activities, pairings, clock, faults) changes with what the app sends.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
@@ -61,9 +62,9 @@ namespace ZensaVioDevice
         {
             Data = data;
             this.pairingsFile = pairingsFile;
-            if (pairingsFile != null && System.IO.File.Exists(pairingsFile))
+            if (pairingsFile != null && File.Exists(pairingsFile))
             {
-                foreach (var line in System.IO.File.ReadAllLines(pairingsFile).Where(l => l.Contains("=")))
+                foreach (var line in File.ReadAllLines(pairingsFile).Where(l => l.Contains("=")))
                 {
                     pairings[line.Split('=')[0]] = line.Split('=')[1];
                 }
@@ -393,7 +394,7 @@ namespace ZensaVioDevice
                     pairings[card] = hmiSession = sid;
                     if (pairingsFile != null)
                     {
-                        System.IO.File.WriteAllLines(pairingsFile, pairings.Select(pair => pair.Key + "=" + pair.Value));
+                        File.WriteAllLines(pairingsFile, pairings.Select(pair => pair.Key + "=" + pair.Value));
                     }
                     pendingCard = null;
                     hmiAuthenticated = true;

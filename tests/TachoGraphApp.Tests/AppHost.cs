@@ -123,16 +123,21 @@ namespace TachoGraphApp.Tests
             for (int tries = 0; tries < 5; tries++)
             {
                 var command = $"tap {Line(text)} {text}";
+                var echo = "> " + command + "\n";
                 Send(command);
-                // The host answers a refused tap right after its echo, and prints a screen after each command.
+                // The host answers a refused tap right after its echo, and prints a screen after
+                // each command.
                 var until = DateTime.Now.AddSeconds(30);
-                string reply = "";
-                while (DateTime.Now < until && !(reply.Contains("> " + command) && reply.IndexOf("\n===\n", reply.IndexOf("> " + command), StringComparison.Ordinal) >= 0))
+                string reply;
+                int at;
+                do
                 {
                     Thread.Sleep(100);
                     reply = Output.Substring(mark);
+                    at = reply.IndexOf(echo, StringComparison.Ordinal);
                 }
-                if (!reply.Contains("> " + command + "\n! line "))
+                while ((at < 0 || reply.IndexOf("\n===\n", at, StringComparison.Ordinal) < 0) && DateTime.Now < until);
+                if (!reply.Contains(echo + "! line "))
                     return;
             }
         }
