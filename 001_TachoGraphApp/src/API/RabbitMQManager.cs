@@ -297,11 +297,13 @@ namespace TachoGraphApp.API
             // connection.
             if (channel != null && !channel.IsOpen)
             {
+                channel.Dispose();
                 channel = null;
             }
 
             if (connection != null && !connection.IsOpen)
             {
+                connection.Dispose();
                 connection = null;
             }
         }
