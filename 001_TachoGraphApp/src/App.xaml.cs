@@ -508,12 +508,19 @@ namespace TachoGraphApp
                 }
             });
         }
+        private static bool isReminderTimerStarted;
+
         public void ReminderTimeIOS()
         {
             if (Device.RuntimePlatform == "iOS")
             {
-                // Returning true keeps the timer repeating every 30 s; each OnStart and OnResume
-                // starts another timer, so several can run at once.
+                if (isReminderTimerStarted)
+                {
+                    return;
+                }
+                isReminderTimerStarted = true;
+                // Returning true keeps the timer repeating every 30 s; only the first OnStart or
+                // OnResume starts it, so a single timer runs.
                 Device.StartTimer(TimeSpan.FromSeconds(30), () =>
                 {
                     if (Is_ForeGround)
