@@ -193,7 +193,7 @@ namespace TachoGraphApp.CustomLayouts
                 if (SelectedItem == BindingContext) return;
                 // An item that is not found sets SelectedIndex to -1, and that change highlights
                 // again.
-                SelectedIndex = Children.Select(c => c.BindingContext).ToList().IndexOf(SelectedItem);
+                SelectedIndex = _stackContentView.Children.IndexOf(SelectedItem as View);
                 PagerIndicatorDots.DelegateHighlightDot?.Invoke(this.SelectedIndex);
             }
             catch (Exception)
