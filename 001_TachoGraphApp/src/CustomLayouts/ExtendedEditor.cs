@@ -31,13 +31,13 @@ namespace TachoGraphApp.CustomLayouts
         public string NewPlaceholder
         {
             get => (string)GetValue(NewPlaceholderProperty);
-            set => SetValue(PlaceholderProperty, value);
+            set => SetValue(NewPlaceholderProperty, value);
         }
 
         public Color NewPlaceholderColor
         {
             get => (Color)GetValue(NewPlaceholderColorProperty);
-            set => SetValue(PlaceholderColorProperty, value);
+            set => SetValue(NewPlaceholderColorProperty, value);
         }
 
         /// <summary>
