@@ -206,32 +206,35 @@ namespace TachoGraphApp.CustomLayouts
                         {
                             for (int j = 0; j < itemsToBeCreated; j++)
                             {
-                                // The loop index restarts at 0 on every change, so new tabs get 0,
-                                // 1, ... rather than their final position.
-                                CreateTraditionalDot(j);
+                                // New tabs are numbered after the existing ones, so each gets its
+                                // final position.
+                                CreateTraditionalDot(ItemsSource.Count - itemsToBeCreated + j);
                             }
                         }
                         else
                         {
                             for (int k = 0; k < itemsToBeCreated; k++)
                             {
-                                CreateUnderlineTab(k);
+                                CreateUnderlineTab(ItemsSource.Count - itemsToBeCreated + k);
                             }
                         }
                     }
                     else if (itemsToBeCreated < 0)
                     {
-                        // Removal always takes from the front, so the survivors are the last
+                        // Removal always takes from the end, so the survivors are the first
                         // children.
                         for (int k = 0; k < -itemsToBeCreated; k++)
                         {
-                            Children.RemoveAt(0);
+                            Children.RemoveAt(Children.Count - 1);
                         }
                     }
 
-                    // A new list always resets the highlight to the first tab rather than
-                    // restoring the recorded index.
-                    HighlightFirstDot();
+                    // A new list restores the recorded index when it fits, otherwise the first
+                    // tab is highlighted.
+                    if (_selectedIndex > -1 && _selectedIndex < ItemsSource.Count)
+                        HighlightSelectedDots(_selectedIndex);
+                    else
+                        HighlightFirstDot();
                 }
             }
             catch (Exception ex) { }
