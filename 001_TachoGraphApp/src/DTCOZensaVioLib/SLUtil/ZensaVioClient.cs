@@ -180,13 +180,13 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 					App.OnStartBglistner = false;
 					// A listener that registers late is told about the current state straight
 					// away. Here state 2 or 3 counts as connected, and state 3 as also having an
-					// open session. This block and the one in the foreground branch dereference
-					// the manager without a null check.
-					if (mManager.State == 2 || mManager.State == 3)
+					// open session. This block and the one in the foreground branch do nothing
+					// when there is no manager.
+					if (mManager != null && (mManager.State == 2 || mManager.State == 3))
 					{
 						((ZensaVioListener)mListener[1]).ConnectionEstablished(this);
 					}
-					if (mManager.State == 3)
+					if (mManager != null && mManager.State == 3)
 					{
 						((ZensaVioListener)mListener[1]).SessionOpened(this, mManager.SessionId);
 					}
@@ -206,11 +206,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 			{
 				ConsoleManager.WriteLine("Add Listner in via ViewModel");
 				mListener[0] = lst;
-				if (mManager.State == 2 || mManager.State == 3)
+				if (mManager != null && (mManager.State == 2 || mManager.State == 3))
 				{
 					((ZensaVioListener)mListener[0]).ConnectionEstablished(this);
 				}
-				if (mManager.State == 3)
+				if (mManager != null && mManager.State == 3)
 				{
 					((ZensaVioListener)mListener[0]).SessionOpened(this, mManager.SessionId);
 				}
