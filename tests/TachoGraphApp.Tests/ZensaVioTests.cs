@@ -11,9 +11,9 @@ namespace TachoGraphApp.Tests
         {
             var request = ZensaVioMessage.SessionGetToken("123456");
             request.Finish();
-            // Interface 4, no token yet, length 7: the get-token code and the six PIN digits; the
-            // seventh PIN byte falls on the checksum.
-            Assert.Equal(new byte[] { 4, 0xFF, 0xFF, 0, 7, 0, 0x31, 0x32, 0x33, 0x34, 0x35, 0x36, 0x04 }, request.Data.Select(b => (byte)b));
+            // Interface 4, no token yet, length 8: the get-token code and seven PIN bytes, the six
+            // digits padded with '0'.
+            Assert.Equal(new byte[] { 4, 0xFF, 0xFF, 0, 8, 0, 0x31, 0x32, 0x33, 0x34, 0x35, 0x36, 0x30, 0x3B }, request.Data.Select(b => (byte)b));
             Assert.True(request.Valid);
 
             var damaged = new ZensaVioMessage(request.Data);

@@ -273,7 +273,7 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
         {
             // Token 255 is used while no session token exists yet. The payload is the command byte
             // plus 7 PIN bytes.
-            var msg = new ZensaVioMessage(IFACE_SESSION_HANDLING, 255, 7);
+            var msg = new ZensaVioMessage(IFACE_SESSION_HANDLING, 255, 8);
             var c = StringHelper.GetBytes(pin);
 
             msg.PutData(0, SESSION_GET_TOKEN);
