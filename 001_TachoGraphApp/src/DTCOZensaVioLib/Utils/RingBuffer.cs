@@ -28,9 +28,16 @@ namespace TachoGraphApp.DTCOZensaVioLib.Utils
 
         public virtual int read(Stream inp)
         {
-            // Appends at mLength without wrapping, so it is only valid while mPos is 0; otherwise
-            // it would overwrite or misplace data.
-            int n = inp.Read((byte[])(Array)mBuffer, mLength, mBuffer.Length - mLength);
+            // Appends into the contiguous free run after the unread data, wrapping like the other
+            // overloads.
+            int pos = mPos + mLength;
+            int len = mCapacity - pos;
+            if (pos >= mCapacity)
+            {
+                pos -= mCapacity;
+                len = mPos - pos;
+            }
+            int n = inp.Read((byte[])(Array)mBuffer, pos, len);
             mLength += n;
             return mLength;
         }
@@ -118,7 +125,7 @@ namespace TachoGraphApp.DTCOZensaVioLib.Utils
                 {
                     // Relies on Stream.Length, so the stream must support it; otherwise the
                     // exception path returns NO_DATA.
-                    while (inp.Length == 0 && timeout > 0)
+                    while (inp.Length <= inp.Position && timeout > 0)
                     {
                         Thread.Sleep(100);
                         timeout -= 100;
@@ -142,7 +149,7 @@ namespace TachoGraphApp.DTCOZensaVioLib.Utils
                     n = TIMEOUT;
                     // With no data after the timeout n stays TIMEOUT, which ends the loop with
                     // that code.
-                    if (inp.Length > 0)
+                    if (inp.Length > inp.Position)
                         n = inp.Read((byte[])(Array)mBuffer, pos, len);
 
                     if (n < 0)
@@ -208,7 +215,7 @@ namespace TachoGraphApp.DTCOZensaVioLib.Utils
             {
                 // Stops waiting early once the socket disconnects, which is reported as NO_DATA
                 // rather than TIMEOUT.
-                while (inp.Length == 0 && timeout > 0 && sock.Connected)
+                while (sock.Available == 0 && timeout > 0 && sock.Connected)
                 {
                     Thread.Sleep(100);
                     timeout -= 100;
@@ -216,7 +223,7 @@ namespace TachoGraphApp.DTCOZensaVioLib.Utils
 
                 if (!sock.Connected)
                     n = NO_DATA;
-                else if (inp.Length > 0)
+                else if (sock.Available > 0)
                     n = inp.Read((byte[])(Array)mBuffer, pos, len);
             }
             catch (Exception)
@@ -259,10 +266,10 @@ namespace TachoGraphApp.DTCOZensaVioLib.Utils
                 // in next read we read from beginning
                 len = mCapacity - pos;
             }
-            // minSize is capped to the contiguous free run, since one Read cannot fill past the
-            // array end or into unread data.
-            if (minSize > len)
-                minSize = len;
+            // minSize is capped to the buffered data plus the contiguous free run, since one Read
+            // cannot fill past the array end or into unread data.
+            if (minSize > mLength + len)
+                minSize = mLength + len;
 
             n = TIMEOUT;
             try
@@ -284,9 +291,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.Utils
                         // in next read we read from beginning
                         len = mCapacity - pos;
                     }
-                    // Blocks on the stream with no timeout; a Read of 0 (closed stream) keeps the
-                    // loop spinning.
+                    // Blocks on the stream with no timeout; a Read of 0 (closed stream) ends the
+                    // loop with NO_DATA.
                     n = inp.Read((byte[])(Array)mBuffer, pos, len);
+                    if (n == 0)
+                        return NO_DATA;
 
                     if (n < 0)
                     {
