@@ -79,7 +79,8 @@ namespace TachoGraphApp.GraphUserControls
            typeof(double),
            typeof(CircularStroke),
             defaultValue: null,
-            BindingMode.TwoWay);
+            BindingMode.TwoWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((CircularStroke)bindable).canvas.InvalidateSurface());
 
         public static BindableProperty GaugeStrokeCapProperty = BindableProperty.Create(nameof(GaugeStrokeCap),
            typeof(SKStrokeCap),
