@@ -127,7 +127,15 @@ namespace TachoGraphApp.GraphUserControls
        returnType: typeof(List<ManualEntryGraphDataSourceModel>),
        declaringType: typeof(CurvedHorizontalProgressBar),
        defaultValue: null,
-       defaultBindingMode: BindingMode.TwoWay);
+       defaultBindingMode: BindingMode.TwoWay,
+       propertyChanged: (bindable, oldValue, newValue) =>
+       {
+           var bar = (CurvedHorizontalProgressBar)bindable;
+           var list = newValue as List<ManualEntryGraphDataSourceModel>;
+           bar.ClearGraph();
+           if (list != null && list.Count > 0)
+               bar.DrawGraph();
+       });
 
 
       
