@@ -66,12 +66,12 @@ namespace TachoGraphApp.GraphUserControls
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        // Width is End times the screen width in pixels. Zero or negative End
-                        // still gets a 0.5 sliver so its column keeps its place. End 0.25 on a
-                        // 1080-pixel screen gives 270.
+                        // Width is End times the screen width in device-independent units. Zero or
+                        // negative End still gets a 0.5 sliver so its column keeps its place. End
+                        // 0.25 on a 1080-pixel screen at density 3 gives 90.
                         var abc = element.End <= 0
                             ? 0.5
-                            : element.End * DeviceDisplay.MainDisplayInfo.Width;
+                            : element.End * DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
                           boxView = new BoxView
                         {
                             Color = element.Color.ToFormsColor(),
@@ -120,7 +120,7 @@ namespace TachoGraphApp.GraphUserControls
         }
 
         /// <summary>
-        /// Only the columns are removed; children added by DrawBar stay in the grid.
+        /// The columns and the children added by DrawBar are removed from the grid.
         /// </summary>
         void ClearControl()
         {
@@ -130,6 +130,7 @@ namespace TachoGraphApp.GraphUserControls
                 {
                     gridRoot.ColumnDefinitions.Remove(element);
                 }
+                gridRoot.Children.Clear();
             }
             catch (Exception ex)
             {

@@ -36,21 +36,23 @@ namespace Xamarin.Essentials
 
     public readonly struct DisplayInfo
     {
-        public DisplayInfo(double width, double height, DisplayOrientation orientation)
+        public DisplayInfo(double width, double height, double density, DisplayOrientation orientation)
         {
             Width = width;
             Height = height;
+            Density = density;
             Orientation = orientation;
         }
         public double Width { get; }
         public double Height { get; }
+        public double Density { get; }
         public DisplayOrientation Orientation { get; }
     }
 
     public static class DeviceDisplay
     {
         /// <summary>The text screen stands for a phone held upright.</summary>
-        public static DisplayInfo MainDisplayInfo { get; set; } = new DisplayInfo(1080, 1920, DisplayOrientation.Portrait);
+        public static DisplayInfo MainDisplayInfo { get; set; } = new DisplayInfo(1080, 1920, 3, DisplayOrientation.Portrait);
     }
 
     public static class Launcher
