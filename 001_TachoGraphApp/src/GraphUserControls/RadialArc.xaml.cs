@@ -438,7 +438,7 @@ namespace TachoGraphApp.GraphUserControls
         }
 
         //SWEEP ANGLE
-        readonly BindableProperty ArcSweepAngleProperty = BindableProperty.Create(
+        static readonly BindableProperty ArcSweepAngleProperty = BindableProperty.Create(
                    propertyName: "ArcSweepAngle",
                    returnType: typeof(double),
                    declaringType: typeof(RadialArc),
