@@ -15,17 +15,17 @@ namespace TachoGraphApp.OfflineDatabase
         public string DeviceAddress { get; set; }
         public string DevicePIN { get; set; }
 
-        private DateTime _createdOn;
+        private DateTime _createdOn = DateTime.Now;
         public DateTime CreatedOn
         {
             get
             {
                 return _createdOn;
             }
-            // The setter ignores the value passed in and stamps the current local time instead.
+            // New instances are stamped with the current local time; the setter keeps the stored value on load.
             private set
             {
-                _createdOn = DateTime.Now;
+                _createdOn = value;
             }
         }
     }
