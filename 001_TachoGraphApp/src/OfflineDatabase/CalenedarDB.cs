@@ -111,9 +111,9 @@ namespace TachoGraphApp.OfflineDatabase
                     return -1;
 
                 var conn = SQLiteHelper.GetSQLiteAsyncConnection();
-                // "3,7" becomes DELETE FROM CalendarDataTable WHERE ID IN (3,7). The return value
+                // "3,7" becomes DELETE FROM CalendarData WHERE ID IN (3,7). The return value
                 // is the number of rows removed.
-                string query = "DELETE FROM CalendarDataTable WHERE ID IN (" + string.Join(",", idList) + ")";
+                string query = "DELETE FROM CalendarData WHERE ID IN (" + string.Join(",", idList) + ")";
 
                 return await conn.ExecuteAsync(query);
             }
