@@ -196,7 +196,7 @@ namespace TachoGraphApp.OfflineDatabase
                 if (idList.Any(s => !long.TryParse(s, out _)))
                     return -1;
 
-                string query = "DELETE FROM ManualEntryTable WHERE ID IN (" + string.Join(",", idList) + ")";
+                string query = "DELETE FROM ManualEntry WHERE ID IN (" + string.Join(",", idList) + ")";
                 return await SQLiteHelper.GetSQLiteAsyncConnection().ExecuteAsync(query);
             }
             catch (Exception ex)
