@@ -268,13 +268,12 @@ namespace TachoGraphApp.OfflineDatabase
                     return recordList;
 
                 // A reminder is overdue when it is enabled, its date is on or before the given
-                // moment and its time is earlier than the given hour and minute. The time test
-                // ignores the date, so a reminder from an earlier day set later in the day is not
-                // matched.
+                // moment and either its date is an earlier day or its time is earlier than the
+                // given hour and minute.
                 return recordList.Where(r =>
                                         (r.IsEnabled)
                                         && (r.RDate <= dateTime)
-                                        && (r.RTime < new TimeSpan(dateTime.Hour, dateTime.Minute, 0))).ToList();
+                                        && (r.RDate.Date < dateTime.Date || r.RTime < new TimeSpan(dateTime.Hour, dateTime.Minute, 0))).ToList();
             }
 
             catch (Exception ex)
