@@ -139,7 +139,7 @@ namespace TachoGraphApp.OfflineDatabase
                     SQLiteConnection.DropTableAsync<QUARIREXCounterReminder>().Wait();
                     SQLiteConnection.DropTableAsync<HMISession>().Wait();
                     SQLiteConnection.DropTableAsync<OnlineUserInfo>().Wait();
-                    SQLiteConnection.DropTableAsync<OnlineUserInfo>().Wait();
+                    SQLiteConnection.DropTableAsync<TGMessage>().Wait();
                     SQLiteConnection.DropTableAsync<VehicleCheckData>().Wait();
                 }
             }
