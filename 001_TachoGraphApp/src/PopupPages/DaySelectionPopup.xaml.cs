@@ -59,8 +59,8 @@ namespace TachoGraphApp.PopupPages
                 // and MaximumDate stay at their defaults.
                 dtpSelecteddate.MinimumDate = odt;
                 dtpSelecteddate.MaximumDate = ndt;
-                // Setting the date here may raise DateSelected; if the value is unchanged,
-                // SelectedPrintoutDateLong stays 0 until the user picks a day.
+                // Setting the date here may raise DateSelected; SelectedPrintoutDateLong is
+                // also set from the picker's shown date below.
                 dtpSelecteddate.Date = ndt;
             }
             else
@@ -69,6 +69,7 @@ namespace TachoGraphApp.PopupPages
                 dtpEndDate.Text = DateTime.Now.ToString(Utility.GetDeviceShortDateFormat(), CultureInfo.CurrentCulture);
                 dtpSelecteddate.Date = DateTime.Now;
             }
+            SelectedPrintoutDateLong = (long)dtpSelecteddate.Date.Date.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds;
             frmLocal.IsEnabled = true;
             frmUTC.IsEnabled = false;
             // "01" matches the UTC branch's value, yet the local frame is left enabled and the UTC
