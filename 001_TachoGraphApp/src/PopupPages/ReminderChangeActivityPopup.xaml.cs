@@ -33,7 +33,7 @@ namespace TachoGraphApp.PopupPages
                     {
                         // The "Label" title counts as no title, so cancelling after it clears the
                         // title instead of restoring "Label".
-                        if (reminderModel.RTitle.Equals("Label"))
+                        if ("Label".Equals(reminderModel.RTitle))
                             old_text = string.Empty;
                         else
                             old_text = reminderModel.RTitle;
