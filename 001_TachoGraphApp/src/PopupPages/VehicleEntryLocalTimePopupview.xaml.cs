@@ -151,7 +151,7 @@ namespace TachoGraphApp.PopupPages
             {
                 IsMinusClicked = true; IsPlusClicked = !IsMinusClicked;
                 strCommand = "2EF90D7D";
-                currentDateTime = this.CurrentDateTime.ToLocalTime();
+                currentDateTime = this.CurrentDateTime.AddMinutes(-30).ToLocalTime();
 
                 var Date = currentDateTime.ToString(Utilities.Utility.GetDeviceShortDateFormat(), CultureInfo.CurrentCulture);
                 var Time = currentDateTime.ToString(Utilities.Utility.GetDisplayDeviceShortTimeFromatWithAMPM(), CultureInfo.CurrentCulture);
