@@ -96,6 +96,7 @@ namespace TachoGraphApp.PopupPages
                 // each other, so the same adjustment cannot be applied twice in a row.
                 if (!IsMinusClicked)
                 {
+                    UpdateTime(CurrentTimeDtco);
                     IsMinusClicked = true;
                     EnableDisableConfirm(true);
                     add1.Source = "img_circle_enabled";
@@ -168,6 +169,7 @@ namespace TachoGraphApp.PopupPages
             {
                 if (!IsPlusClicked)
                 {
+                    UpdateTime(CurrentTimeDtco);
                     IsPlusClicked = true;
                     EnableDisableConfirm(true);
                     minus1.Source = "img_circle_enabled";
