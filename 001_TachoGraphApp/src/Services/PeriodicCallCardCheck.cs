@@ -742,6 +742,7 @@ namespace TachoGraphApp.Services
                     }
                     else
                     {
+                        commandStatus = command == "3103F0000100" ? 1 : command == "3103F0000200" ? 2 : command == "3103F0000300" ? 3 : 0;
                         if (App.SlClient != null)
                             App.SlClient.Send(App.SlClient.KlineRequest(DTCOCommandConstants.DTCOTimeStamp), ZensaVioSubtype.Control);
                     }
@@ -776,11 +777,10 @@ namespace TachoGraphApp.Services
             {
                 App.IsBglistner = false;
 
-                if (ZensaVioClient.mListener.Count > 0 && ZensaVioClient.mListener[0] != null)
+                if (ZensaVioClient.mListener.Count > 1 && ZensaVioClient.mListener[0] != null)
                 {
-                    // Removes the listener at index 1 and re-adds the one at index 0. This assumes
-                    // the list holds at least two entries whenever index 0 is non-null. With only
-                    // one entry, indexing [1] throws.
+                    // Removes the listener at index 1 and re-adds the one at index 0. This runs
+                    // only when the list holds at least two entries.
                     App.SlClient.RemoveZensaVioListener(ZensaVioClient.mListener[1]);
                     // The mode saved in SessionOpened is restored before the previous listener
                     // resumes. LastMode is then cleared, so a second call restores nothing.
