@@ -137,9 +137,11 @@ namespace TachoGraphApp.SyncManager
             catch (Exception ex)
             {
                 ConsoleManager.WriteLine($"{ex}");
+                vResult = new Dictionary<string, object>();
+                vResult.Add("ERROR", APIError.GetError(ErrorCode.INVALID_RESPONSE));
             }
 
-            // Exceptions are logged, not rethrown. vResult may then be null or partly filled.
+            // Exceptions are logged, not rethrown. vResult then carries an INVALID_RESPONSE error.
             return vResult;
         }
 
