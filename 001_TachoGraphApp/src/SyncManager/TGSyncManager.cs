@@ -77,7 +77,14 @@ namespace TachoGraphApp.SyncManager
                     }
 
                     VehicleCheckDataSyncManager syncManager = new VehicleCheckDataSyncManager();
-                    _ = await syncManager.SyncContent(cancellationTokenSource.Token).ConfigureAwait(false);
+                    try
+                    {
+                        _ = await syncManager.SyncContent(cancellationTokenSource.Token).ConfigureAwait(false);
+                    }
+                    catch (Exception ex)
+                    {
+                        ConsoleManager.WriteLine($"{ex}");
+                    }
                 }
             }
         }
