@@ -163,6 +163,10 @@ namespace TachoGraphApp.SyncManager
                     // Writes back the failed images so a later run retries them.
                     PreferencesUtil.VehicleCheckImageData = JsonConvert.SerializeObject(VCImageList);
                 }
+                else
+                {
+                    PreferencesUtil.VehicleCheckImageData = string.Empty;
+                }
             }
             catch (Exception ex)
             {
