@@ -14,12 +14,14 @@ namespace TachoGraphApp.Utilities.DTCOUtilities
         public static double GetDTCOVersion()
         {
             string VersionValue;
+            string numericVersion = string.Empty;
             try
             {
                 // Parts 1 and 2 form the numeric version and part 3 picks a letter suffix; part 3
                 // of 43 depends on part 1.
                 string versionPart1 = PreferencesUtil.DTCOVersionPart1;
                 VersionValue = versionPart1 + "." + PreferencesUtil.DTCOVersionPart2;
+                numericVersion = VersionValue;
                 string versionPart3 = PreferencesUtil.DTCOVersionPart3;
                 if (versionPart3.Equals("19") || versionPart3.Equals("13") || versionPart3.Equals("39"))
                 {
@@ -53,7 +55,8 @@ namespace TachoGraphApp.Utilities.DTCOUtilities
             {
                 VersionValue = string.Empty;
             }
-            return Convert.ToDouble(VersionValue);
+            double.TryParse(numericVersion, NumberStyles.Float, CultureInfo.InvariantCulture, out double version);
+            return version;
         }
         public static bool IsDTCO3AndAbove()
         {
@@ -186,10 +189,9 @@ namespace TachoGraphApp.Utilities.DTCOUtilities
                 sbyte[] firstnamesbyte = new sbyte[35];
                 sbyte[] lastnamesbyte = new sbyte[35];
 
-                // The code page is parsed as decimal text, not hex, so "10" means 10 and a pair
-                // such as "0A" throws and returns empty.
-                int firstnamecodepage = int.Parse(replyData.Substring(6, 2));
-                int lastnamecodepage = int.Parse(replyData.Substring(78, 2));
+                // The code page is parsed as a hex byte, so "0A" means 10.
+                int firstnamecodepage = int.Parse(replyData.Substring(6, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+                int lastnamecodepage = int.Parse(replyData.Substring(78, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
 
                 string firstnameEncoding;
                 string lastnameEncoding;
