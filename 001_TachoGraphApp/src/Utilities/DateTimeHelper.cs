@@ -58,7 +58,7 @@ namespace TachoGraphApp.Utilities
 
         public static DateTime GetDefaultDateFromTicks()
         {
-            return new DateTime(CurrentUnixTimeMillis());
+            return GetDateFromTicks(CurrentUnixTimeMillis());
         }
 
         public static string GetUTCStringDateFromTicks(long ticks)
@@ -269,7 +269,7 @@ namespace TachoGraphApp.Utilities
                 catch (Exception)
                 {
                 }
-                return date.Ticks + 604800000L;
+                return date.AddDays(7).Ticks;
             }
         }
 
