@@ -498,8 +498,7 @@ namespace ZensaVioDevice
 
         static string SessionId(uint ts74, uint ts30, uint token)
         {
-            string Even(string s) => s.Length % 2 == 0 ? s : "0" + s;
-            return Even((ts74 ^ token).ToString("x")) + Even((ts30 ^ token).ToString("x"));
+            return (ts74 ^ token).ToString("x8") + (ts30 ^ token).ToString("x8");
         }
 
         /// <summary>The last 4 bytes are the CRC of the bytes before them followed by the session id.</summary>

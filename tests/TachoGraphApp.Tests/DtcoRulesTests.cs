@@ -53,6 +53,15 @@ namespace TachoGraphApp.Tests
             Assert.Equal("D  DF00001234567800", DTCOHelper.ReturnCardNumber("62F916" + Hex("D  DF00001234567800")));
         }
 
+        [Fact]
+        public void EachHalfOfTheRemoteSessionIdKeepsItsEightHexDigits()
+        {
+            // The two DTCO time stamps XOR the pairing token; here the first half starts with a
+            // zero byte and the second is all zeros.
+            new HMIUtility(Util.HexToBin("12AB0000"), Util.HexToBin("12345678"));
+            Assert.Equal("009f567800000000", HMIUtility.GetSessionId("12345678"));
+        }
+
         static void Version(string part1, string part2, string part3)
         {
             PreferencesUtil.DTCOVersionPart1 = part1;

@@ -69,7 +69,7 @@ namespace TachoGraphApp.Utilities
                 }
             }
 
-            string hex74 = decimal74.ToString("x");
+            string hex74 = decimal74.ToString("x8");
             if ((hex74.Length % 2) != 0)
             {
                 hex74 = "0" + hex74;
@@ -89,7 +89,7 @@ namespace TachoGraphApp.Utilities
                 }
             }
 
-            string hex30 = decimal30.ToString("x");
+            string hex30 = decimal30.ToString("x8");
             if (hex30.Length % 2 != 0)
             {
                 hex30 = "0" + hex30;
