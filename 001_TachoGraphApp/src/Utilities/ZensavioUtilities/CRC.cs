@@ -73,7 +73,7 @@ namespace TachoGraphApp.Utilities.ZensavioUtilities
             if (crcParams.reflectIn) {
                 for (int i = 0; i < length; i++) {
                     sbyte b = chunk[offset + i];
-                    curValue = crctable[((sbyte)curValue ^ b) & 255] ^ (curValue >> 8);
+                    curValue = crctable[((sbyte)curValue ^ b) & 255] ^ (long)((ulong)curValue >> 8);
                 }
             }
             else {
