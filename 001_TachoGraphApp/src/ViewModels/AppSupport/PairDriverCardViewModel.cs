@@ -24,6 +24,7 @@ namespace TachoGraphApp.ViewModels.AppSupport
     public class PairDriverCardViewModel : BaseViewModel, ZensaVioListener
     {
         private bool IsOperationRunning = true;
+        private Command startPairingCommand;
         private string token = string.Empty;
         public string Token
         {
@@ -65,7 +66,7 @@ namespace TachoGraphApp.ViewModels.AppSupport
         {
             get
             {
-                return new Command(async () =>
+                return startPairingCommand ?? (startPairingCommand = new Command(async () =>
                 {
                     // Disables the command while this run is in progress. It is re-enabled after
                     // the one-second delay at the end.
@@ -73,6 +74,7 @@ namespace TachoGraphApp.ViewModels.AppSupport
                     if (string.IsNullOrWhiteSpace(Token))
                     {
                         Utility.ShowMessage(TranslateExtension.ProvideValue("token_null"));
+                        SetOperationRunning(StartPairingCommand as Command, true);
                         return;
                     }
 
@@ -111,7 +113,7 @@ namespace TachoGraphApp.ViewModels.AppSupport
 
                     await Task.Delay(1000);
                     SetOperationRunning(StartPairingCommand as Command, true);
-                }, () => { return IsOperationRunning; });
+                }, () => { return IsOperationRunning; }));
             }
         }
 
