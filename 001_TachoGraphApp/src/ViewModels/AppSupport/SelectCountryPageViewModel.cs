@@ -103,7 +103,17 @@ namespace TachoGraphApp.ViewModels.AppSupport
             }
         }
 
-        public bool IsBeginCountry { get; set; }
+        private bool _isBeginCountry;
+
+        public bool IsBeginCountry
+        {
+            get { return _isBeginCountry; }
+            set
+            {
+                _isBeginCountry = value;
+                UpdateSelectedCountry();
+            }
+        }
 
         /// <summary>
         /// This is async void, so InitMe continues before the favourites are loaded.
