@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
 
 namespace ZensaVioDevice
 {
@@ -79,9 +80,13 @@ namespace ZensaVioDevice
             return list;
         }
 
-        /// <summary>The data of one elementary file and its 128-byte signature (zeros here).</summary>
-        static byte[] Ef(int id, byte[] data) =>
-            Cat(new[] { (byte)(id >> 8), (byte)id, (byte)0 }, Dtco.U16(data.Length), data, new[] { (byte)(id >> 8), (byte)id, (byte)1 }, Dtco.U16(128), new byte[128]);
+        /// <summary>The data of one elementary file and its 128-byte signature (here the data's SHA-1, repeated).</summary>
+        static byte[] Ef(int id, byte[] data)
+        {
+            var hash = SHA1.Create().ComputeHash(data);
+            return Cat(new[] { (byte)(id >> 8), (byte)id, (byte)0 }, Dtco.U16(data.Length), data, new[] { (byte)(id >> 8), (byte)id, (byte)1 }, Dtco.U16(128),
+                Enumerable.Range(0, 128).Select(i => hash[i % hash.Length]).ToArray());
+        }
 
         static byte[] Bcd(int v) => new[] { (byte)(v / 1000 % 10 << 4 | v / 100 % 10), (byte)(v / 10 % 10 << 4 | v % 10) };
 

@@ -785,8 +785,8 @@ namespace TachoGraphApp.ViewModels.DriverCardDownload
                 for (int x = 0; x < PreferencesUtil.CalendarData.Length / 2; x++)
                 {
                     GlobalResource.Current.ProgressValue += progressVal;
-                    // The strict > skips the final byte pair, so that byte stays 0.
-                    if (PreferencesUtil.CalendarData.Length > (x * 2 + 2))
+                    // The check keeps each two-char read inside the string, final pair included.
+                    if (PreferencesUtil.CalendarData.Length >= (x * 2 + 2))
                     {
                         string resultString = PreferencesUtil.CalendarData.Substring(x * 2, 2);
                         if (!string.IsNullOrWhiteSpace(resultString))
@@ -802,13 +802,15 @@ namespace TachoGraphApp.ViewModels.DriverCardDownload
                 var newString = new string(PreferencesUtil.DriverCardNumber.Where(c => char.IsDigit(c)).ToArray());
                 // The file name is built as C_<DTCO time>_<first initial>_<last name>_<first 14
                 // digits of card number>.DDD. Substring throws when fewer than 14 digits or no
-                // first name are present, and the catch below only logs the exception.
+                // first name are present, and the catch below marks the upload as failed.
                 var DCDFileName = "C_" + dateTime + "_" + PreferencesUtil.DriverFirstName.Substring(0, 1) + "_" + PreferencesUtil.DriverLastName + "_" + newString.Substring(0, 14) + ".DDD";
                 await Task.Run(() => AuthenicateUser(DCDFileName, CalendarData)).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
                 ConsoleManager.WriteLine(string.Format("{0}", ex));
+                SetCardDownloadingFailed();
+                Utility.ShowMessage(TranslateExtension.ProvideValue("dc_fail"), null);
             }
         }
 
@@ -972,6 +974,7 @@ namespace TachoGraphApp.ViewModels.DriverCardDownload
             }
             //Sending transfer file request
             int Status = 1;
+            bool blockFailed = false;
             int DataPerBlockSize = 0;
             int CalendarDataLength = CalendarData.Length;
             // The block count is rounded up. For example, with a block size of 1000 and 2500
@@ -1010,15 +1013,16 @@ namespace TachoGraphApp.ViewModels.DriverCardDownload
                         continue;
 
                     Status = 1;
+                    blockFailed = true;
                     break;
                 }
                 // This assumes the loop ran to the end, so the offset points just past the last
-                // full block. After an early break, the tail is sent from the wrong offset.
+                // full block. After an early break, the tail is not sent.
                 DataPerBlockSize += ZensavioConstants.DATA_BYTE_SIZE;
                 int RemainingDataCount = CalendarDataLength - DataPerBlockSize;
                 // When the data fills whole blocks, nothing is left over, and Status is still the
                 // loop's result.
-                if (RemainingDataCount > 0)
+                if (RemainingDataCount > 0 && !blockFailed)
                 {
                     var bArray = new byte[RemainingDataCount];
                     int i = 0;
