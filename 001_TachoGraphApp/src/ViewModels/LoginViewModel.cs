@@ -97,6 +97,11 @@ namespace TachoGraphApp.ViewModels
             {
                 try
                 {
+                    if (!await ValidateInputs())
+                    {
+                        return;
+                    }
+
                     if (PreferencesUtil.AppConnectionType != ConnectionType.ONLINE)
                     {
                         var licence = PreferencesUtil.IsLicenceAgreed;
@@ -148,7 +153,7 @@ namespace TachoGraphApp.ViewModels
                         PreferencesUtil.MessageLastReadDate = popupLastReadDate;
                     }
                     Services.BackgroundAggregatorService.StopBackgroundService();
-                    await Messaging.HeartBeatViewModel.Instance.StopTimer(false).ConfigureAwait(false);
+                    await Messaging.HeartBeatViewModel.Instance.StopTimer(false);
                     App.UserInfo = null;
                     PreferencesUtil.OnlineUserJsonStr = string.Empty;
                     PreferencesUtil.AppConnectionType = ConnectionType.OFFLINE;
