@@ -106,7 +106,7 @@ namespace TachoGraphApp.ViewModels.Reminder
 					// Truncates to whole minutes, since 600*1000000 ticks is 60 s. For example,
 					// 08:30:45 becomes 08:30:00. RDate keeps the seconds it was given.
 					reminder.RTime = new TimeSpan((selected_time.Ticks) - (selected_time.Ticks % (600 * 1000000)));
-					await QUARIREXCounterReminderDB.InsertRecordAsync(reminder).ConfigureAwait(false);
+					await QUARIREXCounterReminderDB.InsertRecordAsync(reminder).ConfigureAwait(true);
 					if (reminderManager == null)
 					{
 						reminderManager = DependencyService.Get<IReminder>();
@@ -138,7 +138,7 @@ namespace TachoGraphApp.ViewModels.Reminder
 
 						}
 						reminder.RTime = new TimeSpan((reminder.RTime.Ticks) - (reminder.RTime.Ticks % (600 * 1000000)));
-						await QUARIREXCounterReminderDB.UpdateRecordAsync(reminder).ConfigureAwait(false);
+						await QUARIREXCounterReminderDB.UpdateRecordAsync(reminder).ConfigureAwait(true);
                         // A change to the title only is pushed to the platform reminder on iOS
                         // alone. On other platforms the scheduled reminder is left untouched.
                         if (reminder.IsOnlyTitleChange)
