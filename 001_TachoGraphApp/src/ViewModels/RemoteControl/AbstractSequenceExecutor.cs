@@ -561,6 +561,10 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                                     {
                                     }
                                 }
+                                if (currNode == nextNode)
+                                {
+                                    break;
+                                }
 
                             }
                             else
