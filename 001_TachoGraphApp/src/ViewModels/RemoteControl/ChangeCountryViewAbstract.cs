@@ -114,10 +114,10 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                     {
                         if (_searchBarText.Length >= 3)
                         {
-                            // This filters the current CountriesList, which may already be
-                            // filtered. After a search with no match the full list comes back from
+                            // This filters the full list kept in _tempCountriesList. After a
+                            // search with no match the full list comes back from
                             // _tempCountriesList.
-                            var lst = CountriesList.Where(w => w.CountryName.ToLower().StartsWith(_searchBarText.ToLower(), StringComparison.Ordinal)).ToList();
+                            var lst = _tempCountriesList.Where(w => w.CountryName.ToLower().StartsWith(_searchBarText.ToLower(), StringComparison.Ordinal)).ToList();
                             var countriesDis = new ObservableCollection<CountriesListModel>(lst);
                             if (lst.Count > 0)
                             {
