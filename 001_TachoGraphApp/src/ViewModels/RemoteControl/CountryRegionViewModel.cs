@@ -70,7 +70,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                     {
                         if (_searchBarText.Length >= 3)
                         {
-                            var lst = RegionsList.Where(w => w.RegionName.ToLower().StartsWith(_searchBarText.ToLower(), StringComparison.Ordinal)).ToList();
+                            var lst = _tempRegionsList.Where(w => w.RegionName.ToLower().StartsWith(_searchBarText.ToLower(), StringComparison.Ordinal)).ToList();
                             if (lst.Count > 0)
                             {
                                 RegionsList = lst;
