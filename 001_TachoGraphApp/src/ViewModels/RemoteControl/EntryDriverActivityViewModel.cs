@@ -143,11 +143,13 @@ namespace TachoGraphApp.ViewModels.RemoteControl
         {
         }
 
+        Command _beginCountryCommand;
+
         public ICommand BeginCountryCommand
         {
             get
             {
-                return new Command(async (command) =>
+                return _beginCountryCommand ?? (_beginCountryCommand = new Command(async (command) =>
                 {
                     EnableChangeBeginCountryCommand(false);
                     // The same page type serves both selections. The flag is true for the begin
@@ -158,7 +160,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 }, (command) =>
                 {
                     return IsCommandEnabled;
-                });
+                }));
             }
         }
 
