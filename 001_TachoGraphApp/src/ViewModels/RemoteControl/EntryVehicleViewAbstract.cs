@@ -50,6 +50,10 @@ namespace TachoGraphApp.ViewModels.RemoteControl
         public string replyData;
         bool IsCommandEnabled = true;
         public bool IsDTCO3AndAbove;
+        private Command _outBeginOutEndCommand;
+        private Command _ferryTrainCommand;
+        private Command _localTimeCommand;
+        private Command _utcTimeCommand;
 
         private string _outBeginEndText;
         private string _outBeginEndImageSource;
@@ -97,7 +101,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
         {
             get
             {
-                return new Command(async (command) =>
+                return _outBeginOutEndCommand ?? (_outBeginOutEndCommand = new Command(async (command) =>
                 {
                     EnableOutBeginOutEndCommand(false);
                     // Newer devices first get a card check, with the condition applied afterwards
@@ -176,7 +180,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 }, (command) =>
                 {
                     return IsCommandEnabled;
-                });
+                }));
             }
         }
 
@@ -193,7 +197,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
         {
             get
             {
-                return new Command(async (command) =>
+                return _ferryTrainCommand ?? (_ferryTrainCommand = new Command(async (command) =>
                 {
                     EnableFerryTrainCommand(false);
 
@@ -240,7 +244,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 }, (command) =>
                 {
                     return IsCommandEnabled;
-                });
+                }));
             }
         }
 
@@ -257,7 +261,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
         {
             get
             {
-                return new Command(async (command) =>
+                return _localTimeCommand ?? (_localTimeCommand = new Command(async (command) =>
                 {
                     EnableLocalTimeCommand(false);
                     dateTimeDtco = true;
@@ -313,7 +317,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 }, (command) =>
                 {
                     return IsCommandEnabled;
-                });
+                }));
             }
         }
 
@@ -330,7 +334,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
         {
             get
             {
-                return new Command(async (command) =>
+                return _utcTimeCommand ?? (_utcTimeCommand = new Command(async (command) =>
 
                 {
                     EnableUTCTimeCommand(false);
@@ -380,7 +384,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 }, (command) =>
                 {
                     return IsCommandEnabled;
-                });
+                }));
             }
         }
 
