@@ -276,9 +276,9 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow22
                 {
                     if (iface == (KLINE_INTERFACE_ID))
                     {
-                        // This compares GET_WAY_CODE_SUCCESS with the literal 0. The branch taken
-                        // depends on that constant, not on the error argument.
-                        if (GatewayAppErrorCode.GET_WAY_CODE_SUCCESS == Convert.ToInt32("00", 16))
+                        // Blank error text is treated as success. Otherwise the error argument is
+                        // parsed as hex and compared with GET_WAY_CODE_SUCCESS.
+                        if (String.IsNullOrWhiteSpace(error) || (GatewayAppErrorCode.GET_WAY_CODE_SUCCESS == Convert.ToInt32(error, 16)))
                         {
 
                             if (data.Length >= 6)
