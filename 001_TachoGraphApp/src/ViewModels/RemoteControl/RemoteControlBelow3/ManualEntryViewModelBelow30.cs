@@ -790,12 +790,12 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
         {
             try
             {
-                // Kept in a field rather than a local variable. A second message arriving before
-                // the queued lambda runs overwrites it.
-                replyData = msg.ToHexString();
+                // Copied into a local variable, so each queued lambda works on its own message.
+                string hexReply = msg.ToHexString();
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    replyData = hexReply;
                     if (!string.IsNullOrEmpty(replyData))
                     {
                         // Drops the first 10 hex characters and the last 2. For example, a
@@ -2065,9 +2065,9 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
                         {
                             foreach (ManualEntry offline_entry in DBManualModelEntries)
                             {
-                                // Strict comparisons are used here, so an entry that only touches
-                                // the new start is not counted as containing it.
-                                if (offline_entry.StartDateTime < currentEntry.StartDateTime && currentEntry.StartDateTime < offline_entry.EndDateTime)
+                                // The entry's end is inclusive, so an entry ending exactly at the
+                                // new start is counted as containing it.
+                                if (offline_entry.StartDateTime < currentEntry.StartDateTime && currentEntry.StartDateTime <= offline_entry.EndDateTime)
                                 {
                                     isStartTime = true;
                                     if (offline_entry.ActivityType != currentEntry.ActivityType)
@@ -2192,7 +2192,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
                             // and a different-type tail is re-inserted after the new end.
                             foreach (ManualEntry entry in DBManualModelEntries)
                             {
-                                if (entry.StartDateTime < currentEntry.EndDateTime && currentEntry.EndDateTime < entry.EndDateTime)
+                                if (entry.StartDateTime < currentEntry.EndDateTime && currentEntry.EndDateTime <= entry.EndDateTime)
                                 {
                                     if (entry.ActivityType != currentEntry.ActivityType)
                                     {
@@ -2802,11 +2802,13 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
         /// more than 5 distinct start countries. Both counts are taken before the new entry is
         /// added.
         /// </summary>
-        public ICommand SaveCommand => new Command(async () =>
+        Command _saveCommand;
+
+        public ICommand SaveCommand => _saveCommand ?? (_saveCommand = new Command(async () =>
         {
             try
             {
-                EnableSaveCommand(SaveCommand as Command, true);
+                EnableSaveCommand(SaveCommand as Command, false);
                 if (string.IsNullOrEmpty(BeginCountry))
                 {
                     Utility.ToastLong(TranslateExtension.ProvideValue("add_activity_begin_country_not_found"));
@@ -2848,12 +2850,15 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
             catch (Exception)
             {
             }
-            await Task.Delay(TimeSpan.FromSeconds(2));
-            EnableSaveCommand(SaveCommand as Command, true);
+            finally
+            {
+                await Task.Delay(TimeSpan.FromSeconds(2));
+                EnableSaveCommand(SaveCommand as Command, true);
+            }
         }, () =>
         {
             return IsCommandEnabled;
-        });
+        }));
 
         void EnableSaveCommand(Command command, bool _IsCommandEnabled)
         {
