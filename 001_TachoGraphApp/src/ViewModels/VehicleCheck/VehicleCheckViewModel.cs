@@ -1008,8 +1008,13 @@ namespace TachoGraphApp.ViewModels.VehicleCheck
         /// </summary>
         public async void ChangeCurrentStatusOnClosing()
         {
-            if (!App.UserInfo.ValidateUserCard())
+            if (App.UserInfo == null)
             {
+                App.GetUserInfo();
+            }
+            if ((App.UserInfo == null) || !App.UserInfo.ValidateUserCard())
+            {
+                await Application.Current.MainPage.Navigation.PopAsync();
                 return;
             }
 
@@ -2478,12 +2483,11 @@ namespace TachoGraphApp.ViewModels.VehicleCheck
                 }
                 if (ImageUploadSecond != null)
                 {
-                    // imageStatus ends up holding the result of the last photo sent, so a failure
-                    // of the first photo is hidden if the second succeeds.
-                    imageStatus = false;
+                    // imageStatus ends up true only if every photo sent has succeeded.
+                    var firstStatus = (ImageUploadFirst == null) || imageStatus;
                     ImageUploadSecond.VehicleCheckID = model.VehicleCheckID;
                     images.Add(ImageUploadSecond);
-                    imageStatus = await DependencyService.Get<ICompressImageAndSend>().SendCompressImage(ImageUploadSecond).ConfigureAwait(false);
+                    imageStatus = await DependencyService.Get<ICompressImageAndSend>().SendCompressImage(ImageUploadSecond).ConfigureAwait(false) && firstStatus;
                 }
                 HideLoading();
 
