@@ -148,6 +148,7 @@ namespace TachoGraphApp.ViewModels.Warnings
                     // Counts run from 0 to 3, so up to four resends are made before giving up.
                     if (App.retryCount <= 3)
                     {
+                        App.retryCount++;
                         ConsoleManager.WriteLine("Resending Command - firstCommandReceive "+ firstCommandReceive);
 
                         ConsoleManager.WriteLine("Wait for 1 sec");
@@ -363,14 +364,16 @@ namespace TachoGraphApp.ViewModels.Warnings
         }
 
         /// <summary>
-        /// Stops the acknowledge flow and leaves the page on the main thread; reply mode is not
-        /// restored here.
+        /// Stops the acknowledge flow, restores the previous reply mode and leaves the page on the
+        /// main thread.
         /// </summary>
         private void ChangeListner()
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
                 IsWarningAck = false;
+                App.RMode = App.LastMode;
+                App.LastMode = ReplyMode.NULL;
                 await Application.Current.MainPage.Navigation.PopAsync(true).ConfigureAwait(false);
             });
         }
