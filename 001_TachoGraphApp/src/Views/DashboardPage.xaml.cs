@@ -186,8 +186,8 @@ namespace TachoGraphApp.Views
                 tp_reminder.HideTimePicker();
                 tp_reminder.IsVisible = false;
 
-                // With ConfigureAwait(false) the finally block may run off the main thread.
-                await Utilities.ReminderExt.SetReminder(selected_time).ConfigureAwait(false);
+                // The await resumes on the calling context, so the finally block runs on the main thread.
+                await Utilities.ReminderExt.SetReminder(selected_time);
             }
             catch (System.Exception ex)
             {
