@@ -154,15 +154,15 @@ namespace TachoGraphApp.Views
                 // timer stops already sees the app as logged out.
                 PreferencesUtil.AppConnectionType = ConnectionType.NA;
 
-                // ConfigureAwait(false) means the rest of this method may run off the UI thread;
-                // that is why the page swap below goes through InvokeOnMainThreadAsync.
-                await HeartBeatViewModel.Instance.StopTimer(true).ConfigureAwait(false);
+                // The awaits resume on the UI thread; the page swap below still goes through
+                // InvokeOnMainThreadAsync.
+                await HeartBeatViewModel.Instance.StopTimer(true);
 
                 if (App.UserInfo != null)
                 {
                     App.UserInfo = null;
                     PreferencesUtil.OnlineUserJsonStr = string.Empty;
-                    await OnlineUserInfoDB.DeleteAllRecordsAsync().ConfigureAwait(false);
+                    await OnlineUserInfoDB.DeleteAllRecordsAsync();
                 }
                  
                 // Assumes Detail is still the NavigationPage built in InitMe with a DashboardPage
