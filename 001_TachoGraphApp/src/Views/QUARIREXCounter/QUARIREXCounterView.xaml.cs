@@ -78,9 +78,9 @@ namespace TachoGraphApp.Views.QUARIREXCounter
         }
 
         /// <summary>
-        /// Order matters: InitRadialGauge creates chartData, and UpdateRadialGauge, reached through
-        /// UpdateHandleRadialArcEvent, clears it. Running the update first would throw, and the
-        /// exception would be swallowed.
+        /// Order matters: InitRadialGauge creates chartData and sets the gauge up, and
+        /// UpdateRadialGauge, reached through UpdateHandleRadialArcEvent, replaces it with a
+        /// freshly built list.
         /// </summary>
         private void InitMe()
         {
@@ -482,9 +482,9 @@ namespace TachoGraphApp.Views.QUARIREXCounter
                     radgialGaugeGraph.StartHour = DateTime.Now.Hour;
                     radgialGaugeGraph.StartMinutes = DateTime.Now.Minute;
                    
-                    // The same list instance is refilled and reassigned to DataSource, so the
-                    // control sees one list that changes in place.
-                    chartData.Clear();
+                    // A new list is built on each rebuild and then assigned to DataSource, so
+                    // the list the control is drawing is never changed in place.
+                    chartData = new LinkedList<ChartData>();
                     long totDuration = 0;
 
                     foreach (ActivityElement activityElement in predictedRadialArc)
@@ -756,11 +756,12 @@ namespace TachoGraphApp.Views.QUARIREXCounter
                         }
                     }
 
+                    LinkedList<ChartData> builtChartData = chartData;
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         // The assignment is deferred to the main thread. The list has already been
                         // filled off the UI thread when this runs from the event.
-                        radgialGaugeGraph.DataSource = chartData;
+                        radgialGaugeGraph.DataSource = builtChartData;
                     });
                 }                
             }
@@ -774,7 +775,7 @@ namespace TachoGraphApp.Views.QUARIREXCounter
         {
             try
             {
-                // Must exist before UpdateRadialGauge, which clears and refills it.
+                // Initial empty list; UpdateRadialGauge replaces it with a freshly built one.
                 chartData = new LinkedList<ChartData>();
 
                 Device.BeginInvokeOnMainThread(() => 
@@ -1141,6 +1142,7 @@ namespace TachoGraphApp.Views.QUARIREXCounter
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            BindingContext = viewModel;
             UpdateIndicator();
             // Subscribed here and removed in OnDisappearing, so a hidden page gets no updates.
             // Appearing again without disappearing first would attach the handler twice.
@@ -1158,8 +1160,8 @@ namespace TachoGraphApp.Views.QUARIREXCounter
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            // BindingContext is cleared on leave and not restored in OnAppearing, so bindings stay
-            // empty if the page instance is shown again.
+            // BindingContext is cleared on leave and restored in OnAppearing when the page
+            // instance is shown again.
             BindingContext = null;
             viewModel.UpdateQUARIREXCounterEvent -= HandleRadialArcEvent;
 
