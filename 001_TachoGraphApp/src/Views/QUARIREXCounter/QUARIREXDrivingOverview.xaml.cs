@@ -35,9 +35,9 @@ namespace TachoGraphApp.Views.QUARIREXCounter
 			// page instance are discarded.
 			viewModel.UpdateDrivingList = new List<QUARIREXCounterListModel>
 			{
-				new QUARIREXCounterListModel(Utilities.ImageResourceExtension.GetImageSource("ic_rem_daily_driving"), Title = Localisation.TranslateExtension.ProvideValue("remainingcurrentdailydrivingtime"),QUARIREXCounterListModelRowTypeEnum.RemainingCurrentDailyDrivingTime),
-				new QUARIREXCounterListModel(Utilities.ImageResourceExtension.GetImageSource("ic_rem_week_driving"), Title = Localisation.TranslateExtension.ProvideValue("remainingdrivingtimeofcurrentweek"),QUARIREXCounterListModelRowTypeEnum.RemainingDrivingTimeOfCurrentWeek),
-				new QUARIREXCounterListModel(Utilities.ImageResourceExtension.GetImageSource("ic_cum_pre_week_driving"), Title = Localisation.TranslateExtension.ProvideValue("cumulateddrivingtimepreviousandcurrentweek"),QUARIREXCounterListModelRowTypeEnum.CumulatedDrivingTimePreviousAndCurrentWeekHHMM),
+				new QUARIREXCounterListModel(Utilities.ImageResourceExtension.GetImageSource("ic_rem_daily_driving"), Localisation.TranslateExtension.ProvideValue("remainingcurrentdailydrivingtime"),QUARIREXCounterListModelRowTypeEnum.RemainingCurrentDailyDrivingTime),
+				new QUARIREXCounterListModel(Utilities.ImageResourceExtension.GetImageSource("ic_rem_week_driving"), Localisation.TranslateExtension.ProvideValue("remainingdrivingtimeofcurrentweek"),QUARIREXCounterListModelRowTypeEnum.RemainingDrivingTimeOfCurrentWeek),
+				new QUARIREXCounterListModel(Utilities.ImageResourceExtension.GetImageSource("ic_cum_pre_week_driving"), Localisation.TranslateExtension.ProvideValue("cumulateddrivingtimepreviousandcurrentweek"),QUARIREXCounterListModelRowTypeEnum.CumulatedDrivingTimePreviousAndCurrentWeekHHMM),
 				new QUARIREXCounterListModel(Utilities.ImageResourceExtension.GetImageSource("ic_rem_nxt_week_driving"), Localisation.TranslateExtension.ProvideValue("remainind_driving_time_till_next_weekly"),QUARIREXCounterListModelRowTypeEnum.RemainingDrivingTimeTillNextWeeklyRestPeriod)
 			};
 		}
