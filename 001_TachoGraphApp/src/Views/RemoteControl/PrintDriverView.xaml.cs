@@ -7,6 +7,7 @@ using TachoGraphApp.CustomLayouts.TouchEffect;
 using TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3;
 using TachoGraphApp.ViewModels.RemoteControl;
 using TachoGraphApp.Messages;
+using TachoGraphApp.DTCOZensaVioLib.SLUtil;
 
 namespace TachoGraphApp.Views.RemoteControl
 {
@@ -29,9 +30,9 @@ namespace TachoGraphApp.Views.RemoteControl
 
             if (viewModelBelow3 != null)
             {
-                // The icon starts as connected on each appearance; only a StopZensaVioResponse
-                // message turns it off.
-                viewModelBelow3.UpdateZensavioIcon(true);
+                // The icon starts from the link's state on each appearance, as a stop while the
+                // page was hidden sent no message here; a StopZensaVioResponse turns it off.
+                viewModelBelow3.UpdateZensavioIcon(App.SlClient?.mManager?.State >= (int)States.Connecting);
 
                 if (App.SlClient != null)
                 {
