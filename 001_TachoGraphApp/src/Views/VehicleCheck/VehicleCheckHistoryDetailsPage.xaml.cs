@@ -24,9 +24,8 @@ namespace TachoGraphApp.Views.VehicleCheck
                 // An empty or whitespace VRN on the stored check falls back to the view model's
                 // current VRN text.
                 txt_vrn.Text = string.IsNullOrWhiteSpace(details.VehicleCheckData.VRN) ? viewModel.VRNText : details.VehicleCheckData.VRN;
-                // OdometerValue is read through .Value, so a check with no odometer reading throws
-                // here. The ?? never applies because ToString() on a number does not return null.
-                txt_odometer.Text = details.VehicleCheckData.OdometerValue.Value.ToString() ?? "";
+                // A check with no odometer reading shows an empty odometer field.
+                txt_odometer.Text = details.VehicleCheckData.OdometerValue?.ToString() ?? "";
 
                 if (details.VehicleCheckData.UploadTime != null)
                 {
