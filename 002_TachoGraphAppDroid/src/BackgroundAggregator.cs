@@ -37,8 +37,12 @@ namespace TachoGraphApp.Droid
             MessagingCenter.Subscribe<StopLongRunningTask>(context, "StopLongRunningTask", (message) =>
             {
                 Intent stopServiceIntent = new Intent(context, typeof(MatchaBackgroundService1));
-                // Stopping without unbinding leaves the bound connection in place, so the service
-                // may stay alive while still bound.
+                // The bound connection is released before stopping, so the service can shut down.
+                if (boundServiceConnection != null)
+                {
+                    context.UnbindService(boundServiceConnection);
+                    boundServiceConnection = null;
+                }
                 context.StopService(stopServiceIntent);
             });
         }
