@@ -61,8 +61,8 @@ namespace TachoGraphApp.Droid.DependencyImplement
                 request.AddParameter("VehicleCheckID", ImageUpload.VehicleCheckID);
 
 
-                // Execute is synchronous, so the current thread blocks until the upload ends.
-                var response = client.Execute<VehicleCheckImageUploadResponse>(request);
+                // ExecuteAsync is awaited, so the current thread is not blocked while the upload runs.
+                var response = await client.ExecuteAsync<VehicleCheckImageUploadResponse>(request);
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     Console.WriteLine(response.Content);
