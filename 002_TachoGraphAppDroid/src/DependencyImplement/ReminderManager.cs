@@ -229,9 +229,8 @@ namespace TachoGraphApp.Droid.DependencyImplement
                 {
                     return ListenableWorker.Result.InvokeSuccess();
                 }
-                // ShowNotification is async void, so DoWork returns before the database read and
-                // the notification finish.
-                ShowNotification(model);
+                // Waits for the database read and the notification before DoWork returns.
+                ShowNotification(model).GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -239,7 +238,7 @@ namespace TachoGraphApp.Droid.DependencyImplement
             }
             return ListenableWorker.Result.InvokeSuccess();
         }
-        private async void ShowNotification(QUARIREXCounterReminder model)
+        private async Task ShowNotification(QUARIREXCounterReminder model)
         {
             try
             {
