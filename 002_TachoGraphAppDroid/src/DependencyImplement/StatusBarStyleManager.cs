@@ -21,6 +21,8 @@ namespace TachoGraphApp.Droid.DependencyImplement
                     // Window changes must run on the UI thread.
                     Device.BeginInvokeOnMainThread(() => {
                         var window = GetCurrentWindow();
+                        if (window == null)
+                            return;
                         // Zero clears every system UI flag on the decor view, including the light
                         // status bar flag.
                         window.DecorView.SystemUiVisibility = 0;
@@ -35,7 +37,9 @@ namespace TachoGraphApp.Droid.DependencyImplement
 
         Android.Views.Window GetCurrentWindow()
         {
-            var window = Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity.Window;
+            var window = Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity?.Window;
+            if (window == null)
+                return null;
             // The colour takes effect only when the translucent status flag is cleared and
             // DrawsSystemBarBackgrounds is set.
             window.ClearFlags(Android.Views.WindowManagerFlags.TranslucentStatus);
