@@ -51,6 +51,7 @@ namespace TachoGraphApp.Droid.Renderers
             }
             else
             {
+                Control.TrackDrawable.ClearColorFilter();
                 Control.ThumbDrawable.SetColorFilter(view.SwitchOffThumbColor.ToAndroid(),
                                                         PorterDuff.Mode.SrcAtop);
             }
