@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
@@ -17,22 +18,32 @@ namespace TachoGraphApp.Droid.Renderers
     {
         private Android.Views.View _cellCore;
         private bool _selected;
+        private static readonly ConditionalWeakTable<Android.Views.View, Cell> _boundItems = new ConditionalWeakTable<Android.Views.View, Cell>();
 
         protected override Android.Views.View GetCellCore(Cell item, Android.Views.View convertView, ViewGroup parent, Context context)
         {
             _cellCore = base.GetCellCore(item, convertView, parent, context);
 
-            // Handlers are attached on every GetCellCore call, and item must be a CustomViewCell
-            // for the cast to succeed.
-            _cellCore.LongClick += (s, e) =>
+            // Handlers are attached once per view and act on the item currently bound to it, which
+            // must be a CustomViewCell for the cast to succeed.
+            var core = _cellCore;
+            bool handlersAttached = _boundItems.TryGetValue(core, out _);
+            _boundItems.Remove(core);
+            _boundItems.Add(core, item);
+            if (!handlersAttached)
             {
-                ((CustomLayouts.CustomViewCell)item).InvokeLongPressedEvent();
-            };
+                core.LongClick += (s, e) =>
+                {
+                    if (_boundItems.TryGetValue(core, out var current))
+                        ((CustomLayouts.CustomViewCell)current).InvokeLongPressedEvent();
+                };
 
-            _cellCore.Click += (s, e) =>
-            {
-                ((CustomLayouts.CustomViewCell)item).InvokeCellTappedEvent();
-            };
+                core.Click += (s, e) =>
+                {
+                    if (_boundItems.TryGetValue(core, out var current))
+                        ((CustomLayouts.CustomViewCell)current).InvokeCellTappedEvent();
+                };
+            }
 
             if (parent is Android.Widget.ListView)
             {
