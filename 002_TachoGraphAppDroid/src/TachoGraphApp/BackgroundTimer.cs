@@ -38,7 +38,14 @@ namespace TachoGraphApp
                             if (IsCancellationRequested) break;
                             // Each callback runs on the thread pool and is awaited, so calls never
                             // overlap and the gap between starts is callback time plus period.
-                            await Task.Run(() => tuple.Item1(tuple.Item2));
+                            try
+                            {
+                                await Task.Run(() => tuple.Item1(tuple.Item2));
+                            }
+                            catch (Exception ex)
+                            {
+                                ConsoleManager.WriteLine($"Timer Exception(Callback): {ex}");
+                            }
                             // This delay takes no token, so cancellation is seen only once it
                             // ends.
                             await Task.Delay(period);
