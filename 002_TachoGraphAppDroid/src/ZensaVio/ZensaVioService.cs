@@ -101,8 +101,14 @@ namespace TachoGraphApp.Droid.ZensaVio
                     {
                         StopSelf();
 
-                        UnbindService(MainActivity.serviceConnection);
                         ((MainActivity.serviceConnection as SLServiceConnection)).IsServiceBonded = false;
+                        try
+                        {
+                            UnbindService(MainActivity.serviceConnection);
+                        }
+                        catch (Java.Lang.IllegalArgumentException)
+                        {
+                        }
                     }
                 }
                 else if (device.BondState == Bond.Bonded)
@@ -118,8 +124,14 @@ namespace TachoGraphApp.Droid.ZensaVio
                 {
                     StopSelf();
 
-                    UnbindService(MainActivity.serviceConnection);
                     ((MainActivity.serviceConnection as SLServiceConnection)).IsServiceBonded = false;
+                    try
+                    {
+                        UnbindService(MainActivity.serviceConnection);
+                    }
+                    catch (Java.Lang.IllegalArgumentException)
+                    {
+                    }
                 }
 
 
