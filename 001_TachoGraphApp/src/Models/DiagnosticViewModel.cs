@@ -85,13 +85,15 @@ namespace TachoGraphApp.Models
             }
         }
 
+        Command startDiagnosticCommand;
+
         public ICommand StartDiagnosticCommand
         {
             get
             {
-                // A new Command is built on every get, so the instance disabled inside the handler
-                // is not always the one bound to the button.
-                return new Command(async () =>
+                // Built once, so the instance disabled inside the handler is the one bound to the
+                // button.
+                return startDiagnosticCommand ?? (startDiagnosticCommand = new Command(async () =>
                 {
                     // While the background listener is active the test is not started here; the
                     // tap is only flagged so the Error callback can start it, and the loading
@@ -123,7 +125,7 @@ namespace TachoGraphApp.Models
                 }, () =>
                     {
                         return IsOperationRunning;
-                    });
+                    }));
             }
         }
 

@@ -70,15 +70,16 @@ namespace TachoGraphApp.ViewModels.RemoteControl
             }
         }
 
+        Command changeCountryCommand;
+
         /// <summary>
-        /// Each read of this getter builds a new Command, so ChangeCanExecute is raised on a fresh
-        /// instance rather than on the one the view is bound to.
+        /// Built once, so ChangeCanExecute is raised on the instance the view is bound to.
         /// </summary>
         public ICommand ChangeCountryCommand
         {
             get
             {
-                return new Command(async () =>
+                return changeCountryCommand ?? (changeCountryCommand = new Command(async () =>
                 {
                     // Disabling first blocks double taps while the page push is awaited.
                     EnableChangeCountryCommand(ChangeCountryCommand as Command, false);
@@ -102,7 +103,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                     // once.
                     Task.Delay(2000);
                     return IsCommandEnabled;
-                });
+                }));
             }
         }
 

@@ -2068,7 +2068,8 @@ namespace TachoGraphApp.ViewModels.VehicleCheck
         /// one runs and for two seconds after it ends.
         /// </summary>
         bool IsSearchInProgress = true;
-        public ICommand SearchVRNCommand => new Command(async () =>
+        Command searchVRNCommand;
+        public ICommand SearchVRNCommand => searchVRNCommand ?? (searchVRNCommand = new Command(async () =>
         {
             SetSearchVRNRunning(false);
             // Old checklist data is cleared before searching, so a VRN that is not found leaves no
@@ -2090,7 +2091,7 @@ namespace TachoGraphApp.ViewModels.VehicleCheck
             await Task.Delay(2000);
             SetSearchVRNRunning(true);
 
-        }, () => IsSearchInProgress);
+        }, () => IsSearchInProgress));
 
         private void SetSearchVRNRunning(bool progress)
         {

@@ -2728,7 +2728,9 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
         /// pages. If SelectCountryPage is already on top, the method returns early and the command
         /// stays disabled.
         /// </summary>
-        public ICommand ChangeCountryCommand => new Command(async () =>
+        Command _changeCountryCommand;
+
+        public ICommand ChangeCountryCommand => _changeCountryCommand ?? (_changeCountryCommand = new Command(async () =>
         {
             EnableChangeCountryCommand(ChangeCountryCommand as Command, false);
 
@@ -2747,7 +2749,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
         {
             Task.Delay(TimeSpan.FromSeconds(2));
             return IsCommandEnabled;
-        });
+        }));
 
         bool IsCommandEnabled = true;
         void EnableChangeCountryCommand(Command command, bool _IsCommandEnabled)
