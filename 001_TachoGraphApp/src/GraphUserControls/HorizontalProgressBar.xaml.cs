@@ -16,13 +16,13 @@ namespace TachoGraphApp.GraphUserControls
     [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
     public partial class HorizontalProgressBar : ContentView
     {
-        readonly BindableProperty LayoutWidthProperty = BindableProperty.Create(
+        static readonly BindableProperty LayoutWidthProperty = BindableProperty.Create(
                     propertyName: "LayoutWidth",
                     returnType: typeof(double),
                     declaringType: typeof(HorizontalProgressBar),
                     defaultValue: double.MinValue,
                     defaultBindingMode: BindingMode.TwoWay);
-        readonly BindableProperty BarHeightProperty = BindableProperty.Create(
+        static readonly BindableProperty BarHeightProperty = BindableProperty.Create(
         propertyName: "BarHeight",
         returnType: typeof(double),
         declaringType: typeof(HorizontalProgressBar),

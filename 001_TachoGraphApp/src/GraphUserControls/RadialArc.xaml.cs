@@ -425,7 +425,7 @@ namespace TachoGraphApp.GraphUserControls
         /// <summary>
         /// Defaults to clockwise. The direction is read only while painting.
         /// </summary>
-        readonly BindableProperty RadialArcDirectionProperty = BindableProperty.Create(
+        static readonly BindableProperty RadialArcDirectionProperty = BindableProperty.Create(
                    propertyName: "RadialArcDirection",
                    returnType: typeof(RadialArcArrowDirection),
                    declaringType: typeof(RadialArc),
@@ -454,7 +454,7 @@ namespace TachoGraphApp.GraphUserControls
             set { SetValue(ArcSweepAngleProperty, value); canvas.InvalidateSurface(); }
         }
 
-        readonly BindableProperty ArcIndicatorAngleProperty = BindableProperty.Create(
+        static readonly BindableProperty ArcIndicatorAngleProperty = BindableProperty.Create(
                    propertyName: "ArcIndicatorAngle",
                    returnType: typeof(double),
                    declaringType: typeof(RadialArc),
@@ -467,7 +467,7 @@ namespace TachoGraphApp.GraphUserControls
         }
 
         //STYLE
-        readonly BindableProperty GaugeStrokeCapProperty = BindableProperty.Create(
+        static readonly BindableProperty GaugeStrokeCapProperty = BindableProperty.Create(
                    propertyName: "GaugeStrokeCap",
                    returnType: typeof(SKStrokeCap),
                    declaringType: typeof(RadialArc),
@@ -478,7 +478,7 @@ namespace TachoGraphApp.GraphUserControls
             get { return (SKStrokeCap)GetValue(GaugeStrokeCapProperty); }
             set { SetValue(GaugeStrokeCapProperty, value); }
         }
-        readonly BindableProperty ArcForeColorProperty = BindableProperty.Create(
+        static readonly BindableProperty ArcForeColorProperty = BindableProperty.Create(
            propertyName: "ArcForeColor",
            returnType: typeof(Color),
            declaringType: typeof(RadialArc),
@@ -489,7 +489,7 @@ namespace TachoGraphApp.GraphUserControls
             get { return (Color)GetValue(ArcForeColorProperty); }
             set { SetValue(ArcForeColorProperty, value); }
         }
-        readonly BindableProperty ArcBackColorProperty = BindableProperty.Create(
+        static readonly BindableProperty ArcBackColorProperty = BindableProperty.Create(
           propertyName: "ArcBackColor",
           returnType: typeof(Color),
           declaringType: typeof(RadialArc),
@@ -503,7 +503,7 @@ namespace TachoGraphApp.GraphUserControls
         /// <summary>
         /// Used both as the stroke width and to derive the radius inset and the arrow offset.
         /// </summary>
-        readonly BindableProperty ArcStrokeWidthProperty = BindableProperty.Create(
+        static readonly BindableProperty ArcStrokeWidthProperty = BindableProperty.Create(
           propertyName: "ArcStrokeWidth",
           returnType: typeof(float),
           declaringType: typeof(RadialArc),
@@ -515,7 +515,7 @@ namespace TachoGraphApp.GraphUserControls
             set { SetValue(ArcStrokeWidthProperty, value); }
         }
         //INDICATOR SOURCE
-        readonly BindableProperty IndicatorImageBase64StringProperty = BindableProperty.Create(
+        static readonly BindableProperty IndicatorImageBase64StringProperty = BindableProperty.Create(
                    propertyName: "IndicatorImageBase64String",
                    returnType: typeof(string),
                    declaringType: typeof(RadialArc),
@@ -528,7 +528,7 @@ namespace TachoGraphApp.GraphUserControls
         }
 
 
-        readonly BindableProperty InnerImageSourceProperty = BindableProperty.Create(
+        static readonly BindableProperty InnerImageSourceProperty = BindableProperty.Create(
         propertyName: "InnerImageSource",
         returnType: typeof(string),
         declaringType: typeof(RadialArc),
@@ -549,7 +549,7 @@ namespace TachoGraphApp.GraphUserControls
                 }
             }
         }
-        readonly BindableProperty InnerTextProperty = BindableProperty.Create(
+        static readonly BindableProperty InnerTextProperty = BindableProperty.Create(
         propertyName: "InnerText",
         returnType: typeof(string),
         declaringType: typeof(RadialArc),
@@ -568,7 +568,7 @@ namespace TachoGraphApp.GraphUserControls
                 }
             }
         }
-        readonly BindableProperty InnerTextColorProperty = BindableProperty.Create(
+        static readonly BindableProperty InnerTextColorProperty = BindableProperty.Create(
         propertyName: "InnerTextColor",
         returnType: typeof(Color),
         declaringType: typeof(RadialArc),
@@ -584,7 +584,7 @@ namespace TachoGraphApp.GraphUserControls
                 txtTime.TextColor = value;
             }
         }
-        readonly BindableProperty FooterTextProperty = BindableProperty.Create(
+        static readonly BindableProperty FooterTextProperty = BindableProperty.Create(
                    propertyName: "FooterText",
                    returnType: typeof(string),
                    declaringType: typeof(RadialArc),

@@ -34,37 +34,37 @@ namespace TachoGraphApp.GraphUserControls
         }
         #region BINDABLE PROPERTIES
 
-        readonly BindableProperty DataSourceProperty = BindableProperty.Create(nameof(DataSource), typeof(LinkedList<ChartData>), typeof(RadialGauge), default(LinkedList<ChartData>));
-        readonly BindableProperty GaugeStrokeCapProperty = BindableProperty.Create(nameof(GaugeStrokeCap), typeof(SKStrokeCap), typeof(RadialGauge), default(SKStrokeCap));
-        readonly BindableProperty ArcStrokeWidthProperty = BindableProperty.Create(nameof(ArcStrokeWidth), typeof(float), typeof(RadialGauge), default(float));
-        readonly BindableProperty ArcIndicatorWidthProperty = BindableProperty.Create(propertyName: nameof(ArcIndicatorWidth), returnType: typeof(float), declaringType: typeof(RadialGauge), defaultValue: default(float));
-        readonly BindableProperty IndicatorColorProperty = BindableProperty.Create(propertyName: nameof(IndicatorColor), returnType: typeof(Color), declaringType: typeof(RadialGauge), defaultValue: default(Color));
+        static readonly BindableProperty DataSourceProperty = BindableProperty.Create(nameof(DataSource), typeof(LinkedList<ChartData>), typeof(RadialGauge), default(LinkedList<ChartData>));
+        static readonly BindableProperty GaugeStrokeCapProperty = BindableProperty.Create(nameof(GaugeStrokeCap), typeof(SKStrokeCap), typeof(RadialGauge), default(SKStrokeCap));
+        static readonly BindableProperty ArcStrokeWidthProperty = BindableProperty.Create(nameof(ArcStrokeWidth), typeof(float), typeof(RadialGauge), default(float));
+        static readonly BindableProperty ArcIndicatorWidthProperty = BindableProperty.Create(propertyName: nameof(ArcIndicatorWidth), returnType: typeof(float), declaringType: typeof(RadialGauge), defaultValue: default(float));
+        static readonly BindableProperty IndicatorColorProperty = BindableProperty.Create(propertyName: nameof(IndicatorColor), returnType: typeof(Color), declaringType: typeof(RadialGauge), defaultValue: default(Color));
 
-        readonly BindableProperty StartHourProperty = BindableProperty.Create(nameof(StartHour), typeof(int), typeof(RadialGauge), default(int));
-        readonly BindableProperty StartMinutesProperty = BindableProperty.Create(nameof(StartMinutes), typeof(int), typeof(RadialGauge), default(int));
+        static readonly BindableProperty StartHourProperty = BindableProperty.Create(nameof(StartHour), typeof(int), typeof(RadialGauge), default(int));
+        static readonly BindableProperty StartMinutesProperty = BindableProperty.Create(nameof(StartMinutes), typeof(int), typeof(RadialGauge), default(int));
 
-        readonly BindableProperty GaugeImageSourceProperty = BindableProperty.Create(nameof(GaugeImageSource), typeof(string), typeof(RadialGauge), default(string));
+        static readonly BindableProperty GaugeImageSourceProperty = BindableProperty.Create(nameof(GaugeImageSource), typeof(string), typeof(RadialGauge), default(string));
 
         //activity related changes
 
-        readonly BindableProperty CurrentActivityTypeProperty = BindableProperty.Create(propertyName: nameof(CurrentActivityType), returnType: typeof(ActivityType), declaringType: typeof(ChartData), defaultValue: default(ActivityType));
+        static readonly BindableProperty CurrentActivityTypeProperty = BindableProperty.Create(propertyName: nameof(CurrentActivityType), returnType: typeof(ActivityType), declaringType: typeof(ChartData), defaultValue: default(ActivityType));
 
-        readonly BindableProperty ActivityImageSourceProperty = BindableProperty.Create(propertyName: nameof(ActivityImageSource), returnType: typeof(string), declaringType: typeof(RadialGauge), defaultValue: default(string));
+        static readonly BindableProperty ActivityImageSourceProperty = BindableProperty.Create(propertyName: nameof(ActivityImageSource), returnType: typeof(string), declaringType: typeof(RadialGauge), defaultValue: default(string));
 
-        readonly BindableProperty ActivityImageWidthProperty = BindableProperty.Create(propertyName: nameof(ActivityImageWidth), returnType: typeof(double), declaringType: typeof(RadialGauge), defaultValue: double.MinValue);
+        static readonly BindableProperty ActivityImageWidthProperty = BindableProperty.Create(propertyName: nameof(ActivityImageWidth), returnType: typeof(double), declaringType: typeof(RadialGauge), defaultValue: double.MinValue);
 
-        readonly BindableProperty ActivityImageHeightProperty = BindableProperty.Create(propertyName: nameof(ActivityImageHeight), returnType: typeof(double), declaringType: typeof(RadialGauge), defaultValue: double.MinValue);
+        static readonly BindableProperty ActivityImageHeightProperty = BindableProperty.Create(propertyName: nameof(ActivityImageHeight), returnType: typeof(double), declaringType: typeof(RadialGauge), defaultValue: double.MinValue);
 
         //WT2
-        readonly BindableProperty ImageDrive1Property = BindableProperty.Create(propertyName: nameof(ImageDrive1), returnType: typeof(string), declaringType: typeof(RadialGauge), defaultValue: default(string));
+        static readonly BindableProperty ImageDrive1Property = BindableProperty.Create(propertyName: nameof(ImageDrive1), returnType: typeof(string), declaringType: typeof(RadialGauge), defaultValue: default(string));
 
-        readonly BindableProperty ImageDrive2Property = BindableProperty.Create(propertyName: nameof(ImageDrive2), returnType: typeof(string), declaringType: typeof(RadialGauge), defaultValue: default(string));
+        static readonly BindableProperty ImageDrive2Property = BindableProperty.Create(propertyName: nameof(ImageDrive2), returnType: typeof(string), declaringType: typeof(RadialGauge), defaultValue: default(string));
 
-        readonly BindableProperty ImageRest1Property = BindableProperty.Create(propertyName: nameof(ImageRest1), returnType: typeof(string), declaringType: typeof(RadialGauge), defaultValue: default(string));
+        static readonly BindableProperty ImageRest1Property = BindableProperty.Create(propertyName: nameof(ImageRest1), returnType: typeof(string), declaringType: typeof(RadialGauge), defaultValue: default(string));
 
-        readonly BindableProperty ImageRest2Property = BindableProperty.Create(propertyName: nameof(ImageRest2), returnType: typeof(string), declaringType: typeof(RadialGauge), defaultValue: default(string));
+        static readonly BindableProperty ImageRest2Property = BindableProperty.Create(propertyName: nameof(ImageRest2), returnType: typeof(string), declaringType: typeof(RadialGauge), defaultValue: default(string));
 
-        readonly BindableProperty ImageRest3Property = BindableProperty.Create(propertyName: nameof(ImageRest3), returnType: typeof(string), declaringType: typeof(RadialGauge), defaultValue: default(string));
+        static readonly BindableProperty ImageRest3Property = BindableProperty.Create(propertyName: nameof(ImageRest3), returnType: typeof(string), declaringType: typeof(RadialGauge), defaultValue: default(string));
 
         #endregion BINDABLE PROPERTIES
 
