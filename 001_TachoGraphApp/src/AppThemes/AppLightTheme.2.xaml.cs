@@ -1,9 +1,0 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-
-namespace TachoGraphApp.AppThemes
-{
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ApplicationLightTheme : ResourceDictionary
-    { }
-}
