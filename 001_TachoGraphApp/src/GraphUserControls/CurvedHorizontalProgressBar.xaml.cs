@@ -53,20 +53,20 @@ namespace TachoGraphApp.GraphUserControls
                     // Width is value times the total, divided by 100 below 999 and by 1000 from
                     // 999 up. Values 30 and 70 give a total of 100, so widths are 30 and 70; a
                     // value of 1000 in a total of 1500 gives 1500.
-                    double WidthRation = element.Value < 999
+                    double width = element.Value < 999
                         ? (element.Value * SumofElements) / 100
                         : (element.Value * SumofElements) / 1000;
                     var box_view = new BoxView
                     {
                         Color = element.ActivityColor,
-                       WidthRequest= WidthRation,
+                       WidthRequest= width,
                          HorizontalOptions=LayoutOptions.FillAndExpand,
                   };
                     var c1 = new ColumnDefinition();
-                    c1.Width = new GridLength(WidthRation, GridUnitType.Absolute);
+                    c1.Width = new GridLength(width, GridUnitType.Absolute);
                     gridRoot.ColumnDefinitions.Add(c1);
-                    var currRoWindex = gridRoot.ColumnDefinitions.Count - 1;
-                    gridRoot.Children.Add(box_view, currRoWindex, 0);
+                    var column = gridRoot.ColumnDefinitions.Count - 1;
+                    gridRoot.Children.Add(box_view, column, 0);
                     i++;
 
                 }

@@ -56,45 +56,45 @@ namespace TachoGraphApp.GraphUserControls
                 foreach (var element in DataSource)
                 {
                     // i counts minutes; TimeSpan(0, 0, i, 0) is days, hours, minutes, seconds.
-                    var addminuit = new TimeSpan(0, 0, i, 0);
-                    var updaaatedTime = PreviousDate.Add(addminuit);
+                    var addMinutes = new TimeSpan(0, 0, i, 0);
+                    var updatedTime = PreviousDate.Add(addMinutes);
                     // The time format follows the device's 12- or 24-hour setting through the
                     // platform ILocalize service.
-                    var updateTodayStr = DependencyService.Get<ILocalize>().Is24HourFormat()
-                       ? updaaatedTime.ToString(AppDateFormat.Time24HoursUTCDisplay)
-                        : updaaatedTime.ToString(AppDateFormat.Time12HoursUTCDisplay);
+                    var updatedTimeText = DependencyService.Get<ILocalize>().Is24HourFormat()
+                       ? updatedTime.ToString(AppDateFormat.Time24HoursUTCDisplay)
+                        : updatedTime.ToString(AppDateFormat.Time12HoursUTCDisplay);
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         // Width is End times the screen width in device-independent units. Zero or
                         // negative End still gets a 0.5 sliver so its column keeps its place. End
                         // 0.25 on a 1080-pixel screen at density 3 gives 90.
-                        var abc = element.End <= 0
+                        var width = element.End <= 0
                             ? 0.5
                             : element.End * DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
                           boxView = new BoxView
                         {
                             Color = element.Color.ToFormsColor(),
-                            WidthRequest = abc, 
+                            WidthRequest = width, 
                             HeightRequest=BarHeight
 
                         };
                         ColumnDefinition c1 = new ColumnDefinition();
-                        c1.Width = new GridLength(abc, GridUnitType.Absolute);
+                        c1.Width = new GridLength(width, GridUnitType.Absolute);
                         gridRoot.ColumnDefinitions.Add(c1);
 
-                        var currRoWindex = gridRoot.ColumnDefinitions.Count - 1;
+                        var column = gridRoot.ColumnDefinitions.Count - 1;
                         // The -5 side margins let each box run 5 units past its column on both
                         // sides, so neighbouring colours overlap and no gap shows.
                         var Thickness = new Thickness((-5), 0, (-5), 0);
 
                         boxView.Margin = Thickness; 
                          
-                        gridRoot.Children.Add(boxView, currRoWindex, 0);
+                        gridRoot.Children.Add(boxView, column, 0);
                         var footerLabel = new Label
                         {
                             FontSize = 10,
-                            Text =updateTodayStr , VerticalOptions = LayoutOptions.Start,
+                            Text =updatedTimeText , VerticalOptions = LayoutOptions.Start,
                             HorizontalOptions = LayoutOptions.Start,
                             Style = (Style)Application.Current.Resources["HorizontalProgressBarFooterLabel"]
                         };
@@ -105,7 +105,7 @@ namespace TachoGraphApp.GraphUserControls
                         footerLabel.Padding=new Thickness(0,0,0,0);
                         footerLabel.MaxLines = 1;
                         footerLabel.LineBreakMode = LineBreakMode.TailTruncation;
-                        gridRoot.Children.Add(footerLabel, currRoWindex, 1);
+                        gridRoot.Children.Add(footerLabel, column, 1);
 
                     });
 

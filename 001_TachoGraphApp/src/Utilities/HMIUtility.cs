@@ -101,16 +101,16 @@ namespace TachoGraphApp.Utilities
 
         public static void FormCommand(CommandCreator.DeliverCommand creator, string command, string replyData)
         {
-            string dtcoSrting = command + DTCOHelper.GetDTCOTimeStamp(replyData);
+            string dtcoString = command + DTCOHelper.GetDTCOTimeStamp(replyData);
 
-            string checksum = Utility.GetChecksum(dtcoSrting + SessionMetaData.GetInstance().SessionId);
+            string checksum = Utility.GetChecksum(dtcoString + SessionMetaData.GetInstance().SessionId);
             checksum = checksum.ToString();
 
             if (checksum.Length == 7)
                 checksum = "0" + checksum;
 
 
-            string FinalCommand = dtcoSrting + checksum;
+            string FinalCommand = dtcoString + checksum;
 
             CommandCreator.Instance.NotifyCommandCreated(creator, FinalCommand);
         }

@@ -142,7 +142,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow22
             {
                 if (iface == (KLINE_INTERFACE_ID))
                 {
-                    DTCOCommandPair comamndpair = null;
+                    DTCOCommandPair commandPair = null;
                     if (GatewayAppErrorCode.GET_WAY_CODE_SUCCESS == Convert.ToInt32(error, 16))
                     {
                         if (data.Length >= 6)
@@ -150,18 +150,18 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow22
                             // Characters 2 to 5 of the reply are the command code used to find the
                             // waiting request. For example, "62FD02..." gives "FD02". Anything
                             // shorter than 6 characters cannot be matched.
-                            comamndpair = GetAndRemoveCommandPair(data.Substring(2, 4));
-                            if (comamndpair != null)
+                            commandPair = GetAndRemoveCommandPair(data.Substring(2, 4));
+                            if (commandPair != null)
                             {
                                 // This is a substring test. Any 4-character code found inside
                                 // "22FD02", such as "22FD" or "FD02", is routed as LCD data.
                                 if ("22FD02".Contains(data.Substring(2, 4)))
                                 {
-                                    comamndpair.Listener.OnLcdDataReady(data);
+                                    commandPair.Listener.OnLcdDataReady(data);
                                 }
                                 else
                                 {
-                                    comamndpair.Listener.OnCommandSuccess(data.Substring(2, 4), data);
+                                    commandPair.Listener.OnCommandSuccess(data.Substring(2, 4), data);
                                 }
                             }
                         }
@@ -171,7 +171,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow22
                         int byteErrorcode = Convert.ToInt32(error, 16);
                         if (data.Length >= 6)
                         {
-                            comamndpair = GetAndRemoveCommandPair(data.Substring(2, 4));
+                            commandPair = GetAndRemoveCommandPair(data.Substring(2, 4));
                         }
                         else
                         {
@@ -199,9 +199,9 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow22
                                 mDTCOConnListener.OnConnectionStatusChanged(ConnectionStatus.OLD_SESSION);
                             }
                         }
-                        else if (comamndpair != null)
+                        else if (commandPair != null)
                         {
-                            comamndpair.Listener.OnCommandError(data.Substring(2, 4), error);
+                            commandPair.Listener.OnCommandError(data.Substring(2, 4), error);
                         }
                     }
                 }
@@ -268,7 +268,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow22
         /// </summary>
         public void GotMessageReply(int iface, String error, String data)
         {
-            DTCOCommandPair comamndpair = null;
+            DTCOCommandPair commandPair = null;
 
             try
             {
@@ -283,16 +283,16 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow22
 
                             if (data.Length >= 6)
                             {
-                                comamndpair = GetAndRemoveCommandPair(data.Substring(2, 4));
-                                if (comamndpair != null)
+                                commandPair = GetAndRemoveCommandPair(data.Substring(2, 4));
+                                if (commandPair != null)
                                 {
                                     if ("22FD02".Contains(data.Substring(2, 4)))
                                     {
-                                        comamndpair.Listener.OnLcdDataReady(data);
+                                        commandPair.Listener.OnLcdDataReady(data);
                                     }
                                     else
                                     {
-                                        comamndpair.Listener.OnCommandSuccess(data.Substring(2, 4), data);
+                                        commandPair.Listener.OnCommandSuccess(data.Substring(2, 4), data);
                                     }
                                 }
                             }
@@ -301,7 +301,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow22
                         {
                             if (data.Length >= 6)
                             {
-                                comamndpair = GetAndRemoveCommandPair(data.Substring(2, 4));
+                                commandPair = GetAndRemoveCommandPair(data.Substring(2, 4));
                             }
                             else
                             {
@@ -328,9 +328,9 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow22
                                         mDTCOConnListener.OnConnectionStatusChanged(ConnectionStatus.OLD_SESSION);
                                     }
                                 }
-                                else if (comamndpair != null)
+                                else if (commandPair != null)
                                 {
-                                    comamndpair.Listener.OnCommandError(data.Substring(2, 4), error);
+                                    commandPair.Listener.OnCommandError(data.Substring(2, 4), error);
                                 }
                             }
                         }
