@@ -104,7 +104,6 @@ namespace TachoGraphApp.Utilities
             string dtcoString = command + DTCOHelper.GetDTCOTimeStamp(replyData);
 
             string checksum = Utility.GetChecksum(dtcoString + SessionMetaData.GetInstance().SessionId);
-            checksum = checksum.ToString();
 
             if (checksum.Length == 7)
                 checksum = "0" + checksum;

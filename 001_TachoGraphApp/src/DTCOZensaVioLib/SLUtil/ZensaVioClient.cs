@@ -182,13 +182,13 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 					// away. Here state 2 or 3 counts as connected, and state 3 as also having an
 					// open session. This block and the one in the foreground branch do nothing
 					// when there is no manager.
-					if (mManager != null && (mManager.State == 2 || mManager.State == 3))
+					if (mManager != null && (mManager.State == (int)States.Connecting || mManager.State == (int)States.Connected))
 					{
-						((ZensaVioListener)mListener[1]).ConnectionEstablished(this);
+						mListener[1].ConnectionEstablished(this);
 					}
-					if (mManager != null && mManager.State == 3)
+					if (mManager != null && mManager.State == (int)States.Connected)
 					{
-						((ZensaVioListener)mListener[1]).SessionOpened(this, mManager.SessionId);
+						mListener[1].SessionOpened(this, mManager.SessionId);
 					}
 				}
 				else
@@ -206,13 +206,13 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 			{
 				ConsoleManager.WriteLine("Add Listner in via ViewModel");
 				mListener[0] = lst;
-				if (mManager != null && (mManager.State == 2 || mManager.State == 3))
+				if (mManager != null && (mManager.State == (int)States.Connecting || mManager.State == (int)States.Connected))
 				{
-					((ZensaVioListener)mListener[0]).ConnectionEstablished(this);
+					mListener[0].ConnectionEstablished(this);
 				}
-				if (mManager != null && mManager.State == 3)
+				if (mManager != null && mManager.State == (int)States.Connected)
 				{
-					((ZensaVioListener)mListener[0]).SessionOpened(this, mManager.SessionId);
+					mListener[0].SessionOpened(this, mManager.SessionId);
 				}
 			}
 
@@ -445,11 +445,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 					// NullReferenceException. Only this method swallows it.
 					if (App.IsBglistner)
 					{
-						((ZensaVioListener)mListener[1]).ConnectionFailed(this);
+						mListener[1].ConnectionFailed(this);
 					}
 					else
 					{
-						((ZensaVioListener)mListener[0]).ConnectionFailed(this);
+						mListener[0].ConnectionFailed(this);
 					}
 				}
 			}
@@ -468,11 +468,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 			{
 				if (App.IsBglistner)
 				{
-					((ZensaVioListener)mListener[1]).ConnectionEstablished(this);
+					mListener[1].ConnectionEstablished(this);
 				}
 				else
 				{
-					((ZensaVioListener)mListener[0]).ConnectionEstablished(this);
+					mListener[0].ConnectionEstablished(this);
 				}
 			}
 		}
@@ -487,11 +487,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 			{
 				if (App.IsBglistner)
 				{
-					((ZensaVioListener)mListener[1]).ConnectionLost(this);
+					mListener[1].ConnectionLost(this);
 				}
 				else
 				{
-					((ZensaVioListener)mListener[0]).ConnectionLost(this);
+					mListener[0].ConnectionLost(this);
 				}
 			}
 		}
@@ -505,11 +505,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 			{
 				if (App.IsBglistner)
 				{
-					((ZensaVioListener)mListener[1]).SessionOpened(this, id);
+					mListener[1].SessionOpened(this, id);
 				}
 				else
 				{
-					((ZensaVioListener)mListener[0]).SessionOpened(this, id);
+					mListener[0].SessionOpened(this, id);
 				}
 			}
 		}
@@ -524,11 +524,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 			{
 				if (App.IsBglistner)
 				{
-					((ZensaVioListener)mListener[1]).SessionClosed(this);
+					mListener[1].SessionClosed(this);
 				}
 				else
 				{
-					((ZensaVioListener)mListener[0]).SessionClosed(this);
+					mListener[0].SessionClosed(this);
 				}
 			}
 		}
@@ -543,11 +543,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
             {
 				if (App.IsBglistner)
 				{
-					((ZensaVioListener)mListener[1]).Receive(this, msg);
+					mListener[1].Receive(this, msg);
 				}
 				else
 				{
-					((ZensaVioListener) mListener[0]).Receive(this, msg);
+					mListener[0].Receive(this, msg);
 				}
             }
 		}
@@ -571,22 +571,22 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 					// error's Id and Code.
 					if (mProcessErrors)
 					{
-						((ZensaVioListener) mListener[1]).Error(this, ex);
+						mListener[1].Error(this, ex);
 					}
 					else
 					{
-						((ZensaVioListener) mListener[1]).Receive(this, ZensaVioMessage.Error(ex.Id, ex.Code));
+						mListener[1].Receive(this, ZensaVioMessage.Error(ex.Id, ex.Code));
 					}
 				}
 				else
 				{
 					if (mProcessErrors)
 					{
-						((ZensaVioListener) mListener[0]).Error(this, ex);
+						mListener[0].Error(this, ex);
 					}
 					else
 					{
-						((ZensaVioListener) mListener[0]).Receive(this, ZensaVioMessage.Error(ex.Id, ex.Code));
+						mListener[0].Receive(this, ZensaVioMessage.Error(ex.Id, ex.Code));
 					}
 				}
 			}
