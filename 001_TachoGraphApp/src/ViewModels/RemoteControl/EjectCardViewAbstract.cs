@@ -117,11 +117,13 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 command.ChangeCanExecute();
             });
         }
+        Command ejectCardCommand;
+
         public ICommand EjectCardCommand
         {
             get
             {
-                return new Command(async (command) =>
+                return ejectCardCommand ?? (ejectCardCommand = new Command(async (command) =>
                 {
                     EnableEjectCardCommand(false);
                     // An empty slot means the slot is not mapped to the card, so the user is shown
@@ -196,7 +198,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 }, (command) =>
                 {
                     return IsCommandEnabled;
-                });
+                }));
             }
         }
         private void EnableEjectCardCommand(bool _IsCommandEnabled)
@@ -207,11 +209,13 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 ((Command)EjectCardCommand).ChangeCanExecute();
             });
         }
+        Command ejectPrintLocalTimeCommand;
+
         public ICommand EjectPrintLocalTimeCommand
         {
             get
             {
-                return new Command(async (command) =>
+                return ejectPrintLocalTimeCommand ?? (ejectPrintLocalTimeCommand = new Command(async (command) =>
                 {
                     EnableEjectPrintLocalTimeCommand(false);
                     if (!string.IsNullOrEmpty(CARD_SLOT))
@@ -268,7 +272,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 }, (command) =>
                 {
                     return IsCommandEnabled;
-                });
+                }));
             }
         }
         private void EnableEjectPrintLocalTimeCommand(bool _IsCommandEnabled)
@@ -279,11 +283,13 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 ((Command)EjectPrintLocalTimeCommand).ChangeCanExecute();
             });
         }
+        Command ejectPrintUTCTimeCommand;
+
         public ICommand EjectPrintUTCTimeCommand
         {
             get
             {
-                return new Command(async (command) =>
+                return ejectPrintUTCTimeCommand ?? (ejectPrintUTCTimeCommand = new Command(async (command) =>
                 {
                     EnableEjectPrintUTCTimeCommand(false);
                     if (!string.IsNullOrEmpty(CARD_SLOT))
@@ -340,7 +346,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 }, (command) =>
                 {
                     return IsCommandEnabled;
-                });
+                }));
             }
         }
         private void EnableEjectPrintUTCTimeCommand(bool _IsCommandEnabled)

@@ -173,11 +173,13 @@ namespace TachoGraphApp.ViewModels.RemoteControl
             });
         }
 
+        Command _endCountryCommand;
+
         public ICommand EndCountryCommand
         {
             get
             {
-                return new Command(async (command) =>
+                return _endCountryCommand ?? (_endCountryCommand = new Command(async (command) =>
                 {
                     EnableChangeEndCountryCommand(false);
                     await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new ChangeBeginCountryView(false), true);
@@ -186,7 +188,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl
                 }, (command) =>
                 {
                     return IsCommandEnabled;
-                });
+                }));
             }
         }
 
