@@ -24,14 +24,9 @@ namespace TachoGraphApp.GraphUserControls
         public double ArcSweepAngle
         {
             get => (double)GetValue(ArcSweepAngleProperty);
-            set
-            {
-                // Setting the value directly requests a repaint so the arc follows the new angle;
-                // a value arriving through a binding goes straight to the bindable property and
-                // skips this setter.
-                SetValue(ArcSweepAngleProperty, value);
-                canvas.InvalidateSurface();
-            }
+            // The property's change callback requests the repaint, for a set here or through a
+            // binding alike.
+            set => SetValue(ArcSweepAngleProperty, value);
         }
 
         public SKStrokeCap GaugeStrokeCap

@@ -102,24 +102,6 @@ namespace TachoGraphApp.GraphUserControls
             set
             {
                 SetValue(DataSourceProperty, value);
-                // Each set rebuilds the grid at once; a null or empty list leaves it blank.
-                if (DataSource != null)
-                {
-                    if (DataSource.Count > 0)
-                    {
-                        ClearGraph();
-                        DrawGraph();
-                    }
-                    else
-                    {
-                        ClearGraph();
-                    }
-                }
-                else
-                {
-                    ClearGraph();
-
-                }
             }
         }
         private static readonly BindableProperty DataSourceProperty = BindableProperty.Create(
@@ -128,6 +110,8 @@ namespace TachoGraphApp.GraphUserControls
        declaringType: typeof(CurvedHorizontalProgressBar),
        defaultValue: null,
        defaultBindingMode: BindingMode.TwoWay,
+       // Each new list rebuilds the grid at once, set here or through a binding; a null or empty
+       // list leaves it blank.
        propertyChanged: (bindable, oldValue, newValue) =>
        {
            var bar = (CurvedHorizontalProgressBar)bindable;
