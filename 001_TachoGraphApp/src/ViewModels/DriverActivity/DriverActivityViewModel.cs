@@ -290,10 +290,10 @@ namespace TachoGraphApp.ViewModels.DriverActivity
             {
                 while (!string.IsNullOrWhiteSpace(cal_data_str))
                 {
-                    // Stops when a record's declared end reaches or passes the end of the
-                    // remaining string. This ends the loop on a truncated tail instead of throwing
-                    // from Substring.
-                    if (10 + Convert.ToInt32(cal_data_str.Substring(6, 4), 16) * 2 >= cal_data_str.Length)
+                    // Stops when a record's declared end passes the end of the remaining
+                    // string. This ends the loop on a truncated tail instead of throwing from
+                    // Substring; a record ending exactly at the end is still stored.
+                    if (10 + Convert.ToInt32(cal_data_str.Substring(6, 4), 16) * 2 > cal_data_str.Length)
                     {
                         cal_data_str = "";
                         break;
