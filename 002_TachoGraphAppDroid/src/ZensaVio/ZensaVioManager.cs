@@ -497,6 +497,8 @@ namespace TachoGraphApp.Droid.ZensaVio
             }
             catch (Exception ioe)
             {
+                // A failed write goes to the caller, which handles it as a lost connection.
+                throw;
             }
         }
 
@@ -1025,12 +1027,13 @@ namespace TachoGraphApp.Droid.ZensaVio
                                     if (pointer >= 5)
                                     {
                                         // The frame header is read as five bytes, and the payload
-                                        // length is the sum of bytes 3 and 4 taken as signed
-                                        // values. A frame counts as complete once pointer reaches
-                                        // length + 6. For example, bytes 3 and 4 of 0 and 20 give
-                                        // a length of 20, so the loop keeps reading until at least
-                                        // 26 bytes are in the buffer.
-                                        length = buffer[3] + buffer[4];
+                                        // length is bytes 3 and 4, high byte first, as
+                                        // ZensaVioMessage.Length reads it. A frame counts as
+                                        // complete once pointer reaches length + 6. For example,
+                                        // bytes 3 and 4 of 0 and 20 give a length of 20, so the
+                                        // loop keeps reading until at least 26 bytes are in the
+                                        // buffer.
+                                        length = ((buffer[3] & 0xff) << 8) | (buffer[4] & 0xff);
                                     }
                                     else
                                     {
@@ -1067,7 +1070,7 @@ namespace TachoGraphApp.Droid.ZensaVio
                                 else
                                 {
                                     // While the stream cannot be read, a config request is sent
-                                    // once more than 90 s have passed since the last read, so the
+                                    // every 90 s, counted from the last read or request, so the
                                     // link stays active.
                                     TimeSpan ts = DateTime.Now - (LastRead);
 
@@ -1075,6 +1078,7 @@ namespace TachoGraphApp.Droid.ZensaVio
                                     {
                                         ConsoleManager.WriteLine("ZensaVioManager - Config Request - Every 90 sec");
                                         SendRaw(ZensaVioMessage.ConfigRequest(mSession, (int)Devices.Devicearray));
+                                        LastRead = DateTime.Now;
                                     }
                                 }
                             }

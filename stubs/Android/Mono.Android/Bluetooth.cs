@@ -398,7 +398,8 @@ namespace Android.Bluetooth
             {
                 var s = socket.Open();
                 try { s.Write(buffer, offset, count); }
-                catch (Exception e) when (e is IOException || e is ObjectDisposedException) { throw socket.Lost("Broken pipe", e); }
+                // As Android's stream wrapper does, the Java exception reaches the caller as System.IO's.
+                catch (Exception e) when (e is IOException || e is ObjectDisposedException) { throw new IOException("Broken pipe", socket.Lost("Broken pipe", e)); }
             }
 
             public override void Flush() { }

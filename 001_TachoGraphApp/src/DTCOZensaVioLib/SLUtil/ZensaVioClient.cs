@@ -441,8 +441,8 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 				if (mListener != null)
 				{
 					// Events go only to the listener for the current mode: slot 1 in background
-					// mode, slot 0 otherwise. If that slot is null, the call throws a
-					// NullReferenceException. Only this method swallows it.
+					// mode, slot 0 otherwise. If that slot is null, the event is dropped: here the
+					// NullReferenceException is swallowed, and the other forwarders skip the call.
 					if (App.IsBglistner)
 					{
 						mListener[1].ConnectionFailed(this);
@@ -468,11 +468,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 			{
 				if (App.IsBglistner)
 				{
-					mListener[1].ConnectionEstablished(this);
+					mListener[1]?.ConnectionEstablished(this);
 				}
 				else
 				{
-					mListener[0].ConnectionEstablished(this);
+					mListener[0]?.ConnectionEstablished(this);
 				}
 			}
 		}
@@ -487,11 +487,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 			{
 				if (App.IsBglistner)
 				{
-					mListener[1].ConnectionLost(this);
+					mListener[1]?.ConnectionLost(this);
 				}
 				else
 				{
-					mListener[0].ConnectionLost(this);
+					mListener[0]?.ConnectionLost(this);
 				}
 			}
 		}
@@ -505,11 +505,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 			{
 				if (App.IsBglistner)
 				{
-					mListener[1].SessionOpened(this, id);
+					mListener[1]?.SessionOpened(this, id);
 				}
 				else
 				{
-					mListener[0].SessionOpened(this, id);
+					mListener[0]?.SessionOpened(this, id);
 				}
 			}
 		}
@@ -524,11 +524,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 			{
 				if (App.IsBglistner)
 				{
-					mListener[1].SessionClosed(this);
+					mListener[1]?.SessionClosed(this);
 				}
 				else
 				{
-					mListener[0].SessionClosed(this);
+					mListener[0]?.SessionClosed(this);
 				}
 			}
 		}
@@ -543,11 +543,11 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
             {
 				if (App.IsBglistner)
 				{
-					mListener[1].Receive(this, msg);
+					mListener[1]?.Receive(this, msg);
 				}
 				else
 				{
-					mListener[0].Receive(this, msg);
+					mListener[0]?.Receive(this, msg);
 				}
             }
 		}
@@ -571,22 +571,22 @@ namespace TachoGraphApp.DTCOZensaVioLib.SLUtil
 					// error's Id and Code.
 					if (mProcessErrors)
 					{
-						mListener[1].Error(this, ex);
+						mListener[1]?.Error(this, ex);
 					}
 					else
 					{
-						mListener[1].Receive(this, ZensaVioMessage.Error(ex.Id, ex.Code));
+						mListener[1]?.Receive(this, ZensaVioMessage.Error(ex.Id, ex.Code));
 					}
 				}
 				else
 				{
 					if (mProcessErrors)
 					{
-						mListener[0].Error(this, ex);
+						mListener[0]?.Error(this, ex);
 					}
 					else
 					{
-						mListener[0].Receive(this, ZensaVioMessage.Error(ex.Id, ex.Code));
+						mListener[0]?.Receive(this, ZensaVioMessage.Error(ex.Id, ex.Code));
 					}
 				}
 			}
