@@ -769,13 +769,16 @@ namespace TachoGraphApp.ViewModels
                                     App.SlClient.Send(App.SlClient.KlineRequest(DTCOCommandConstants.CheckDTCOVersionFirstSecondPart), Priority.HIGH);
                                 }
                             }
-                            // The background services depend on the DTCO version, so they can only
-                            // start once the version has been parsed.
-                            StartPeriodicServices();
-                            HandleDiagnosticUpdate();
-                            if (App.SlClient != null)
+                            else
                             {
-                                App.SlClient.Send(App.SlClient.KlineRequest(DTCOCommandConstants.GetVIN), Priority.HIGH);
+                                // The background services depend on the DTCO version, so they can only
+                                // start once the version has been parsed.
+                                StartPeriodicServices();
+                                HandleDiagnosticUpdate();
+                                if (App.SlClient != null)
+                                {
+                                    App.SlClient.Send(App.SlClient.KlineRequest(DTCOCommandConstants.GetVIN), Priority.HIGH);
+                                }
                             }
                         }
                         else if (seq_no == 7)
