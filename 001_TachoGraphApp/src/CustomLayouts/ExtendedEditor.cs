@@ -16,6 +16,11 @@ namespace TachoGraphApp.CustomLayouts
         public static BindableProperty HasRoundedCornerProperty = BindableProperty.Create(nameof(HasRoundedCorner), typeof(bool), typeof(ExtendedEditor), false);
         public static BindableProperty IsExpandableProperty = BindableProperty.Create(nameof(IsExpandable), typeof(bool), typeof(ExtendedEditor), false);
 
+        public ExtendedEditor()
+        {
+            TextChanged += OnTextChanged;
+        }
+
         public bool IsExpandable
         {
             get => (bool)GetValue(IsExpandableProperty);

@@ -217,7 +217,10 @@ namespace TachoGraphApp.GraphUserControls
           returnType: typeof(LinkedList<ChartData>),
           declaringType: typeof(HorizontalProgressBar),
           defaultValue: null,
-          defaultBindingMode: BindingMode.TwoWay);
+          defaultBindingMode: BindingMode.TwoWay,
+          // A binding sets the value without the setter, so a new list redraws here too. The
+          // setter still redraws, because the dashboard assigns the same refilled list again.
+          propertyChanged: (bindable, oldValue, newValue) => ((HorizontalProgressBar)bindable).CallDrawBar());
         #endregion
     }
 }
