@@ -9,6 +9,7 @@
 // activities, pairings, clock, faults) changes with what the app sends.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -113,6 +114,10 @@ namespace ZensaVioDevice
         {
             hmiAuthenticated = hmiOpen = false;
             cardFile = null;
+            if (Data.Has("utc_clock") && clockOffset == TimeSpan.Zero)
+            {
+                clockOffset = DateTime.ParseExact(Data.Str("utc_clock"), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) - DateTime.UtcNow;
+            }
             if (later != null && insertAt == default(DateTime))
             {
                 insertAt = DateTime.UtcNow.AddSeconds(Data.Num("driver1_insert_s"));

@@ -111,6 +111,22 @@ namespace TachoGraphApp.Tests
             }
         }
 
+        [Fact]
+        public void AMinuteAddedToTheUtcTimeAtTheYearsLastMinuteCarriesIntoTheNewYear()
+        {
+            using (var device = StandIn.Device("tests/TachoGraphApp.Tests/device-newyear.txt"))
+            using (var app = ZensaVio.Start(device))
+            {
+                OpenRemoteControl(device, app);
+                app.Tap("tap: Entry vehicle");
+                app.Tap("tap: UTC correction");
+                app.Tap("tap: +1 | min");
+                app.Tap("button: OK");
+                app.WaitFor("UTC time adjusted by +1 minute.");
+                device.WaitFor("UTC time set to 2027-01-01 00:00:");
+            }
+        }
+
         /// <summary>The value of the first line after the last command that starts with the element's kind.</summary>
         static string Value(AppHost app, string kind)
         {

@@ -111,10 +111,18 @@ namespace TachoGraphApp.PopupPages
                     // minute is borrowed. For example, with 10 min and 20: 20 - 58 = -38, total =
                     // 600 - 38 = 562, so minutes = 9 and seconds = 22 * 4 = 88, which is "58".
                     intSecs -= 58;
+                    int hourCarry = 0;
 
                     if (intSecs < 0)
                     {
                         int totalMins = (intMin * 60) + intSecs;
+                        // At minute 0 the borrow reaches the hour: 20 s less 58 s is minute 59
+                        // and 22 s of the hour before.
+                        if (totalMins < 0)
+                        {
+                            totalMins += 3600;
+                            hourCarry = -1;
+                        }
                         int normalizedMins = totalMins / 60;
                         intSecs = (totalMins % 60) * 4;
                         hexMin = normalizedMins.ToString("x", CultureInfo.CurrentCulture);
@@ -142,9 +150,9 @@ namespace TachoGraphApp.PopupPages
                     }
 
                     IsPositiveAdjustment = false;
-                    // Characters 10-21 of the reply are carried over unchanged. A shorter reply
-                    // drops them completely.
-                    string rest = Option.Length >= 22 ? Option.Substring(10, 12) : "";
+                    // Characters 10-21 of the reply are carried over, with the hour and date moved
+                    // by a borrow. A shorter reply drops them completely.
+                    string rest = Option.Length >= 22 ? CarryHour(Option.Substring(10, 12), hourCarry) : "";
                     strCommand = "2EFE07" + hexSecs + hexMin + rest;
 
                     // The displayed time is always recomputed from the original device time, so it
@@ -184,6 +192,13 @@ namespace TachoGraphApp.PopupPages
                     // is "10". The raw seconds hex (characters 6-7) is copied as is, without
                     // dividing by 4.
                     intMin += 1;
+                    int hourCarry = 0;
+                    // Minute 59 carries into the hour.
+                    if (intMin == 60)
+                    {
+                        intMin = 0;
+                        hourCarry = 1;
+                    }
                     hexMin = intMin.ToString("x", CultureInfo.CurrentCulture);
 
                     if (hexMin.Length < 2)
@@ -193,7 +208,7 @@ namespace TachoGraphApp.PopupPages
 
                     IsPositiveAdjustment = true;
                     string sec = Option.Length >= 8 ? Option.Substring(6, 2) : "";
-                    string rest = Option.Length >= 22 ? Option.Substring(10, 12) : "";
+                    string rest = Option.Length >= 22 ? CarryHour(Option.Substring(10, 12), hourCarry) : "";
                     strCommand = "2EFE07" + sec + hexMin + rest;
 
                     // The display is based on the original device time plus exactly one minute.
@@ -208,6 +223,22 @@ namespace TachoGraphApp.PopupPages
                 IsMinusClicked = false; IsPlusClicked = false;
                 EnableDisableConfirm(false);
             }
+        }
+
+        /// <summary>
+        /// Moves the hour, month, day and year fields at the start of rest by the given hours,
+        /// from the DTCO's time; the day field counts quarter days, as the DTCO sends it.
+        /// </summary>
+        private string CarryHour(string rest, int hours)
+        {
+            if (hours == 0)
+            {
+                return rest;
+            }
+            var t = new DateTime(CurrentTimeDtco).AddHours(hours);
+            return t.Hour.ToString("x2", CultureInfo.InvariantCulture) + t.Month.ToString("x2", CultureInfo.InvariantCulture)
+                + ((t.Day - 1) * 4 + 1 + t.Hour / 6).ToString("x2", CultureInfo.InvariantCulture)
+                + (t.Year - 1985).ToString("x2", CultureInfo.InvariantCulture) + rest.Substring(8);
         }
 
         private async void Btnconfirm_Clicked(object sender, EventArgs e)
