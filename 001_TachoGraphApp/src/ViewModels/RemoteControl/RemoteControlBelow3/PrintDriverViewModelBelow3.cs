@@ -100,9 +100,10 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
                             App.SlClient.Send(App.SlClient.KlineRequest(CommandResend.command), CommandResend.priority);
                         }
 
-                        // This is an "if", not an "else if", so after a "7E" the chain below is
-                        // still tested against the same reply.
-                        if (strReplyData.Contains("7101F01001"))
+                        // The chain below is an "else if", so a "7E" only resends: the reply mode
+                        // and a pending events-and-faults command stay for the resent command's
+                        // answer.
+                        else if (strReplyData.Contains("7101F01001"))
                         {
                             // Offsets count from the start of the trimmed reply, so the marker is
                             // expected at index 0: card slot at 10, oldest date at 12 and newest
@@ -256,16 +257,15 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
                                 }
 
                                 // A pending events-and-faults command replaces whatever Position
-                                // chose.
+                                // chose. The flag is cleared only here, where the command is
+                                // used, so it is sent once and other replies before the time
+                                // stamp reply do not drop it.
                                 if (IsCommandLocalTime)
                                 {
                                     news = commandLocalTime;
+                                    IsCommandLocalTime = false;
                                 }
                             }
-
-                            // The local-time flag is cleared after every reply that reaches this
-                            // branch, so the stored command is sent only once.
-                            IsCommandLocalTime = false;
 
                             if (isHmiCommand)
                                 OnBaseReceiveHMI(strReplyData, news);
