@@ -3460,7 +3460,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
 
         /// <summary>
         /// Also resets the Add and Delete-all buttons when this was the only entry.
-        /// MergeRecordsOnDelete is async void, so these flags are set before the delete has
+        /// MergeRecordsOnDelete is not awaited here, so these flags are set before the delete has
         /// finished.
         /// </summary>
         public ICommand DeleteManualEntryCommand => new Command<MergeOnDeleteModel>((MergeOnDeleteModel deleteModel) =>
@@ -3571,9 +3571,8 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
                 }
                 else if (DeleteListItem.Count > 1)
                 {
-                    // Each neighbour is looked up in ManualEntriesList as it stood before the
-                    // loop. The merges run without being awaited, so a later item can be paired
-                    // with a neighbour that an earlier merge has already changed or deleted.
+                    // Each merge is awaited and reloads ManualEntriesList, so the next item's
+                    // neighbours are looked up in the list as the earlier merges left it.
                     foreach (ManualEntry entry in DeleteListItem)
                     {
                         int index = ManualEntriesList.ToList().FindIndex(m => m.ID == entry.ID);
@@ -3595,7 +3594,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
                             NextEntry = nextEntry,
                             PrevEntry = prevEntry
                         };
-                        MergeRecordsOnDelete(model);
+                        await MergeRecordsOnDelete(model);
                     }
                     await FillManualEntryList();
 
@@ -3701,7 +3700,7 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
         /// is stretched back to the previous end. If they share a type, the previous entry absorbs
         /// the next one. Without both neighbours the entry is simply deleted and the gap stays.
         /// </summary>
-        private async void MergeRecordsOnDelete(MergeOnDeleteModel deleteModel)
+        private async Task MergeRecordsOnDelete(MergeOnDeleteModel deleteModel)
         {
             try
             {
