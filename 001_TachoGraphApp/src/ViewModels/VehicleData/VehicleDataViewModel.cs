@@ -618,11 +618,12 @@ namespace TachoGraphApp.ViewModels.VehicleData
             }
 
 
-            // Any reply before the configuration answer schedules another configuration request
-            // after one second. Once the count is above 3, the session is closed with the
-            // reconnect flag set instead.
+            // Any reply before the configuration answer counts a retry and schedules another
+            // configuration request after one second. Once the count is above 3, the session is
+            // closed with the reconnect flag set instead.
             if (!firstCommandReceive)
             {
+                App.retryCount++;
                 if (App.retryCount > 3)
                 {
                     App.retryCount = 0;
