@@ -96,6 +96,7 @@ namespace TachoGraphApp.Tests
                 // The tell-tales are read every 30 s, four blocks each time: the second reading
                 // replaces the rows of the first.
                 int at = device.Output.Length;
+                int shown = app.Output.Length;
                 app.Tap("tap: Vehicle data");
                 app.WaitFor("label: Block 3 tell-tale 14");
                 for (int reads = 0; reads < 8; reads++)
@@ -103,6 +104,12 @@ namespace TachoGraphApp.Tests
                 System.Threading.Thread.Sleep(3000);
                 app.Send("show");
                 Assert.Contains("label: Block 3 tell-tale 14", app.WaitFor("=== VehicleDataView"));
+
+                // The fuel is read before the distance: until the distance is known the
+                // consumption is not applicable (no infinite value), and then it is the total fuel
+                // over the distance, 39506.144 l over 123456.7 km, from the first reading on.
+                var fuel = app.Output.Substring(shown).Split('\n').Where(l => l.StartsWith("[") && l.EndsWith(" l")).Select(l => l.Substring(l.IndexOf("label: ") + 7)).Distinct();
+                Assert.Equal(new[] { "32.0 l" }, fuel);
             }
         }
 

@@ -239,8 +239,9 @@ namespace TachoGraphApp.ViewModels.VehicleData
                     currentFuel = 0;
                     double.TryParse(quarirexCounterParameters.FuelConsumption, out currentFuel);
 
-                    // This exact text and zero are both treated as "no reading".
-                    if (currentFuel.ToString().Equals("4294967.295", StringComparison.OrdinalIgnoreCase) || currentFuel == 0)
+                    // This exact text and zero are both treated as "no reading", and so is a
+                    // distance not read yet: the fuel reply comes before the distance reply.
+                    if (currentFuel.ToString().Equals("4294967.295", StringComparison.OrdinalIgnoreCase) || currentFuel == 0 || currentOdometer == 0)
                     {
                         VehicleDataList[0].VehicleDataItemList[0].v_item_value = "not_applicable".ProvideValue();
                     }
@@ -272,9 +273,13 @@ namespace TachoGraphApp.ViewModels.VehicleData
                         }
                     }
 
-                    // set last values
-                    PreferencesUtil.FUEL_CONSUMPTION_LAST = currentFuel + "";
-                    PreferencesUtil.ODOMETER_LAST = currentOdometer + "";
+                    // set last values, once the distance has been read, so that no zero distance
+                    // is kept as the previous reading
+                    if (currentOdometer != 0)
+                    {
+                        PreferencesUtil.FUEL_CONSUMPTION_LAST = currentFuel + "";
+                        PreferencesUtil.ODOMETER_LAST = currentOdometer + "";
+                    }
                 }
 
                 {
