@@ -90,42 +90,6 @@ namespace TachoGraphApp.Tests
                 app.WaitFor("message: Delete the selected entry?");
                 app.Send("answer 1");
 
-                // Rest, working and available for an hour each, then rest up to the insertion.
-                // Working and available deleted together leave one rest over the whole window:
-                // each gap is closed with the neighbours the delete before it left.
-                var kinds = new[] { "Rest", "Working", "Available", "Rest" };
-                var first = DateTime.MinValue;
-                for (int i = 0; i < kinds.Length; i++)
-                {
-                    app.Tap("button: Add activities");
-                    app.Tap("tap: " + kinds[i]);
-                    if (i == 0)
-                        first = DateTime.ParseExact(Value(app, "date:") + " " + Value(app, "time:"), "yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
-                    if (i < kinds.Length - 1)
-                    {
-                        var end = first.AddHours(i + 1);
-                        app.Send($"type {app.Line("date:") + 5} {end:yyyy-MM-dd}");
-                        app.Send($"type {app.Line("time:") + 5} {end:HH:mm}");
-                        app.WaitFor("time: " + end.ToString("HH:mm"));
-                    }
-                    app.Tap("button: Save activities");
-                    app.WaitFor("=== ManualEntryView");
-                }
-                app.Send($"hold {app.Line("tap: " + first.AddHours(1).ToString("dd.MM.yyyy HH:mm", CultureInfo.InvariantCulture) + " |")}");
-                app.WaitFor("label: 1 Selected");
-                app.Tap("(ic_available)");
-                app.WaitFor("label: 2 Selected");
-                app.Tap("button: Delete");
-                app.WaitFor("button: Delete all");
-                System.Threading.Thread.Sleep(3000);
-                app.Send("show");
-                var rows = app.WaitFor("=== ManualEntryView").Split('\n').Where(l => l.StartsWith("[") && l.Contains(" | ")).ToList();
-                Assert.Single(rows);
-                Assert.Contains("tap: " + first.ToString("dd.MM.yyyy HH:mm", CultureInfo.InvariantCulture) + " | ", rows[0]);
-                // A single entry goes without asking.
-                app.Tap("button: Delete all");
-                app.WaitFor("label: No activities added.");
-
                 // Rest from the card's withdrawal for an hour, then working up to its insertion:
                 // the DTCO's times have seconds, the entries whole minutes.
                 app.Tap("button: Add activities");
@@ -160,6 +124,53 @@ namespace TachoGraphApp.Tests
                 app.Tap("button: OK");
                 app.WaitFor("UTC time adjusted by +1 minute.");
                 device.WaitFor("UTC time set to 2027-01-01 00:00:");
+            }
+        }
+
+        [Fact]
+        public void AdjacentEntriesDeletedTogetherLeaveNoGap()
+        {
+            using (var device = StandIn.Device("tests/TachoGraphApp.Tests/device-manual-entry.txt"))
+            using (var app = ZensaVio.Start(device))
+            {
+                OpenRemoteControl(device, app);
+                app.Tap("tap: Manual entry");
+                app.Tap("button: Delete all");
+                app.WaitFor("message: Delete the selected entry?");
+                app.Send("answer 1");
+
+                // Rest, working and available for an hour each, then rest up to the insertion.
+                // Working and available deleted together leave one rest over the whole window:
+                // each gap is closed with the neighbours the delete before it left.
+                var kinds = new[] { "Rest", "Working", "Available", "Rest" };
+                var first = DateTime.MinValue;
+                for (int i = 0; i < kinds.Length; i++)
+                {
+                    app.Tap("button: Add activities");
+                    app.Tap("tap: " + kinds[i]);
+                    if (i == 0)
+                        first = DateTime.ParseExact(Value(app, "date:") + " " + Value(app, "time:"), "yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+                    if (i < kinds.Length - 1)
+                    {
+                        var end = first.AddHours(i + 1);
+                        app.Send($"type {app.Line("date:") + 5} {end:yyyy-MM-dd}");
+                        app.Send($"type {app.Line("time:") + 5} {end:HH:mm}");
+                        app.WaitFor("time: " + end.ToString("HH:mm"));
+                    }
+                    app.Tap("button: Save activities");
+                    app.WaitFor("=== ManualEntryView");
+                }
+                app.Send($"hold {app.Line("tap: " + first.AddHours(1).ToString("dd.MM.yyyy HH:mm", CultureInfo.InvariantCulture) + " |")}");
+                app.WaitFor("label: 1 Selected");
+                app.Tap("(ic_available)");
+                app.WaitFor("label: 2 Selected");
+                app.Tap("button: Delete");
+                app.WaitFor("button: Delete all");
+                System.Threading.Thread.Sleep(3000);
+                app.Send("show");
+                var rows = app.WaitFor("=== ManualEntryView").Split('\n').Where(l => l.StartsWith("[") && l.Contains(" | ")).ToList();
+                Assert.Single(rows);
+                Assert.Contains("tap: " + first.ToString("dd.MM.yyyy HH:mm", CultureInfo.InvariantCulture) + " | ", rows[0]);
             }
         }
 
