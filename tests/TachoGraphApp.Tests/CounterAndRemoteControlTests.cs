@@ -66,6 +66,17 @@ namespace TachoGraphApp.Tests
             return app.WaitFor(": Printout vehicle");
         }
 
+        /// <summary>Opens manual entry from remote control and deletes the entries it proposes; returns the remote control menu.</summary>
+        static string OpenEmptyManualEntry(StandIn device, AppHost app)
+        {
+            var menu = OpenRemoteControl(device, app);
+            app.Tap("tap: Manual entry");
+            app.Tap("button: Delete all");
+            app.WaitFor("message: Delete the selected entry?");
+            app.Send("answer 1");
+            return menu;
+        }
+
         [Fact]
         public void WithNoManualEntryDueEveryRemoteCommandIsOpen()
         {
@@ -84,11 +95,7 @@ namespace TachoGraphApp.Tests
             using (var device = StandIn.Device("tests/TachoGraphApp.Tests/device-manual-entry.txt"))
             using (var app = ZensaVio.Start(device))
             {
-                Assert.Contains("tap (disabled): Eject card", OpenRemoteControl(device, app));
-                app.Tap("tap: Manual entry");
-                app.Tap("button: Delete all");
-                app.WaitFor("message: Delete the selected entry?");
-                app.Send("answer 1");
+                Assert.Contains("tap (disabled): Eject card", OpenEmptyManualEntry(device, app));
 
                 // Rest from the card's withdrawal for an hour, then working up to its insertion:
                 // the DTCO's times have seconds, the entries whole minutes.
@@ -112,33 +119,12 @@ namespace TachoGraphApp.Tests
         }
 
         [Fact]
-        public void AMinuteAddedToTheUtcTimeAtTheYearsLastMinuteCarriesIntoTheNewYear()
-        {
-            using (var device = StandIn.Device("tests/TachoGraphApp.Tests/device-newyear.txt"))
-            using (var app = ZensaVio.Start(device))
-            {
-                OpenRemoteControl(device, app);
-                app.Tap("tap: Entry vehicle");
-                app.Tap("tap: UTC correction");
-                app.Tap("tap: +1 | min");
-                app.Tap("button: OK");
-                app.WaitFor("UTC time adjusted by +1 minute.");
-                device.WaitFor("UTC time set to 2027-01-01 00:00:");
-            }
-        }
-
-        [Fact]
         public void AdjacentEntriesDeletedTogetherLeaveNoGap()
         {
             using (var device = StandIn.Device("tests/TachoGraphApp.Tests/device-manual-entry.txt"))
             using (var app = ZensaVio.Start(device))
             {
-                OpenRemoteControl(device, app);
-                app.Tap("tap: Manual entry");
-                app.Tap("button: Delete all");
-                app.WaitFor("message: Delete the selected entry?");
-                app.Send("answer 1");
-
+                OpenEmptyManualEntry(device, app);
                 // Rest, working and available for an hour each, then rest up to the insertion.
                 // Working and available deleted together leave one rest over the whole window:
                 // each gap is closed with the neighbours the delete before it left.
@@ -171,6 +157,22 @@ namespace TachoGraphApp.Tests
                 var rows = app.WaitFor("=== ManualEntryView").Split('\n').Where(l => l.StartsWith("[") && l.Contains(" | ")).ToList();
                 Assert.Single(rows);
                 Assert.Contains("tap: " + first.ToString("dd.MM.yyyy HH:mm", CultureInfo.InvariantCulture) + " | ", rows[0]);
+            }
+        }
+
+        [Fact]
+        public void AMinuteAddedToTheUtcTimeAtTheYearsLastMinuteCarriesIntoTheNewYear()
+        {
+            using (var device = StandIn.Device("tests/TachoGraphApp.Tests/device-newyear.txt"))
+            using (var app = ZensaVio.Start(device))
+            {
+                OpenRemoteControl(device, app);
+                app.Tap("tap: Entry vehicle");
+                app.Tap("tap: UTC correction");
+                app.Tap("tap: +1 | min");
+                app.Tap("button: OK");
+                app.WaitFor("UTC time adjusted by +1 minute.");
+                device.WaitFor("UTC time set to 2027-01-01 00:00:");
             }
         }
 
