@@ -771,8 +771,8 @@ namespace TachoGraphApp.ViewModels
                             }
                             else
                             {
-                                // The background services depend on the DTCO version, so they can only
-                                // start once the version has been parsed.
+                                // The background services depend on the DTCO version, so they can
+                                // only start once the version has been parsed.
                                 StartPeriodicServices();
                                 HandleDiagnosticUpdate();
                                 if (App.SlClient != null)

@@ -92,6 +92,8 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
                     if (App.RMode.Equals(ReplyMode.GENERALMODE))
                     {
 
+                        // A "7E" heads the else-if chain, so it only resends: the reply mode and
+                        // a pending events-and-faults command stay for the resent command's answer.
                         if (StringHelper.EqualsIgnoreCase(strReplyData, "7E"))
                         {
                             // A bare "7E" reply makes the stored resend command go out again with
@@ -99,10 +101,6 @@ namespace TachoGraphApp.ViewModels.RemoteControl.RemoteControlBelow3
                             // check on the client here.
                             App.SlClient.Send(App.SlClient.KlineRequest(CommandResend.command), CommandResend.priority);
                         }
-
-                        // The chain below is an "else if", so a "7E" only resends: the reply mode
-                        // and a pending events-and-faults command stay for the resent command's
-                        // answer.
                         else if (strReplyData.Contains("7101F01001"))
                         {
                             // Offsets count from the start of the trimmed reply, so the marker is
