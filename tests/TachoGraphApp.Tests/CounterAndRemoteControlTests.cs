@@ -168,6 +168,8 @@ namespace TachoGraphApp.Tests
             {
                 OpenRemoteControl(device, app);
                 app.Tap("tap: Entry vehicle");
+                // The page reads the DTCO's state first and then shows it; a tap before that is lost.
+                app.WaitFor("tap: Ferry/train begin");
                 app.Tap("tap: UTC correction");
                 app.Tap("tap: +1 | min");
                 app.Tap("button: OK");
