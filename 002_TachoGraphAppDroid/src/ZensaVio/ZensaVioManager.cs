@@ -1013,8 +1013,7 @@ namespace TachoGraphApp.Droid.ZensaVio
                                     {
                                         // Each read appends at pointer into a fixed 4096-byte
                                         // buffer. Nothing here wraps or resets pointer inside the
-                                        // inner loop, so a frame longer than the buffer leaves a
-                                        // count of zero for the remaining space.
+                                        // inner loop, so reading stops once the buffer is full.
                                         read = mInput.Read((byte[])(object)buffer, pointer, buffer.Length - pointer);
                                         pointer += read;
                                         // The 100 ms pause gives the stream time to report more
@@ -1022,7 +1021,7 @@ namespace TachoGraphApp.Droid.ZensaVio
                                         // arrives in pieces is gathered in one pass.
                                         Thread.Sleep(100);
                                     }
-                                    while (mInput.IsDataAvailable());
+                                    while (pointer < buffer.Length && mInput.IsDataAvailable());
 
                                     if (pointer >= 5)
                                     {
@@ -1053,8 +1052,9 @@ namespace TachoGraphApp.Droid.ZensaVio
                                     msg = new ZensaVioMessage(_buffer);
 
                                     // Any frame that is not Kwp leaves the read loop as soon as it
-                                    // has been parsed, valid or not. Kwp frames leave only once
-                                    // they are valid, and until then they keep accumulating.
+                                    // has been parsed, valid or not. Kwp frames leave once they
+                                    // are valid, and until then they keep accumulating; a full
+                                    // buffer leaves as an invalid frame.
                                     if (msg.Interface != (int)InterfaceTypes.Kwp)
                                     {
                                         break;
@@ -1064,7 +1064,7 @@ namespace TachoGraphApp.Droid.ZensaVio
                                     {
                                         ConsoleManager.WriteLine("Calendar Download - Message length" + pointer);
                                     }
-                                    if (msg.Valid)
+                                    if (msg.Valid || pointer == buffer.Length)
                                         break;
                                 }
                                 else
@@ -1309,6 +1309,7 @@ namespace TachoGraphApp.Droid.ZensaVio
         /// </summary>
         public async void SenderInit(bool running)
         {
+            CancellationTokenSource loopSource = source;
             try
             {
                 await Task.Run(() =>
@@ -1334,9 +1335,10 @@ namespace TachoGraphApp.Droid.ZensaVio
             }
             finally
             {
-                // Whichever loop ends first disposes the shared source. A later Cancel on that
-                // disposed source throws, and CloseConnection catches that.
-                source.Dispose();
+                // Whichever loop ends first disposes the shared source it started with, not one
+                // that CloseConnection or a new Start has put in its place since. A later Cancel
+                // on that disposed source throws, and CloseConnection catches that.
+                loopSource.Dispose();
             }
         }
 
@@ -1345,6 +1347,7 @@ namespace TachoGraphApp.Droid.ZensaVio
         /// </summary>
         public async void ReceiverInit(bool running, bool mKeepAlive)
         {
+            CancellationTokenSource loopSource = source;
             try
             {
                await Task.Run(() =>
@@ -1366,7 +1369,7 @@ namespace TachoGraphApp.Droid.ZensaVio
             }
             finally
             {
-                source.Dispose();
+                loopSource.Dispose();
             }
         }
 
